@@ -142,6 +142,88 @@ namespace VeldaNix.SmartReader.OSDP {
         public const byte SMART_CARD_SUPPORT = 0x0C;
         public const byte READERS = 0x0D; /* legacy, this is the old tuple Function Code,Number of Bodies */
         public const byte BIOMETRICS = 0x0E;
+            /* The same codes under the names the control panel and the peripheral device use */
+        public const byte OsdpSom = SOM;
+        public const byte AddressMask = ADDR_MASK;
+        public const byte Command_Poll = POLL;
+        public const byte Command_ID = ID;
+        public const byte Command_LED = LED;
+        public const byte Command_BUZ = BUZ;
+        public const byte Command_Config = COMSET;
+        public const byte Command_MfgRep = MFG;
+        public const byte Reply_ACK = ACK;
+        public const byte Reply_NAK = NACK;
+        public const byte Reply_Report_Id = PDID;
+        public const byte Reply_Report_Cap = PDCAP;
+        public const byte Reply_Report_LocalStatus = LSTATR;
+        public const byte Reply_Report_TamperStatus = RSTATR;
+        public const byte Reply_Raw = RAW;
+        public const byte Reply_ASCII = FMT;
+        public const byte Reply_MfgRep = MFGREP;
+        public const byte CMD_POLL = POLL;
+        public const byte CMD_ID = ID;
+        public const byte CMD_CAP = CAP;
+        public const byte CMD_CHLNG = CHLNG;
+        public const byte CMD_SCRYPT = SCRYPT;
+        public const byte CMD_MFG = MFG;
+        public const byte REPLY_PDID = PDID;
+        public const byte REPLY_PDCAP = PDCAP;
+        public const byte REPLY_CCRYPT = CCRYPT;
+        public const byte REPLY_RMAC = RMAC_I;
+        public const byte REPLY_MFG = MFGREP;
+
+        /* NAK error codes */
+        public const byte NAK_GeneralError = 0x01;
+        public const byte NAK_CmdLenError = 0x02;
+        public const byte NAK_UnknownCmd = 0x03;
+        public const byte NAK_UnexpectedSeqNum = 0x04;
+        public const byte NAK_UnknownSecBlkType = 0x05;
+        public const byte NAK_DecryptError = 0x06;
+        public const byte NAK_BioTypeNotSupported = 0x07;
+        public const byte NAK_BioFormatNotSupported = 0x08;
+        public const byte NAK_RecordReject = 0x09;
+
+        public const byte Capability_ContactStatus = CONTACT_STATUS_MONITORING;
+        public const byte Capability_OutputControl = OUTPUT_CONTROL;
+        public const byte Capability_CardDataFormat = CARD_DATA_FORMAT;
+        public const byte Capability_ReaderLedControl = READER_LED_CONTROL;
+        public const byte Capability_ReaderBuzzerControl = READER_AUDIBLE_OUTPUT;
+        public const byte Capability_ReaderTextOutput = READER_TEXT_OUTPUT;
+        public const byte Capability_TimeKeeping = TIME_KEEPING;
+        public const byte Capability_CheckCharSupport = CHECK_CHARACTER_SUPPORT;
+        public const byte Capability_CommSecurity = COMMUNICATION_SECURITY;
+        public const byte Capability_RecvBufferSize = RECEIVE_BUFFERSIZE;
+        public const byte Capability_LargestCombinedMsgSize = LARGEST_COMBINIED_MESSAGE_SIZE;
+        public const byte Capability_SmartCardSupport = SMART_CARD_SUPPORT;
+        public const byte Capability_Readers = READERS;
+        public const byte Capability_Biometrics = BIOMETRICS;
     }
 
+    /// <summary>
+    /// Subcommands of the manufacturer command, under the names the control panel uses.
+    /// </summary>
+    public enum MfgRepCmds : byte
+    {
+        OSDP_MFGREP_CMD_RESET = OSDP.MFG_RESET,
+        OSDP_MFGREP_CMD_CLEAR_REGISTERS = OSDP.MFG_CLEAR_REGISTER,
+        OSDP_MFGREP_CMD_WRITE_REGISTER = OSDP.MFG_WRITE_REGISTER,
+        OSDP_MFGREP_CMD_WRITE_SECURE_SECRET = OSDP.MFG_LOAD_KEY,
+    }
+
+    /// <summary>
+    /// Reply codes under the names MultiConf uses.
+    /// </summary>
+    public static class OSDPv2
+    {
+        public const byte OSDP_ACK = OSDP.ACK;
+        public const byte OSDP_REPLY_PDID = OSDP.PDID;
+    }
+
+
+}
+
+namespace VeldaNix.SmartReader.Osdp
+{
+    // Imported by MultiConf's Reader.cs, which uses nothing from it.
+    internal static class NamespaceAnchor { }
 }

@@ -1,0 +1,15 @@
+// Namespaces that some files import without using anything from them.
+namespace VeldaNix.LibCs.Translations
+{
+    internal static class NamespaceAnchor { }
+}
+
+namespace VeldaNix.LibCs.NamedRegisters
+{
+    internal static class NamespaceAnchor { }
+}
+
+namespace VeldaNix.LibCs.Net
+{
+    internal static class NamespaceAnchor { }
+}
