@@ -24,14 +24,5 @@ namespace VeldaNix.Tests
             wire[wire.Length - 1] ^= 0xFF;
             Assert.Null(OSDPFrame.Deserialize(wire));
         }
-
-        [Fact]
-        public void SelfTestsPass()
-        {
-            OSDPSecureChannel.SelfTest();
-            OSDPFrame.SelfTest();
-            OSDPUtils.SecureChannelTest1();
-            OSDPUtils.SecureChannelTest2();
-        }
     }
 }

@@ -122,7 +122,7 @@ namespace OsdpTool
             opts.Add(new LongOpt("version", LongOpt.Argument.No, null, 'V'));
             opts.Add(new LongOpt("verbose", LongOpt.Argument.Optional, null, 'v'));
             opts.Add(new LongOpt("help", LongOpt.Argument.No, null, 'h'));
-            const string options = "012v::qh";
+            const string options = "0123v::qh";
 
             var h = new Getopt(ProgName, args, options, opts.ToArray());
             h.Opterr = opterr;

@@ -234,15 +234,15 @@ namespace VeldaNix.SmartReader.OSDP
 
             for (int i = 0; i < MaxTestLength; i++)
                 if (!cp.GetPeripheralDeviceAt(0).TestDownlink(i))
-                    throw new Exception("TestWithSimulator2 failed on TestDownlink(Secure) " + i);
+                    throw new Exception("TestWithSimulator3 failed on TestDownlink(Secure) " + i);
 
             for (int i = 0; i < MaxTestLength; i++)
                 if (!cp.GetPeripheralDeviceAt(0).TestUplink(i))
-                    throw new Exception("TestWithSimulator2 failed on TestUplink(Secure) " + i);
+                    throw new Exception("TestWithSimulator3 failed on TestUplink(Secure) " + i);
 
             for (int i = 0; i < MaxTestLength; i++)
                 if (!cp.GetPeripheralDeviceAt(0).TestExchange(i, -1))
-                    throw new Exception("TestWithSimulator2 failed on TestExchange(Secure) " + i);
+                    throw new Exception("TestWithSimulator3 failed on TestExchange(Secure) " + i);
 
             cp.SingleStep(0);
 
