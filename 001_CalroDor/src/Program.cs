@@ -128,7 +128,7 @@ namespace CalroDor
                             // for required options has to be raised by hand.
                             if (optarg == null)
                             {
-                                Console.Error.WriteLine("{0}: option ''{1}'' requires an argument", ProgName, "--protect");
+                                Console.Error.WriteLine("{0}: option '{1}' requires an argument", ProgName, "--protect");
                                 return false;
                             }
                             mode = Mode.Protect;

@@ -46,8 +46,8 @@ namespace MasterKeyTool
             Console.WriteLine("Possible ACTIONs are: generate");
             Console.WriteLine();
             Console.WriteLine("Generate a key-pair");
-            Console.WriteLine("  nortavex-key-tool --generate <output file> --brand-id <brand> --title <title>");
-            Console.WriteLine("  nortavex-key-tool -G <output file> -b <brand> -t <title>");
+            Console.WriteLine("  nortavex-key-tool --generate --brand <brand> --title <title> [--output-file <output file>]");
+            Console.WriteLine("  nortavex-key-tool -G -b <brand> -t <title> [-o <output file>]");
             Console.WriteLine();
             Console.WriteLine("OPTIONS:");
             Console.WriteLine("  -y --overwrite");
@@ -165,7 +165,8 @@ namespace MasterKeyTool
             }
             else if (mode == Mode.Generate)
             {
-                Console.WriteLine("Verifying generate parameters");
+                if (!quiet)
+                    Console.WriteLine("Verifying generate parameters");
                 if (brandId == null)
                 {
                     Console.WriteLine("Brand ID must be specified");
@@ -248,7 +249,7 @@ namespace MasterKeyTool
                         // The Interaction results from creating and saving the file are not
                         // checked, so the exit code is 0 even when they report a problem.
                         JSONConfig c = JSONConfig.Create(j, null, out i);
-                        c.SaveToFile(outputFile, out i);
+                        c.SaveToFile(outputFile, ref i);
                     }
                     else
                     {

@@ -151,7 +151,7 @@ namespace NortaVexNtagI2c
             list.Add(new LongOpt("quiet", Argument.Optional, null, 'q'));
             list.Add(new LongOpt("help", Argument.No, null, 'h'));
 
-            Getopt g = new Getopt(ProgName, args, "W:B:VRDZk:i:Lhv::q", list.ToArray());
+            Getopt g = new Getopt(ProgName, args, "W:B:VRwDZk:i:Lhv::q", list.ToArray());
             g.Opterr = true;
 
             while ((opt = g.getopt()) != -1)
@@ -282,6 +282,11 @@ namespace NortaVexNtagI2c
 
                     case 'b':
                         i2cBaudrate = stringOpt;
+                        if (!uint.TryParse(i2cBaudrate, out uint baud))
+                        {
+                            Console.WriteLine("Invalid I2C baudrate: " + i2cBaudrate);
+                            return false;
+                        }
                         break;
 
                     case 'q':
@@ -394,10 +399,14 @@ namespace NortaVexNtagI2c
                 case Mode.ReleaseCard:
                     success = ReleaseCard();
                     break;
+
+                case Mode.DumpCard:
+                    ntagI2cLowLevel.DumpMemoryContent();
+                    ntagI2cLowLevel.DumpSessionRegisters();
+                    success = true;
+                    break;
             }
 
-            // DumpCard reaches this switch with no case, so success stays false and it ends with
-            // "ERROR!".
             if (success)
             {
                 return 0;
@@ -913,6 +922,11 @@ namespace NortaVexNtagI2c
                 if (int.TryParse(interfaceIndexOrLocation, out parsedInteger))
                 {
                     Console.WriteLine("Interface Index set to " + parsedInteger);
+                    if (parsedInteger < 0 || parsedInteger >= ftdiDevices.Length)
+                    {
+                        Console.WriteLine("No FTDI interface at index {0}", parsedInteger);
+                        return false;
+                    }
                     locationId = ftdiDevices[parsedInteger].LocId;
                 }
                 else
@@ -957,7 +971,7 @@ namespace NortaVexNtagI2c
             Console.WriteLine("FTDI interface opened and configured for I2C");
             // The low-level tag object owns the opened handle for the rest of the run. Every
             // action reaches the tag through it.
-            ntagI2cLowLevel = new NTAG_I2C(ftdiHandle);
+            ntagI2cLowLevel = new NTAG_I2C(ftdiHandle, i2cAddress != null ? (UInt16)BinConvert.ParseUInt(i2cAddress) : (UInt16)0x55);
             return true;
         }
 

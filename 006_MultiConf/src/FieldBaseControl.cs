@@ -3,7 +3,7 @@ using VeldaNix.LibCs;
 using System;
 using System.Xml;
 
-namespace MultiConf
+namespace MultiConf.Controls
 {
 	public partial class FieldBaseControl : System.Windows.Forms.UserControl
 	{

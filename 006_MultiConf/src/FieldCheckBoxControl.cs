@@ -2,7 +2,7 @@ using VeldaNix.LibCs;
 using System;
 using System.Windows.Forms;
 
-namespace MultiConf
+namespace MultiConf.Controls
 {
     public partial class FieldCheckBoxControl : FieldBaseControl
     {

@@ -1,4 +1,4 @@
-namespace MultiConf
+namespace MultiConf.Controls
 {
     partial class FieldCheckBoxesControl
     {

@@ -9,7 +9,7 @@ using System.Collections.Generic;
 using MultiConf.Classes;
 using System.Xml;
 
-namespace MultiConf
+namespace MultiConf.Controls
 {
     public partial class FieldCheckBoxesControl : FieldBaseControl
     {

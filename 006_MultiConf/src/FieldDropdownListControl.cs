@@ -6,7 +6,7 @@ using VeldaNix.LibCs.Windows;
 using System.Collections.Generic;
 using MultiConf.Classes;
 
-namespace MultiConf
+namespace MultiConf.Controls
 {
     public partial class FieldDropdownListControl : FieldBaseControl
     {

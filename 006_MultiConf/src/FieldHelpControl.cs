@@ -1,7 +1,7 @@
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace MultiConf
+namespace MultiConf.Controls
 {
     public partial class FieldHelpControl : UserControl
     {

@@ -4,7 +4,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
 
-namespace MultiConf
+namespace MultiConf.Controls
 {
 	public partial class FieldTextBoxControl : FieldBaseControl
 	{

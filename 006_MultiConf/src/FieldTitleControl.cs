@@ -2,7 +2,7 @@ using System.Windows.Forms;
 
 using VeldaNix.LibCs;
 
-namespace MultiConf
+namespace MultiConf.Controls
 {
     public partial class FieldTitleControl : UserControl
     {

@@ -2,8 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using VeldaNix.LibCs;
-using VeldaNix.SmartReader.Mk2Link.Mk2NetworkUdp;
-using VeldaNix.SmartReader.Mk2Link.Mk2Protocol;
+using VeldaNix.SmartReader.Mk2Link;
+using static VeldaNix.SmartReader.Mk2Link.Mk2NetworkUdp;
+using static VeldaNix.SmartReader.Mk2Link.Mk2Protocol;
 
 namespace SmartReaderUdpListen
 {
@@ -110,6 +111,10 @@ namespace SmartReaderUdpListen
                         mode = Mode.Usage;
                         return true;
 
+                    case 'q':
+                        Logger.ConsoleLevel = Logger.Level.None;
+                        break;
+
                     case 'v':
                         // The verbose option takes an optional argument: with no value the console
                         // level becomes INFOS, otherwise the given level name is converted.
@@ -187,11 +192,11 @@ namespace SmartReaderUdpListen
                     header = String.Format("(Serial)");
                     break;
 
-                case EChannel.TCP:
+                case EChannel.NetworkTcp:
                     header = String.Format("IP={0}:{1} (TCP)", Block.From.Address, Block.From.Port);
                     break;
 
-                case EChannel.UDP:
+                case EChannel.NetworkUdp:
                     // The 64-bit sequence is printed as two 32-bit halves, for example
                     // 0x0000000100000002 prints as 00000001:00000002.
                     header = String.Format("MAC={0:X012} IP={1}:{2} (UDP) Sequence={3:X08}:{4:X08}",
@@ -209,6 +214,7 @@ namespace SmartReaderUdpListen
 
             // Fields are printed in the order the block lists them, one per line, with the tag in
             // hex and the value as a hex string.
+            if (showContent)
             foreach (KeyValuePair<UInt16, byte[]> pair in Block.DataPieces)
             {
                 if (showNames)

@@ -93,7 +93,7 @@ namespace SmartReaderUdpSend
 			opts.Add(new LongOpt("help", Argument.No, null, 'h'));
 
 			// The short spec also accepts -t, which no case handles, so it falls to default and
-			// fails; -q likewise reaches default.
+			// fails.
 			Getopt getopt = new Getopt(ProgName, args, "p:a:bd:s:c:i:t:Vv::qh", opts.ToArray());
 			getopt.Opterr = true;
 			while ((c = getopt.getopt()) != -1)
@@ -150,6 +150,10 @@ namespace SmartReaderUdpSend
 						mode = Mode.Usage;
 						return true;
 
+					case 'q':
+						Logger.ConsoleLevel = Logger.Level.None;
+						break;
+
 					case 'v':
 						if (arg != null)
 						{
@@ -167,7 +171,9 @@ namespace SmartReaderUdpSend
 				}
 			}
 
-			for (int i = 0; i < args.Length; i++)
+			// Getopt moves the words that are not options after them: ACTION and DATA start at Optind.
+			args = getopt.Argv;
+			for (int i = getopt.Optind; i < args.Length; i++)
 			{
 				if (!args[i].StartsWith("-"))
 				{
@@ -295,7 +301,7 @@ namespace SmartReaderUdpSend
 
 			// Prepare the query block
 
-			Mk2Protocol.HostToDeviceBlock query = new Mk2Protocol.HostToDeviceBlock(Mk2Protocol.BlockType.Command);
+			Mk2Protocol.HostToDeviceBlock query = new Mk2Protocol.HostToDeviceBlock(Mk2Protocol.BlockType.I);
 
 			if (MacAddress != null)
 				query.SetMacAddress(MacAddress);

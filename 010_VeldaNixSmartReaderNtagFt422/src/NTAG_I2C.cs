@@ -67,9 +67,10 @@ namespace VeldaNix.SmartReader.NtagFt422
         UInt16 ntagAddr = 0x55;
 
         /* Constructor */
-        public NTAG_I2C(nint ftHandle)
+        public NTAG_I2C(nint ftHandle, UInt16 ntagAddr = 0x55)
         {
             this.ftHandle = ftHandle;
+            this.ntagAddr = ntagAddr;
             // If the reset fails, both cached blocks stay null and Valid reports false.
             if (Reset())
             {
@@ -187,9 +188,9 @@ namespace VeldaNix.SmartReader.NtagFt422
 
         public bool EnablePassthroughI2cToNfc()
         {
-            // Mask includes the direction bit only through its absence from both arguments, so
-            // that bit is left as it was; only NFCS_I2C_RST_ON and PASSTHROUGH_ON are forced on.
-            return WriteSessionRegister(NC_REG_ADDR, NC_REG_NFCS_I2C_RST_ON | NC_REG_PASSTHROUGH_ON, NC_REG_NFCS_I2C_RST_ON | NC_REG_PASSTHROUGH_ON);
+            // NFCS_I2C_RST_ON and PASSTHROUGH_ON are forced on and the direction bit is cleared
+            // (I2C to NFC), so the I2C side may write the SRAM.
+            return WriteSessionRegister(NC_REG_ADDR, NC_REG_NFCS_I2C_RST_ON | NC_REG_PASSTHROUGH_ON | NC_REG_TRANSFER_DIR_NFC_TO_I2C, NC_REG_NFCS_I2C_RST_ON | NC_REG_PASSTHROUGH_ON);
         }
 
         private void Update_NS_REG()
@@ -370,6 +371,9 @@ namespace VeldaNix.SmartReader.NtagFt422
             {
                 txBuf[i + 1] = data[i];
             }
+            // Byte 0 of block 0 reads 0x04 but sets the chip's I2C address when written: keep ours.
+            if (addr == 0x00)
+                txBuf[1] = (byte)(ntagAddr << 1);
 
             status = FTDI_FT422.FT4222_I2CMaster_WriteEx(ftHandle, ntagAddr, FTDI_FT422.StartStopFlag.START_AND_STOP, txBuf, 17, ref sizeTransferred);
             if (status == FTDI_FT422.FT4222_STATUS.FT4222_OK)

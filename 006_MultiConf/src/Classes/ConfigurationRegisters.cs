@@ -26,8 +26,8 @@ namespace MultiConf.Classes
             this.productId = productId;
             // The defaults file is keyed on the product id, so it must be set before
             // LoadConfiguration, which checks for it.
-            this.defaultValuesFilename = AppUtils.BaseDirectory + "\\conf\\" + this.productId + ".defaults";
-            return LoadConfiguration(AppUtils.BaseDirectory + "\\conf\\" + fileName, out ErrorMsg);
+            this.defaultValuesFilename = Path.Combine(AppUtils.BaseDirectory, "conf", this.productId + ".defaults");
+            return LoadConfiguration(Path.Combine(AppUtils.BaseDirectory, "conf", fileName), out ErrorMsg);
         }
 
         private void productHasDefaultValues()
@@ -395,7 +395,7 @@ namespace MultiConf.Classes
                             // Only a register still in None gets an initial state, so a state
                             // already set is kept; a later forceWrite can still upgrade
                             // EraseDefault to WriteDefault.
-                            if (registers[id].WriteState == Register.RegisterWriteState.None)
+                            if (registers[id].WriteState == Register.RegisterWriteState.DontCare)
                             {
                                 if (keep)
                                 {

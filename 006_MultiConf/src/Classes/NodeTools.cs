@@ -94,7 +94,7 @@ namespace MultiConf.Classes
                     hn.Index = node.Index;
 
                     Add(node, node.Parent, node.Index, node.Text);
-                    treeview.Nodes.Remove(node);
+                    node.Remove();
                     return;
                 }
                 if(node.GetNodeCount(true) > 0)

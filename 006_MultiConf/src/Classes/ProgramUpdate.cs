@@ -1,4 +1,3 @@
-using MultiConf.Classes.Configuration;
 using MultiConf.Forms;
 using System;
 using System.Xml;

@@ -1,4 +1,5 @@
 using VeldaNix.LibCs;
+using VeldaNix.LibCs.Windows;
 using VeldaNix.RFIDScanner;
 using System;
 
@@ -41,7 +42,9 @@ namespace MultiConf.Classes
 
             // A failed connect or handshake clears readerChannel so a half-open channel is never
             // kept.
-            if (!readerChannel.Connect(0))
+            // The picked scanner's place in the device list is its index among the scanners.
+            int index = USB.EnumDevices_RFIDScanners().FindIndex(d => d.FriendlyName == readerPort);
+            if (!readerChannel.Connect(index < 0 ? 0 : index))
             {
                 readerChannel = null;
                 return false;

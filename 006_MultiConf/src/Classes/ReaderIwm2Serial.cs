@@ -173,19 +173,22 @@ namespace MultiConf.Classes
                 // sending lines can hold this longer than timeout_ms. The value also stays on the
                 // port for later reads.
                 _port.ReadTimeout = timeout_ms;
+                bool prompted = false;
                 do
                 {
                     var line = _port.ReadLine();
                     if (line == null)
                         break;
 
+                    // The prompt is looked for before trimming, which would strip its space.
+                    prompted = (prompt != null) && line.Contains(prompt);
                     line = line.Trim();
                     Logger.Trace(">> " + line);
                     if (response == null)
                         response = line;
                     else
                         response += "\n" + line;
-                } while (!response.Contains(prompt));
+                } while (!prompted);
             }
             catch (Exception)
             {

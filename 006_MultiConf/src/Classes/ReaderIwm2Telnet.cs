@@ -55,7 +55,7 @@ namespace MultiConf.Classes
 
             Logger.Trace("Sending password");
             telnet.SendLine(PinOrPassword + "\n");
-            string response = WaitResponse("password?", "> ", 3000);
+            string response = WaitResponse("Password? ", "> ", 3000);
 
             if (response == null)
             {

@@ -163,7 +163,7 @@ namespace MultiConf.Classes
             }
 
             OSDPFrame resp_frame = OSDPFrame.Deserialize(response);
-            if (resp_frame.Code != expectedCode)
+            if (resp_frame == null || resp_frame.Code != expectedCode)
             {
                 return false;
             }
@@ -229,17 +229,29 @@ namespace MultiConf.Classes
 
                 /* We greet the reader */
 
-                controlPanel.SingleStep(peripheralDeviceAddr);
-
-                if (controlPanel.GetPeripheralDeviceAt(peripheralDeviceAddr).LastReceivedFrame.Code != OSDPv2.OSDP_ACK)
+                // No reply (or a bad one) makes SingleStep throw: the reader is absent at this
+                // baud rate.
+                uint version;
+                try
                 {
-                    VeldaNix.LibCs.Logger.Trace("Reader is absent");
+                    controlPanel.SingleStep(peripheralDeviceAddr);
+
+                    OSDPFrame frame = controlPanel.GetPeripheralDeviceAt(peripheralDeviceAddr).LastReceivedFrame;
+                    if (frame == null || frame.Code != OSDPv2.OSDP_ACK)
+                    {
+                        VeldaNix.LibCs.Logger.Trace("Reader is absent");
+                        return false;
+                    }
+                    else
+                        VeldaNix.LibCs.Logger.Trace("Reader is present");
+
+                    version = GetVersion();
+                }
+                catch (Exception e)
+                {
+                    VeldaNix.LibCs.Logger.Trace("Reader is absent: " + e.Message);
                     return false;
                 }
-                else
-                    VeldaNix.LibCs.Logger.Trace("Reader is present");
-
-                uint version = GetVersion();
 
                 if (version != 0)
                 {

@@ -168,19 +168,19 @@ namespace MultiConf.Classes
                 deviceInfo.Add("pid", vidpid.Substring(4, 4));
 
                 // The first 8 hex characters become 4 bytes: VID high, VID low, PID high, PID low;
-                // byte 2 is the PID high byte, e.g. "1C34A161" gives 1C 34 A1 61.
+                // byte 3 is the PID low byte, e.g. "1C34A161" gives 1C 34 A1 61.
                 byte[] vidpidBytes = BinConvert.HexToBytes(vidpid.Substring(0, 8));
                 if ((vidpidBytes[0] == 0x1C) && (vidpidBytes[1] == 0x34))
                 {
                     // NFC Reader - VID=1C34, PID=xx61
                     // => SpringCore model = Any Contactless
-                    if (vidpidBytes[2] == 0x61)
+                    if (vidpidBytes[3] == 0x61)
                     {
                         deviceFamily = Family.SpringCore;
                     }
                     // NFC Reader - VID=1C34, PID=xx71, xx91, xxA1
                     // => SpringProx family
-                    else if ((vidpidBytes[2] == 0x71) || (vidpidBytes[2] == 0x91) || (vidpidBytes[2] == 0xA1))
+                    else if ((vidpidBytes[3] == 0x71) || (vidpidBytes[3] == 0x91) || (vidpidBytes[3] == 0xA1))
                     {
                         deviceFamily = Family.SpringProx;
                     }

@@ -3,6 +3,7 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using MultiConf.Classes;
+using VeldaNix.LibCs;
 
 namespace MultiConf.Controls
 {
@@ -21,9 +22,11 @@ namespace MultiConf.Controls
 		}
 		
 		private System.ComponentModel.IContainer components = null;
+		uint initialValue;
 		
 		protected override void Prepare()
 		{
+			initialValue = BinConvert.ParseDW(xmlNodeField.Attributes["value"].Value);
 		}
 		
 		protected override void RenderValue()

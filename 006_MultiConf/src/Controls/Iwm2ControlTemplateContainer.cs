@@ -305,11 +305,6 @@ namespace MultiConf.Controls
             {
                 Iwm2Defines.TEMPLATE_DEFINE template_def = defines.Template(cbTemplateGroup.SelectedIndex);
 
-                // The stored LKL is read before RecognizeLKL overwrites the LKL field; this local
-                // shadows that field.
-                byte[] LKL = defines.TemplateGet(registers, this.template, 0x00, type);
-                int iLkl = Convert.ToInt32(LKL[0]);
-
                 for (int i2 = 0; i2 < template_def.lkl_values.Count(); i2++)
                 {
                     cbTemplateValue.Items.Add(T._(template_def.lkl_values[i2].display));

@@ -52,9 +52,9 @@ namespace MultiConf.Controls
 					else
 						cbKeyTypeB.Checked = false;
 					rbKeyValue.Checked = true;
-					// This converts bytes 1 to 7 of the key into hex. Example: 00 A0A1A2A3A4A5
+					// This converts the 6 key bytes after byte 0 into hex. Example: 00 A0A1A2A3A4A5
 					// shows "A0A1A2A3A4A5".
-					eKeyValue.Text = BinConvert.ToHex(key, 1, 7);
+					eKeyValue.Text = BinConvert.ToHex(key, 1, 6);
 				}
 				else if (key.Length == 1)
 				{

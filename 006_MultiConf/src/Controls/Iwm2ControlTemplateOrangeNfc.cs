@@ -296,7 +296,7 @@ namespace MultiConf.Controls
         {
             byte[] retail_value = new byte[7];
 
-            if (MultiConfUtils.isKeyValid(BinConvert.AsciiToHex(eID.Text), eID.MaxLength) == false)
+            if (MultiConfUtils.isKeyValid(eID.Text, eID.MaxLength) == false)
             {
                 if (eID.Text.Length == eID.MaxLength)
                 {

@@ -88,7 +88,7 @@ namespace MultiConf.Forms
 			linkUpdate.Visible = false;
 			showRegistersForm = new ProjectRawContentForm();
 
-			FileVersionInfo myFileVersionInfo = FileVersionInfo.GetVersionInfo(AppDomain.CurrentDomain.FriendlyName);
+			FileVersionInfo myFileVersionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
 			this.FormTitle = myFileVersionInfo.CompanyName + " " + myFileVersionInfo.FileDescription + " " + myFileVersionInfo.FileVersion;
 			this.Text = this.FormTitle;
 

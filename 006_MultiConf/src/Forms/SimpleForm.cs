@@ -44,7 +44,7 @@ namespace MultiConf.Forms
 			this.deviceName = deviceName;
 			this.userPinOrPassword = userPinOrPassword;
 
-			System.Diagnostics.FileVersionInfo versionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(AppDomain.CurrentDomain.FriendlyName);
+			System.Diagnostics.FileVersionInfo versionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location);
 			this.Text = versionInfo.CompanyName + " " + versionInfo.FileDescription + " " + versionInfo.FileVersion + " (Simple mode)";
 		}
 

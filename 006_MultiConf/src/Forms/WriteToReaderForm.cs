@@ -212,7 +212,7 @@ namespace MultiConf.Forms
 			{
 				this.ShowProgress(T._("Establishing connection with the reader..."), 0, 400);
 				
-				if (!reader.Connect())
+				if (reader == null || !reader.Connect())
 				{
 					Logger.Trace("WriteToReaderForm:failed to connect to the device");
 					OnError(T._("MultiConf has been unable to open a connection to the reader") + ".");
@@ -442,8 +442,8 @@ namespace MultiConf.Forms
 
 				index++;
 
-				// Each handled register moves the bar one step on from 20.
-				ShowProgress(null, 20 + index);
+				// Each handled register moves the bar one step on from 20, up to 379.
+				ShowProgress(null, Math.Min(20 + index, 379));
 			}
 			
 			// 
