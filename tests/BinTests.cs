@@ -12,8 +12,9 @@ namespace VeldaNix.Tests
             Assert.Equal("", BinConvert.ToHex((byte[])null));
             Assert.Equal("0000001F", 31u.ToHex());
             Assert.Equal(new byte[] { 0x53, 0x7F }, BinConvert.HexToBytes("537f"));
-            Assert.Null(BinConvert.HexToBytes("537"));
-            Assert.Null(BinConvert.HexToBytes("zz"));
+            Assert.Throws<System.FormatException>(() => BinConvert.HexToBytes("537"));
+            Assert.Throws<System.FormatException>(() => BinConvert.HexToBytes("zz"));
+            Assert.Null(BinConvert.ParseHex("zz"));
             Assert.Null(BinConvert.HexToBytes(""));
             Assert.Equal(0x1A, BinConvert.ParseInt("0x1A"));
             Assert.Equal(26, BinConvert.ParseInt("26"));

@@ -50,17 +50,20 @@ namespace VeldaNix.LibCs
         }
 
         /// <summary>
-        /// Bytes of a hex text. An empty, odd-length or non-hex text gives null.
+        /// Bytes of a hex text. An empty text (or null) gives null; an odd-length or non-hex text
+        /// throws a FormatException.
         /// </summary>
         public static byte[] HexToBytes(string text)
         {
-            if (string.IsNullOrEmpty(text) || (text.Length % 2) != 0)
+            if (string.IsNullOrEmpty(text))
                 return null;
+            if ((text.Length % 2) != 0)
+                throw new FormatException("Odd number of hex digits");
             byte[] result = new byte[text.Length / 2];
             for (int i = 0; i < result.Length; i++)
             {
                 if (!IsHex(text[2 * i]) || !IsHex(text[2 * i + 1]))
-                    return null;
+                    throw new FormatException("Invalid hex digit");
                 result[i] = Convert.ToByte(text.Substring(2 * i, 2), 16);
             }
             return result;
@@ -88,7 +91,14 @@ namespace VeldaNix.LibCs
             if (text.StartsWith("0x", StringComparison.OrdinalIgnoreCase))
                 text = text.Substring(2);
             text = text.Replace(" ", "").Replace(":", "").Replace("-", "");
-            return HexToBytes(text);
+            try
+            {
+                return HexToBytes(text);
+            }
+            catch (FormatException)
+            {
+                return null;
+            }
         }
 
         public static int ParseHexInt32(string text)

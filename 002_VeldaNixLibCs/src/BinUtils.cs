@@ -80,10 +80,12 @@ namespace VeldaNix.LibCs
         }
 
         /// <summary>
-        /// Position from the right of the lowest set bit (0 when none is set).
+        /// Position from the right of the lowest set bit (0 when none is set, or no bitmap).
         /// </summary>
         public static int GetOnePositionRight(byte[] bitmap)
         {
+            if (bitmap == null)
+                return 0;
             for (int pos = 0; pos < 8 * bitmap.Length; pos++)
                 if (BitRight(bitmap, pos))
                     return pos;
@@ -91,10 +93,12 @@ namespace VeldaNix.LibCs
         }
 
         /// <summary>
-        /// Width of the run of ones that starts at the lowest set bit.
+        /// Width of the run of ones that starts at the lowest set bit (0 without a bitmap).
         /// </summary>
         public static int CountConsecutiveOnes(byte[] bitmap)
         {
+            if (bitmap == null)
+                return 0;
             int pos = GetOnePositionRight(bitmap);
             int count = 0;
             while (pos + count < 8 * bitmap.Length && BitRight(bitmap, pos + count))

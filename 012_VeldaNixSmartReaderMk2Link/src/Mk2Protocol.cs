@@ -501,7 +501,7 @@ namespace VeldaNix.SmartReader.Mk2Link
 
                 /* Parse frame header */
                 result.Type = Buffer[1];
-                result.Payload = BinUtils.Copy(Buffer, 2, L - 2);
+                result.Payload = (L == 2) ? new byte[0] : BinUtils.Copy(Buffer, 2, L - 2);
 
                 /* Parse and check CRC */
                 if ((result.Type & (byte)BlockFlag.HasChecksum) != 0)
@@ -529,7 +529,7 @@ namespace VeldaNix.SmartReader.Mk2Link
                     // Clearing each flag after it is handled leaves Type holding only the block
                     // kind once all three are stripped.
                     result.Type &= 0xFF - (byte)BlockFlag.HasChecksum;
-                    result.Payload = BinUtils.Copy(result.Payload, 0, result.Payload.Length - 4);
+                    result.Payload = (result.Payload.Length == 4) ? new byte[0] : BinUtils.Copy(result.Payload, 0, result.Payload.Length - 4);
                 }
 
                 /* Parse MAC address */

@@ -46,7 +46,7 @@ namespace MarkupConverter
                     case "li":
                         if (!close)
                         {
-                            rtf.Append(@"\bullet  ");
+                            rtf.Append("- ");
                             paragraphOpen = true;
                         }
                         else

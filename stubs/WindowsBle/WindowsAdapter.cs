@@ -27,6 +27,7 @@ namespace VeldaNix.Bluetooth.BLE
         internal static readonly BluetoothAddress SimAddress = new BluetoothAddress("C0:FF:EE:00:7F:01");
 
         bool open;
+        object scanLock = new object();
 
         public override bool Open()
         {
@@ -44,6 +45,9 @@ namespace VeldaNix.Bluetooth.BLE
             bool wasOpen = open;
             Thread t = new Thread(() =>
             {
+                // One scan at a time: a scan asked for during another runs after it
+                lock (scanLock)
+                {
                 Thread.Sleep(Math.Min(duration_ms, 500));
                 if (!wasOpen)
                     callback(null);
@@ -51,6 +55,7 @@ namespace VeldaNix.Bluetooth.BLE
                     callback(new DeviceInfo[] { new DeviceInfo(SimAddress, "VeldaNix BLE Reader (sim)", "Connectable") });
                 else
                     callback(new DeviceInfo[0]);
+                }
             });
             t.IsBackground = true;
             t.Start();

@@ -63,7 +63,7 @@ namespace VeldaNix.SmartReader.Config
                 return null;
             }
 
-            ConfigData result = FromBuffer(BinConvert.HexToBytes(string.Concat(text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))));
+            ConfigData result = FromBuffer(BinConvert.ParseHex(string.Concat(text.Split((char[])null, StringSplitOptions.RemoveEmptyEntries))));
             if (result == null)
                 interaction = new Interaction(InteractionType.Error, string.Format("\"{0}\" holds no valid content (hex TLV records)", fileName));
             return result;

@@ -31,6 +31,7 @@ namespace VeldaNix.PCSC
             [DllImport("winscard.dll")] public static extern int SCardDisconnect(IntPtr card, uint disposition);
             [DllImport("winscard.dll")] public static extern int SCardControl(IntPtr card, uint code, byte[] send, uint sendLen, byte[] recv, uint recvLen, out uint returned);
             [DllImport("winscard.dll", EntryPoint = "SCardGetStatusChangeA")] public static extern int SCardGetStatusChange(IntPtr ctx, uint timeout, IntPtr states, uint count);
+            [DllImport("winscard.dll")] public static extern int SCardTransmit(IntPtr card, uint[] sendPci, byte[] send, uint sendLen, IntPtr recvPci, byte[] recv, ref uint recvLen);
         }
 
         static class Lite
@@ -43,6 +44,7 @@ namespace VeldaNix.PCSC
             [DllImport(Lib)] public static extern IntPtr SCardDisconnect(IntPtr card, IntPtr disposition);
             [DllImport(Lib)] public static extern IntPtr SCardControl(IntPtr card, IntPtr code, byte[] send, IntPtr sendLen, byte[] recv, IntPtr recvLen, out IntPtr returned);
             [DllImport(Lib)] public static extern IntPtr SCardGetStatusChange(IntPtr ctx, IntPtr timeout, IntPtr states, IntPtr count);
+            [DllImport(Lib)] public static extern IntPtr SCardTransmit(IntPtr card, IntPtr[] sendPci, byte[] send, IntPtr sendLen, IntPtr recvPci, byte[] recv, ref IntPtr recvLen);
         }
 
         static int R(IntPtr rc) { return unchecked((int)rc.ToInt64()); }
@@ -66,10 +68,10 @@ namespace VeldaNix.PCSC
             return rc;
         }
 
-        public static int Connect(IntPtr ctx, string reader, uint share, uint protocols, out IntPtr card)
+        public static int Connect(IntPtr ctx, string reader, uint share, uint protocols, out IntPtr card, out uint active)
         {
-            if (IsWindows) { uint a; return Win.SCardConnect(ctx, reader, share, protocols, out card, out a); }
-            IntPtr b; return R(Lite.SCardConnect(ctx, reader, (IntPtr)share, (IntPtr)protocols, out card, out b));
+            if (IsWindows) { return Win.SCardConnect(ctx, reader, share, protocols, out card, out active); }
+            IntPtr b; int rc = R(Lite.SCardConnect(ctx, reader, (IntPtr)share, (IntPtr)protocols, out card, out b)); active = (uint)b; return rc;
         }
 
         public static void Disconnect(IntPtr card)
@@ -84,6 +86,15 @@ namespace VeldaNix.PCSC
         {
             if (IsWindows) { uint r; int rc = Win.SCardControl(card, EscapeCode, send, (uint)send.Length, recv, (uint)recv.Length, out r); returned = (int)r; return rc; }
             IntPtr n; int rc2 = R(Lite.SCardControl(card, (IntPtr)EscapeCode, send, (IntPtr)send.Length, recv, (IntPtr)recv.Length, out n)); returned = (int)n; return rc2;
+        }
+
+        /// <summary>
+        /// Sends an APDU to the card under the protocol the connection is using.
+        /// </summary>
+        public static int Transmit(IntPtr card, uint protocol, byte[] send, byte[] recv, out int returned)
+        {
+            if (IsWindows) { uint r = (uint)recv.Length; int rc = Win.SCardTransmit(card, new uint[] { protocol, 8 }, send, (uint)send.Length, IntPtr.Zero, recv, ref r); returned = (int)r; return rc; }
+            IntPtr n = (IntPtr)recv.Length; int rc2 = R(Lite.SCardTransmit(card, new IntPtr[] { (IntPtr)protocol, (IntPtr)(2 * IntPtr.Size) }, send, (IntPtr)send.Length, IntPtr.Zero, recv, ref n)); returned = (int)n; return rc2;
         }
 
         /// <summary>

@@ -13,6 +13,7 @@ namespace VeldaNix.PCSC
         private IntPtr card = IntPtr.Zero;
         private bool hasContext;
         private bool connected;
+        private uint protocol;
 
         public SCardChannel(string readerName)
         {
@@ -62,7 +63,7 @@ namespace VeldaNix.PCSC
                 protocols = 0;
             }
 
-            connected = NativeSCard.Connect(context, readerName, share, protocols, out card) == 0;
+            connected = NativeSCard.Connect(context, readerName, share, protocols, out card, out protocol) == 0;
             return connected;
         }
 
@@ -90,6 +91,23 @@ namespace VeldaNix.PCSC
             byte[] recv = new byte[258];
             int returned;
             if (NativeSCard.Control(card, command.GetBytes(), recv, out returned) != 0)
+                return null;
+            byte[] answer = new byte[returned];
+            Array.Copy(recv, answer, returned);
+            return new CardBuffer(answer);
+        }
+
+        /// <summary>
+        /// Sends an APDU to the card; the answer (data and status word), null when not connected
+        /// or on failure.
+        /// </summary>
+        public CardBuffer Transmit(CardBuffer command)
+        {
+            if (!connected)
+                return null;
+            byte[] recv = new byte[258];
+            int returned;
+            if (NativeSCard.Transmit(card, protocol, command.GetBytes(), recv, out returned) != 0)
                 return null;
             byte[] answer = new byte[returned];
             Array.Copy(recv, answer, returned);

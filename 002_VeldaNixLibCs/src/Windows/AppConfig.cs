@@ -13,7 +13,7 @@ namespace VeldaNix.LibCs.Windows
     {
         const string SettingsSection = "settings";
 
-        public static string FileName
+        static string FileName
         {
             get
             {

@@ -36,7 +36,7 @@ namespace VeldaNix.LibCs.Windows
             {
                 CommPortInfo info = new CommPortInfo();
                 info.PortName = name;
-                info.Name = name.StartsWith("/dev/") ? name.Substring(5) : name;
+                info.Name = name;
                 result.Add(info);
             }
             return result;

@@ -7,6 +7,8 @@ namespace MultiConf.Classes
 {
     public class ConfigurationMasterKeys: ConfigurationBase
     {
+        public ProjectFile Project;
+
         public ConfigurationMasterKeys()
         {
         }
@@ -18,7 +20,7 @@ namespace MultiConf.Classes
 
         private void CreateMasterKeyPage(Panel panel, Registers registers, Dictionary<string, string> options)
         {
-            Iwm2ControlAbstract control = new Iwm2ControlMasterKeys();
+            Iwm2ControlAbstract control = new Iwm2ControlMasterKeys() { Project = Project };
             // Fill docking lets the master key page use the whole panel; no group action control
             // is added here.
             control.Dock = DockStyle.Fill;

@@ -348,7 +348,7 @@ namespace MultiConf.Classes
                             if (xmlNode.Attributes["size"] != null)
                             {
                                 int size = BinConvert.ParseInt(xmlNode.Attributes["size"].Value);
-                                Logger.Fatal("size={0}->{1}", xmlNode.Attributes["size"].Value, size);
+                                Logger.Trace("size={0}->{1}", xmlNode.Attributes["size"].Value, size);
                                 registers[id].SetSize(size);
                             }
                             else

@@ -138,6 +138,10 @@ namespace MultiConf.Classes
 		/// </summary>
 		public void UpdateTreeviewForObservers(int registerIndex, byte[] registerValue)
 		{
+			// A register without a value (no default, no user value) leaves the nodes as they are
+			if (registerValue == null)
+				return;
+
 			Logger.Trace("Search for some observers and call them for register 0x" + BinConvert.ToHex((byte)registerIndex));
 
 			Observers previouslyObserved = observers;
@@ -364,6 +368,13 @@ namespace MultiConf.Classes
 			uint register = UInt32.MaxValue;
 
 			ErrorMsg = "";
+
+			// Only [keep] takes bare lines; elsewhere an entry needs a value
+			if (data == null && !section.Trim().Equals("keep"))
+			{
+				ErrorMsg = T._("Entry {0} has no value", name);
+				return false;
+			}
 
 			//-- [general] section --
 			if (section.Equals("general"))
@@ -700,6 +711,11 @@ namespace MultiConf.Classes
         {
             this.treeView = treeView;
 
+            // A rebuild refers to a new tree: observers, hidden nodes and modes start afresh
+            observers = new Observers();
+            hiddenNodes = new HiddenNodes();
+            supportedModes = new List<Mode>();
+
 			if (productXmlNode == null)
             {
                 ErrorMsg = T._("Context is invalid");
@@ -788,6 +804,7 @@ namespace MultiConf.Classes
 
                             case "nortavex-keys":
                                 ConfigurationMasterKeys m = new ConfigurationMasterKeys();
+                                m.Project = this;
                                 if (treeView != null)
                                     m.PopulateConfigurationTree(childNode, registers);
                                 break;

@@ -43,7 +43,8 @@ namespace MultiConf.Classes
             // A failed connect or handshake clears readerChannel so a half-open channel is never
             // kept.
             // The picked scanner's place in the device list is its index among the scanners.
-            int index = USB.EnumDevices_RFIDScanners().FindIndex(d => d.FriendlyName == readerPort);
+            var scanners = USB.EnumDevices_RFIDScanners();
+            int index = (scanners == null) ? -1 : scanners.FindIndex(d => d.FriendlyName == readerPort);
             if (!readerChannel.Connect(index < 0 ? 0 : index))
             {
                 readerChannel = null;

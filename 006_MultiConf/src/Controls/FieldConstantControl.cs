@@ -8,7 +8,7 @@ using VeldaNix.LibCs;
 namespace MultiConf.Controls
 {
 	/// <summary>
-	/// Field without an editor: Prepare does nothing, and rendering only stores a fixed value.
+	/// Field without an editor: Prepare reads the fixed value (the field's value attribute), and rendering only stores it.
 	/// </summary>
 	[DesignerCategory("Code")]
 	public class FieldConstantControl : FieldBaseControl

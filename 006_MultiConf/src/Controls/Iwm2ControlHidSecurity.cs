@@ -78,7 +78,7 @@ namespace MultiConf.Controls
             }
             else
             {
-                byte[] pin = (ePin.Text.Length == 4) ? BinConvert.HexToBytes(ePin.Text) : null;
+                byte[] pin = (ePin.Text.Length == 4) ? BinConvert.ParseHex(ePin.Text) : null;
                 if (pin == null || (pin[0] == 0xFF && pin[1] == 0xFF))
                 {
                     ePin.BackColor = Color.Red;
@@ -123,7 +123,7 @@ namespace MultiConf.Controls
             rbNone.Location = new Point(12, 40);
             rbNone.Size = new Size(400, 24);
             rbPin.Name = "rbPin";
-            rbPin.Text = T._("PIN code (4 hexadecimal digits)");
+            rbPin.Text = T._("PIN code (4 hex digits)");
             rbPin.Location = new Point(12, 72);
             rbPin.Size = new Size(260, 24);
             ePin.Name = "ePin";

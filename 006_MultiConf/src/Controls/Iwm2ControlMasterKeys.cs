@@ -50,7 +50,7 @@ namespace MultiConf.Controls
 
         private static byte[] ReadKey(TextBox box)
         {
-            byte[] key = BinConvert.HexToBytes(box.Text.Trim());
+            byte[] key = BinConvert.ParseHex(box.Text);
             bool ok = (key != null && key.Length == 16);
             box.BackColor = ok ? SystemColors.Window : Color.Red;
             return ok ? key : null;

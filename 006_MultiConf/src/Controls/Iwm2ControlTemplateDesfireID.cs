@@ -190,7 +190,8 @@ namespace MultiConf.Controls
 
             byte[] val = defines.TemplateGet(registers, template, TPL_DESFIRE_ID_TYPE, type);
             Logger.Debug("TOF={0}", BinConvert.ToHex(val));
-            switch (val[0])
+            // An unset type (a fresh template) shows the default, hexadecimal.
+            switch ((val != null) ? val[0] : (byte)0)
             {
                 case ID_TYPE_INTEGER:
                     rbDecimal.Checked = true;

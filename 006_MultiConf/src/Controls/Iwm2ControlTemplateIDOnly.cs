@@ -364,7 +364,7 @@ namespace MultiConf.Controls
             this.cbHexadecimalSize.Enabled = this.rbHexadecimal.Checked;
             this.cbDecimalSize.Enabled = this.rbDecimal.Checked;
 
-            if (this.cbHexadecimalSize.Enabled)
+            if (this.rbHexadecimal.Checked)
             {
                 if (this.cbHexadecimalSize.SelectedIndex == -1)
                 {
@@ -377,7 +377,7 @@ namespace MultiConf.Controls
                 this.cbHexadecimalSize.SelectedIndex = -1;
             }
 
-            if (this.cbDecimalSize.Enabled)
+            if (this.rbDecimal.Checked)
             {
                 if (this.cbDecimalSize.SelectedIndex == -1)
                 {
@@ -394,7 +394,7 @@ namespace MultiConf.Controls
             // 3-2 of parameter 4 encode as 00.
             this.gbPrefixPosition.Enabled = !this.rbCardTypeNone.Checked;
 
-            if (this.gbPrefixPosition.Enabled)
+            if (!this.rbCardTypeNone.Checked)
             {
                 // A marker was chosen while no position is checked, which happens after leaving
                 // none. An empty prefix defaults to before, otherwise to between.

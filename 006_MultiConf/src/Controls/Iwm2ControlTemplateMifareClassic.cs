@@ -80,8 +80,7 @@ namespace MultiConf.Controls
 		{
 			byte[] dataKey;
 
-			// When automatic is selected nothing is written for this tag. An existing key or index
-			// stays in the registers.
+			// When automatic is selected the tag is cleared, which is what renders as automatic.
 			if (rbKeyValue.Checked)
 			{
 				dataKey = new byte[7];
@@ -119,6 +118,10 @@ namespace MultiConf.Controls
 				dataKey = new byte[1];
 				dataKey[0] = (byte)eKeyIndex.Value;
 				defines.TemplateSet(registers, template, TemplateTag, dataKey);
+			}
+			else if (rbKeyAuto.Checked)
+			{
+				defines.TemplateClear(registers, template, TemplateTag);
 			}
 
 			controlTemplateMifareLocation1.SaveValue();

@@ -36,17 +36,18 @@ namespace MultiConf.Controls
             outputFormatCommonControl1 = new Iwm2ControlTemplatesOutputFormat();
             SuspendLayout();
             pTitle.BackColor = Color.FromArgb(174, 141, 128);
-            pTitle.Location = new Point(0, 0);
-            pTitle.Size = new Size(579, 28);
+            pTitle.Dock = DockStyle.Top;
+            pTitle.Height = 28;
             pTitle.Controls.Add(lbTitle);
             lbTitle.ForeColor = Color.White;
             lbTitle.AutoSize = true;
             lbTitle.Location = new Point(6, 5);
             lbTitle.Text = T._("SpringBlue NFC");
             outputFormatCommonControl1.Name = "outputFormatCommonControl1";
-            outputFormatCommonControl1.Location = new Point(0, 36);
-            Controls.Add(pTitle);
+            outputFormatCommonControl1.Dock = DockStyle.Top;
+            // Docked controls stack from the last added: the title is on top.
             Controls.Add(outputFormatCommonControl1);
+            Controls.Add(pTitle);
             Name = "Iwm2ControlTemplateSpringBlueNfc";
             ResumeLayout(false);
         }

@@ -63,7 +63,10 @@ namespace MultiConf.Forms
 
 			mainConfiguration.LoadProductTree(ref tvCategories);
 			if (tvCategories.Nodes.Count > 0)
+			{
 				tvCategories.SelectedNode = tvCategories.Nodes[0];
+				mainConfiguration.LoadProductView(tvCategories.Nodes[0], ref lvProducts);
+			}
 			UpdateState();
 		}
 

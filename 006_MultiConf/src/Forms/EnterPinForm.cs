@@ -27,7 +27,7 @@ namespace MultiConf.Forms
 
 		void EPinTextChanged(object sender, EventArgs e)
 		{
-			byte[] pin = BinConvert.HexToBytes(ePin.Text.Trim());
+			byte[] pin = BinConvert.ParseHex(ePin.Text);
 			btnOK.Enabled = (pin != null) && (pin.Length == 2);
 		}
 

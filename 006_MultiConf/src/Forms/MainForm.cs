@@ -131,6 +131,22 @@ namespace MultiConf.Forms
 			appUpdater = new AppUpdater("multiconf", OnUpdaterReady);
 		}
 
+		/// <summary>
+		/// Called from the update thread as well as the UI thread. BeginInvoke re-posts the call to
+		/// the UI thread and returns at once, so both fields are only ever written on the UI
+		/// thread.
+		/// </summary>
+		public void CanShowUpdateConfigurationScreen(bool canShow, string configurationFile)
+		{
+			if (this.InvokeRequired)
+			{
+				this.BeginInvoke(new CanShowUpdateScreenDelegate(this.CanShowUpdateConfigurationScreen), new object[] { canShow, configurationFile });
+				return;
+			}
+			this.canShowUpdateScreen = canShow;
+			this.newConfigurationFile = configurationFile;
+		}
+
 		delegate void OnUpdaterReadyInvoker();
 
 		/// <summary>
@@ -158,6 +174,9 @@ namespace MultiConf.Forms
 			{
 				Logger.Debug("The conf. version on the server is newer");
 				linkUpdate.Visible = true;
+				// The package is offered (at the next project view) only when the program itself is up to date
+				if (!appUpdater.HasNewApplicationVersion())
+					CanShowUpdateConfigurationScreen(true, "confMultiConf-" + appUpdater.PublishedConfigurationVersion + ".zip");
 			}
 		}
 
@@ -807,6 +826,7 @@ namespace MultiConf.Forms
 
 		void MiReadCardClick(object sender, EventArgs e)
 		{
+			WizardNortaVex.RunRead(this, projectFile);
 		}
 
 		void MiWriteCardClick(object sender, EventArgs e)
@@ -1110,8 +1130,8 @@ namespace MultiConf.Forms
 
 		private void ToolStripBtnEditModeClick(object sender, EventArgs e)
 		{
+			// MiEditCheckedChanged switches the mode
 			miEdit.Checked = !miEdit.Checked;
-			changeEditMode();
 		}
 		private void ToolStripBtnWriteReaderClick(object sender, EventArgs e)
 		{
@@ -1137,11 +1157,11 @@ namespace MultiConf.Forms
 			{
 				Logger.Trace("Loading iwm2_simulator.dll");
 
-				Iwm2Simulator.IWM2_Simulator_Init();
+				Iwm2OnPcsc.init();
 
 				Logger.Trace("Library loaded, querying version");
 
-				String vers = Iwm2Simulator.IWM2_Simulator_VersionString();
+				String vers = Iwm2OnPcsc.getVersionTextConst();
 				Logger.Info("Loaded iwm2_simulator.dll version " + vers);
 			}
 			catch (Exception ex)

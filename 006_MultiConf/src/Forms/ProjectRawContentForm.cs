@@ -29,10 +29,8 @@ namespace MultiConf.Forms
 		
 		public void ShowRegisters(Registers registers)
 		{		    
-		    // Only the first collection passed is kept for editing; later calls redraw from their
-		    // argument.
-		    if (this.registers == null)
-		        this.registers = registers;
+		    // The collection shown is the one cheat-mode edits go to.
+		    this.registers = registers;
 
 			// Both lists stay frozen until EndUpdate at the end, so clearing and refilling redraws
 			// once.
@@ -96,7 +94,7 @@ namespace MultiConf.Forms
 				    if (pair.Value.Updated)
 				        info[4] = "U";
 
-				    forClipboard += "Register: " + info[0] + "\tCurrent value: " + info[1] + "\tDefault value: " + info[2] + "\tStatus: " + info[3] + "\tSize: " + info[4] + NL;
+				    forClipboard += "Register: " + info[0] + "\tCurrent value: " + info[1] + "\tDefault value: " + info[2] + "\tStatus: " + info[3] + "\tUpdated: " + info[4] + NL;
 				
 				    lvRegisters.Items.Add(new ListViewItem(info));
 
@@ -161,7 +159,7 @@ namespace MultiConf.Forms
 				
 				ListViewItem selectedItem = lvRegisters.SelectedItems[0];
 				
-				byte address = Convert.ToByte(selectedItem.Index+1);
+				byte address = BinConvert.HexToByte(selectedItem.SubItems[0].Text);
 				
 				int minSize = registers[address].MinSize;
 				int maxSize = registers[address].MaxSize;

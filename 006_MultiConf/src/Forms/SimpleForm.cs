@@ -384,7 +384,12 @@ namespace MultiConf.Forms
 		{
 			bool success = false;
 			
-			if (actionMode != ProjectFile.Mode.None)
+			if (actionMode == ProjectFile.Mode.NortaVexV1 || actionMode == ProjectFile.Mode.NortaVexV2 || actionMode == ProjectFile.Mode.NortaVexErase || actionMode == ProjectFile.Mode.NortaVexRead)
+			{
+				// A NortaVex card is written by the wizard; Reader.Create has no reader for it.
+				success = MultiConf.Wizards.WizardNortaVex.Run(this, projectFile, actionMode, deviceName);
+			}
+			else if (actionMode != ProjectFile.Mode.None)
 			{
 				// deviceName is the value UpdateStatus last took from the active control.
 				Reader reader = Reader.Create(actionMode, deviceName);

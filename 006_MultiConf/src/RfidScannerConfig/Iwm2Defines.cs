@@ -102,7 +102,7 @@ namespace RfidScannerConfig
                 }
                 else
                 {
-                    byte[] lkl = BinConvert.HexToBytes(key);
+                    byte[] lkl = BinConvert.ParseHex(key);
                     if (lkl == null || lkl.Length != 1)
                     {
                         ErrorMsg = string.Format(T._("Templates file {0}, line {1}: bad LKL value {2}"), path, i + 1, key);

@@ -1,0 +1,229 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using MultiConf.Classes;
+using MultiConf.Controls;
+using MultiConf.Forms;
+using VeldaNix.LibCs;
+using VeldaNix.Tests;
+using Xunit;
+
+/// <summary>
+/// MultiConf's project jobs through its own forms and classes, on the shipped demo product
+/// (conf/ beside the tests): start, new, open, edit, group actions, save, registers, preferences.
+/// </summary>
+public class MultiConfTests
+{
+    static readonly string Dir = Path.Combine(Path.GetTempPath(), "multiconf-tests-" + Guid.NewGuid().ToString("N"));
+
+    static MultiConfTests()
+    {
+        // The settings (recent files, preferences) go to a folder of the tests' own
+        Directory.CreateDirectory(Dir);
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Dir);
+    }
+
+    static string Project(string name, string text)
+    {
+        string path = Path.Combine(Dir, name);
+        File.WriteAllText(path, text);
+        return path;
+    }
+
+    static string Conf(string name)
+    {
+        return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "conf", name);
+    }
+
+    static T Get<T>(object o, string field)
+    {
+        return (T)o.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+    }
+
+    static object Call(object o, string method, params object[] args)
+    {
+        return o.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance, null, args.Select(a => a.GetType()).ToArray(), null).Invoke(o, args);
+    }
+
+    static TreeNode Node(TreeView tree, string text)
+    {
+        return Flatten(tree.Nodes).FirstOrDefault(n => n.Text == text);
+    }
+
+    static System.Collections.Generic.IEnumerable<TreeNode> Flatten(TreeNodeCollection nodes)
+    {
+        foreach (TreeNode n in nodes)
+        {
+            yield return n;
+            foreach (TreeNode c in Flatten(n.Nodes))
+                yield return c;
+        }
+    }
+
+    const string DemoProject = "[general]\nproduct=demo-reader\n[raw]\n0C=03\n0D=1000|d\n20=!default\n30=!keep\n";
+
+    [Fact]
+    public void Start_HelpNamesBothStartForms()
+    {
+        string output;
+        Assert.Equal(0, ProgramRunner.Run("MultiConf.exe", "--help", out output));
+        Assert.Contains("--simple|--autorun", output);
+        Assert.Contains("--products=FILE", output);
+    }
+
+    [Fact]
+    public void Open_ProjectGivenAtStartShowsTheProductTree()
+    {
+        using (MainForm form = new MainForm(null, Project("open.multiconf", DemoProject), false, false))
+        {
+            TreeView tree = Get<TreeView>(form, "treeView");
+            Assert.Equal("Demo reader", tree.Nodes[0].Text);
+            foreach (string title in new[] { "Settings", "General", "Output", "Serial line" })
+                Assert.NotNull(Node(tree, title));
+            ProjectFile project = Get<ProjectFile>(form, "projectFile");
+            Assert.Equal(new byte[] { 0x03, 0xE8 }, project.Registers[0x0D].Value);
+            Assert.Equal(Register.RegisterWriteState.Keep, project.Registers[0x30].WriteState);
+            // the .defaults file overrides the registers file's default
+            Assert.Equal(new byte[] { 0x03 }, project.Registers[0x0F].Default);
+        }
+    }
+
+    [Fact]
+    public void Open_SyntaxErrorsAreReportedWithTheirLine()
+    {
+        MainConfiguration conf = new MainConfiguration(null);
+        string msg;
+        Assert.False(new ProjectFile(conf, null).LoadFromFile(Project("bad1.multiconf", "[general]\nproduct=demo-reader\n[raw]\n0C=01=02\n"), out msg));
+        Assert.Contains("line 3", msg); // lines count from 0
+        // a bare line outside [keep] is an error, not a crash
+        Assert.False(new ProjectFile(conf, null).LoadFromFile(Project("bad2.multiconf", "[general]\nproduct=demo-reader\n[raw]\n0C\n"), out msg));
+        Assert.Contains("0C has no value", msg);
+        Assert.False(new ProjectFile(conf, null).LoadFromFile(Project("bad3.multiconf", "[general]\nproduct=nothing\n"), out msg));
+    }
+
+    [Fact]
+    public void New_SingleProductStartsInEditMode()
+    {
+        using (MainForm form = new MainForm(Conf("multiconf-products-single.xml"), null, false, false))
+        {
+            Get<ToolStripMenuItem>(form, "miNew").PerformClick();
+            Assert.Equal("Demo reader", Get<TreeView>(form, "treeView").Nodes[0].Text);
+            Assert.True(Get<ToolStripMenuItem>(form, "miEdit").Checked);
+            Assert.True(Get<ProjectFile>(form, "projectFile").Registers.Writable);
+        }
+    }
+
+    [Fact]
+    public void New_ProductPickerTakesOnlyEnabledProducts()
+    {
+        MainConfiguration conf = new MainConfiguration(Conf("multiconf-products.xml"));
+        Assert.False(conf.SingleProduct);
+        using (CreateProjectForm picker = new CreateProjectForm(conf))
+        {
+            ListView products = picker.Controls.OfType<ListView>().Single();
+            Assert.Equal(2, products.Items.Count);
+            Assert.Equal("demo-reader", conf.SelectProductID(products.Items[0]));
+            Assert.Null(conf.SelectProductID(products.Items[1]));
+        }
+    }
+
+    [Fact]
+    public void Edit_FieldAndGroupActionsWriteRegisters_SaveAndReopenKeepsThem()
+    {
+        using (MainForm form = new MainForm(null, Project("edit.multiconf", DemoProject), false, false))
+        {
+            TreeView tree = Get<TreeView>(form, "treeView");
+            Panel panel = Get<Panel>(form, "pControl");
+            Assert.NotEqual(IntPtr.Zero, tree.Handle); // a tree selects (AfterSelect) once it has a window
+            ProjectFile project = Get<ProjectFile>(form, "projectFile");
+
+            // read only until edit mode is on
+            Assert.False(project.Registers.Writable);
+            Get<ToolStripMenuItem>(form, "miEdit").Checked = true;
+            Assert.True(project.Registers.Writable);
+
+            tree.SelectedNode = Node(tree, "General");
+            FieldCheckBoxControl beep = panel.Controls.OfType<FieldCheckBoxControl>().Single();
+            Get<RadioButton>(beep, "Off").Checked = true;
+            Assert.Equal(new byte[] { 0x02 }, project.Registers[0x0C].Value);
+            Assert.True(project.IsUpdated);
+
+            string saved = Path.Combine(Dir, "saved.multiconf");
+            Assert.True((bool)Call(form, "SaveProjectFile", saved));
+            ProjectFile reopened = new ProjectFile(new MainConfiguration(null), null);
+            string msg;
+            Assert.True(reopened.LoadFromFile(saved, out msg), msg);
+            Assert.True(reopened.CreateConfigurationTree(new TreeView(), out msg), msg);
+            foreach (uint a in new uint[] { 0x0C, 0x0D, 0x30 })
+            {
+                Assert.Equal(project.Registers[a].Value, reopened.Registers[a].Value);
+                Assert.Equal(project.Registers[a].WriteState, reopened.Registers[a].WriteState);
+            }
+
+            // the group action of "General" puts every register of the group to its default, or keeps it
+            GroupActionControl group = panel.Controls.OfType<GroupActionControl>().Single();
+            Get<RadioButton>(group, "rbDefaults").Checked = true;
+            Assert.Equal(Register.RegisterWriteState.EraseDefault, project.Registers[0x0C].WriteState);
+            Assert.Equal(Register.RegisterWriteState.EraseDefault, project.Registers[0x0D].WriteState);
+            Get<RadioButton>(group, "rbKeep").Checked = true;
+            Assert.Equal(Register.RegisterWriteState.Keep, project.Registers[0x0C].WriteState);
+            Assert.Equal(Register.RegisterWriteState.Keep, project.Registers[0x0F].WriteState);
+        }
+    }
+
+    [Fact]
+    public void Observer_HidesSerialLineForTheUsbInterface()
+    {
+        MainConfiguration conf = new MainConfiguration(null);
+        foreach (string iface in new[] { "00", "01" })
+        {
+            ProjectFile project = new ProjectFile(conf, null);
+            string msg;
+            Assert.True(project.LoadFromFile(Project("iface.multiconf", "[general]\nproduct=demo-reader\n[raw]\n0B=" + iface + "\n"), out msg), msg);
+            // the tree is built again on each edit mode switch
+            for (int build = 0; build < 2; build++)
+            {
+                TreeView tree = new TreeView();
+                Assert.True(project.CreateConfigurationTree(tree, out msg), msg);
+                Assert.Equal(iface == "01", Node(tree, "Serial line") != null);
+                Assert.NotNull(Node(tree, "Output"));
+            }
+        }
+    }
+
+    [Fact]
+    public void Registers_WindowListsEachRegisterByAddress()
+    {
+        ProjectFile project = new ProjectFile(new MainConfiguration(null), null);
+        string msg;
+        Assert.True(project.LoadFromFile(Project("regs.multiconf", DemoProject), out msg), msg);
+        Assert.True(project.CreateConfigurationTree(new TreeView(), out msg), msg);
+        using (ProjectRawContentForm window = new ProjectRawContentForm())
+        {
+            window.ShowRegisters(project.Registers);
+            ListView list = Get<ListView>(window, "lvRegisters");
+            ListViewItem row = list.Items.Cast<ListViewItem>().Single(i => i.SubItems[0].Text == "0D");
+            Assert.Equal("03E8", row.SubItems[1].Text);
+            Assert.Equal("W", row.SubItems[3].Text);
+            Assert.Equal("K", list.Items.Cast<ListViewItem>().Single(i => i.SubItems[0].Text == "30").SubItems[3].Text);
+        }
+    }
+
+    [Fact]
+    public void Preferences_LanguageAndResetModeAreKept()
+    {
+        Preferences.SetProgramLanguage("fr");
+        MultiConf.Program.SetLanguage();
+        Assert.Equal("fr", Translation.Culture.Name);
+        Preferences.SetProgramLanguage("");
+        MultiConf.Program.SetLanguage();
+        Assert.NotEqual("fr", Translation.Culture.Name);
+
+        Preferences.SetReaderResetByUser();
+        Assert.True(Preferences.ReaderResetByUser());
+        Assert.False(Preferences.ReaderResetOnApplicationDemand());
+        Preferences.SetReaderResetOnApplicationDemand();
+    }
+}

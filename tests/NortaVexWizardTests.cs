@@ -1,0 +1,158 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Windows.Forms;
+using MultiConf.Classes;
+using MultiConf.Forms;
+using MultiConf.Wizards;
+using VeldaNix.LibCs;
+using VeldaNix.PCSC;
+using VeldaNix.SmartReader.NortaVexV2;
+using Xunit;
+
+/// <summary>
+/// MultiConf's NortaVex card jobs (WizardNortaVex: write v2 / v1, erase, read back) on the tag of
+/// the PC/SC stand-in's "VeldaNix Sim NFC" reader (stubs/PcscReader).
+/// </summary>
+[Collection("readers")]
+public class NortaVexWizardTests : IDisposable
+{
+    const string Nfc = "VeldaNix Sim NFC 00 00";
+    static readonly string Dir = Path.Combine(Path.GetTempPath(), "nortavex-tests-" + Guid.NewGuid().ToString("N"));
+    static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", ".."));
+    static readonly string Card = Path.Combine(Dir, "pcsc", "nfc.card");
+    static readonly string KeyFile = Path.Combine(Dir, "keys.json");
+
+    static NortaVexWizardTests()
+    {
+        Directory.CreateDirectory(Dir);
+        Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Dir);
+        File.WriteAllText(KeyFile, NortaVexV2.GenerateNewKeys(new byte[] { 0x12, 0xAB }).ExportJSON("test").ToString());
+        string products = File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "conf", "multiconf-products-nortavex.xml"));
+        File.WriteAllText(Path.Combine(Dir, "products.xml"), products.Replace("\"demo-card-keys.json\"", "\"" + KeyFile + "\""));
+    }
+
+    /// <summary>A fresh pcscd with a blank card on the NFC reader (or none).</summary>
+    static void StartReaders(bool card)
+    {
+        if (File.Exists(Card))
+            File.Delete(Card);
+        Process.Start("bash", "\"" + Path.Combine(Root, "stubs", "PcscReader", "start-pcscd.sh") + "\" " + Path.Combine(Dir, "pcsc")).WaitForExit();
+        if (!card)
+            File.Delete(Card);
+        // until the PC/SC service has seen the card come or go
+        for (int i = 0; i < 25 && new SCardChannel(Nfc).CardPresent != card; i++)
+            Thread.Sleep(200);
+        Thread.Sleep(1000);
+    }
+
+    public void Dispose()
+    {
+        Process.Start("bash", "-c \"kill $(cat " + Path.Combine(Dir, "pcsc", "pcscd.pid") + ")\"").WaitForExit();
+    }
+
+    static ProjectFile Project(string product, string more = "")
+    {
+        string path = Path.Combine(Dir, product + ".multiconf");
+        File.WriteAllText(path, "[general]\nproduct=" + product + "\n[raw]\n0C=05\n22=C0A80001\n" + more);
+        ProjectFile project = new ProjectFile(new MainConfiguration(Path.Combine(Dir, "products.xml")), null);
+        string msg;
+        Assert.True(project.LoadFromFile(path, out msg), msg);
+        Assert.True(project.CreateConfigurationTree(null, out msg), msg);
+        return project;
+    }
+
+    static bool Run(ProjectFile project, ProjectFile.Mode mode, out string message)
+    {
+        return WizardNortaVex.Execute(project, mode, Nfc, out message);
+    }
+
+    /// <summary>The card as 011's reader side sees it, through the same PC/SC reader.</summary>
+    static NortaVexV2 ReadV2(out bool read)
+    {
+        SCardChannel channel = new SCardChannel(Nfc);
+        Assert.True(channel.Connect());
+        Interaction interaction = null;
+        NortaVexV2 card = NortaVexV2.CreateReader(new PcscType2CardInterface(channel), ReaderKeys.LoadFromFile(KeyFile, ref interaction));
+        read = card.Read(ref interaction);
+        channel.Disconnect();
+        return card;
+    }
+
+    [Fact]
+    public void WriteV2ThenEraseCard()
+    {
+        StartReaders(true);
+        string message;
+        Assert.True(Run(Project("demo-card-v2"), ProjectFile.Mode.NortaVexV2, out message), message);
+        bool read;
+        NortaVexV2 card = ReadV2(out read);
+        Assert.True(read && card.ReaderKeysMatch() && card.VerifySignature());
+        // page 4: proprietary TLV of 0x116 bytes: version 02, brand 12AB, key id, content 0C0105 2204C0A80001, signature
+        string[] pages = File.ReadAllLines(Card);
+        Assert.Equal("FDFF0116", pages[4]);
+        Assert.Contains("00090C01052204C0A80001", string.Concat(pages.Skip(4)));
+
+        Assert.True(Run(null, ProjectFile.Mode.NortaVexErase, out message), message);
+        card = ReadV2(out read);
+        Assert.False(read);
+        Assert.Equal(new[] { "E1106D00", "0300FE00", "00000000" }, File.ReadAllLines(Card).Skip(3).Take(3));
+    }
+
+    [Fact]
+    public void BatchModeWritesTheCard()
+    {
+        StartReaders(true);
+        Project("demo-card-v2");
+        using (SimpleForm form = new SimpleForm(SimpleForm.SimpleRunMode.Autorun, Path.Combine(Dir, "products.xml"), Path.Combine(Dir, "demo-card-v2.multiconf"), ProjectFile.Mode.NortaVexV2, Nfc, null))
+        {
+            // the result box is closed (Autorun then closes the form on success); all after 30 s
+            int ticks = 0;
+            System.Windows.Forms.Timer watchdog = new System.Windows.Forms.Timer { Interval = 500 };
+            watchdog.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) if (f != form || ++ticks > 60) f.Close(); };
+            watchdog.Start();
+            form.ShowDialog();
+            watchdog.Stop();
+            Assert.True(ticks <= 60);
+        }
+        bool read;
+        NortaVexV2 card = ReadV2(out read);
+        Assert.True(read && card.VerifySignature());
+    }
+
+    [Fact]
+    public void V1CardIsSignedWithTheProjectKeys()
+    {
+        StartReaders(true);
+        string keys = "[keys]\nauth=00112233445566778899AABBCCDDEEFF\nsign=0F0E0D0C0B0A09080706050403020100\n";
+        string message;
+        Assert.False(Run(Project("demo-card-v1"), ProjectFile.Mode.NortaVexV1, out message));
+        Assert.True(Run(Project("demo-card-v1", keys), ProjectFile.Mode.NortaVexV1, out message), message);
+        Assert.True(Run(Project("demo-card-v1", keys), ProjectFile.Mode.NortaVexRead, out message), message);
+        Assert.False(Run(Project("demo-card-v1", keys.Replace("sign=0F", "sign=FF")), ProjectFile.Mode.NortaVexRead, out message));
+    }
+
+    [Fact]
+    public void EraseAllProductErasesEveryOtherRegister()
+    {
+        StartReaders(true);
+        string message;
+        Assert.True(Run(Project("demo-card-reset"), ProjectFile.Mode.NortaVexV2, out message), message);
+        string data = string.Concat(File.ReadAllLines(Card).Skip(4));
+        // 254 records: 0C and 22 with their values, every other register 00..FE erased (length 0)
+        Assert.Contains("0B000C01050D00", data);
+        Assert.Contains("21002204C0A800012300", data);
+        Assert.Contains("FD00", data);
+    }
+
+    [Fact]
+    public void NoCardOnTheReader()
+    {
+        StartReaders(false);
+        string message;
+        Assert.False(Run(Project("demo-card-v2"), ProjectFile.Mode.NortaVexV2, out message));
+        Assert.Equal("Unable to connect to the card", message);
+    }
+}
