@@ -62,7 +62,7 @@ public class MultiConfTests
         }
     }
 
-    const string DemoProject = "[general]\nproduct=demo-reader\n[raw]\n0C=03\n0D=1000|d\n20=!default\n30=!keep\n";
+    const string DemoProject = "[general]\nproduct=demo-reader\n[raw]\n0C=03\n0D=1000|d\n60=!default\n70=!keep\n";
 
     [Fact]
     public void Start_HelpNamesBothStartForms()
@@ -84,7 +84,7 @@ public class MultiConfTests
                 Assert.NotNull(Node(tree, title));
             ProjectFile project = Get<ProjectFile>(form, "projectFile");
             Assert.Equal(new byte[] { 0x03, 0xE8 }, project.Registers[0x0D].Value);
-            Assert.Equal(Register.RegisterWriteState.Keep, project.Registers[0x30].WriteState);
+            Assert.Equal(Register.RegisterWriteState.Keep, project.Registers[0x70].WriteState);
             // the .defaults file overrides the registers file's default
             Assert.Equal(new byte[] { 0x03 }, project.Registers[0x0F].Default);
         }
@@ -156,7 +156,7 @@ public class MultiConfTests
             string msg;
             Assert.True(reopened.LoadFromFile(saved, out msg), msg);
             Assert.True(reopened.CreateConfigurationTree(new TreeView(), out msg), msg);
-            foreach (uint a in new uint[] { 0x0C, 0x0D, 0x30 })
+            foreach (uint a in new uint[] { 0x0C, 0x0D, 0x70 })
             {
                 Assert.Equal(project.Registers[a].Value, reopened.Registers[a].Value);
                 Assert.Equal(project.Registers[a].WriteState, reopened.Registers[a].WriteState);
@@ -207,7 +207,7 @@ public class MultiConfTests
             ListViewItem row = list.Items.Cast<ListViewItem>().Single(i => i.SubItems[0].Text == "0D");
             Assert.Equal("03E8", row.SubItems[1].Text);
             Assert.Equal("W", row.SubItems[3].Text);
-            Assert.Equal("K", list.Items.Cast<ListViewItem>().Single(i => i.SubItems[0].Text == "30").SubItems[3].Text);
+            Assert.Equal("K", list.Items.Cast<ListViewItem>().Single(i => i.SubItems[0].Text == "70").SubItems[3].Text);
         }
     }
 

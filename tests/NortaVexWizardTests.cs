@@ -56,7 +56,7 @@ public class NortaVexWizardTests : IDisposable
     static ProjectFile Project(string product, string more = "")
     {
         string path = Path.Combine(Dir, product + ".multiconf");
-        File.WriteAllText(path, "[general]\nproduct=" + product + "\n[raw]\n0C=05\n22=C0A80001\n" + more);
+        File.WriteAllText(path, "[general]\nproduct=" + product + "\n[raw]\n0C=05\n62=C0A80001\n" + more);
         ProjectFile project = new ProjectFile(new MainConfiguration(Path.Combine(Dir, "products.xml")), null);
         string msg;
         Assert.True(project.LoadFromFile(path, out msg), msg);
@@ -90,10 +90,10 @@ public class NortaVexWizardTests : IDisposable
         bool read;
         NortaVexV2 card = ReadV2(out read);
         Assert.True(read && card.ReaderKeysMatch() && card.VerifySignature());
-        // page 4: proprietary TLV of 0x116 bytes: version 02, brand 12AB, key id, content 0C0105 2204C0A80001, signature
+        // page 4: proprietary TLV of 0x116 bytes: version 02, brand 12AB, key id, content 0C0105 6204C0A80001, signature
         string[] pages = File.ReadAllLines(Card);
         Assert.Equal("FDFF0116", pages[4]);
-        Assert.Contains("00090C01052204C0A80001", string.Concat(pages.Skip(4)));
+        Assert.Contains("00090C01056204C0A80001", string.Concat(pages.Skip(4)));
 
         Assert.True(Run(null, ProjectFile.Mode.NortaVexErase, out message), message);
         card = ReadV2(out read);
@@ -141,9 +141,9 @@ public class NortaVexWizardTests : IDisposable
         string message;
         Assert.True(Run(Project("demo-card-reset"), ProjectFile.Mode.NortaVexV2, out message), message);
         string data = string.Concat(File.ReadAllLines(Card).Skip(4));
-        // 254 records: 0C and 22 with their values, every other register 00..FE erased (length 0)
+        // 254 records: 0C and 62 with their values, every other register 00..FE erased (length 0)
         Assert.Contains("0B000C01050D00", data);
-        Assert.Contains("21002204C0A800012300", data);
+        Assert.Contains("61006204C0A800016300", data);
         Assert.Contains("FD00", data);
     }
 

@@ -18,8 +18,8 @@ public class ReaderTests
     static readonly string Dir = Path.Combine(Path.GetTempPath(), "reader-tests-" + Guid.NewGuid().ToString("N"));
     static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", ".."));
     // A value, two erased registers (no default in the demo product) and a value of this run
-    static readonly string Value22 = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
-    static readonly string ProjectText = "[general]\nproduct=demo-reader\n[raw]\n0C=05\n0D=!default\n20=!default\n22=" + Value22 + "\n";
+    static readonly string Value62 = Guid.NewGuid().ToString("N").Substring(0, 8).ToUpper();
+    static readonly string ProjectText = "[general]\nproduct=demo-reader\n[raw]\n0C=05\n0D=!default\n60=!default\n62=" + Value62 + "\n";
 
     static ReaderTests()
     {
@@ -96,7 +96,7 @@ public class ReaderTests
         Assert.True(reader.Connect());
         Assert.Equal(twoByteRegisters, reader.HasRegister2());
         string text = "";
-        foreach (ushort r in new ushort[] { 0x0C, 0x0D, 0x20, 0x22 })
+        foreach (ushort r in new ushort[] { 0x0C, 0x0D, 0x60, 0x62 })
         {
             byte[] v;
             bool found = twoByteRegisters ? reader.ReadRegister2(r, out v) : reader.ReadRegister1((byte)r, out v);
@@ -117,11 +117,11 @@ public class ReaderTests
         // SpringProx (PID xxA1): one-byte registers 580D, reset 9FDEADDEAD
         Assert.Equal(DialogResult.OK, Write(ProjectFile.Mode.PCSC, "VeldaNix Sim SpringProx 00 00", null, out needReset));
         Assert.False(needReset);
-        Assert.Equal("0C=05\n22=" + Value22 + "\n", ReadBack("VeldaNix Sim SpringProx 00 00", false));
+        Assert.Equal("0C=05\n62=" + Value62 + "\n", ReadBack("VeldaNix Sim SpringProx 00 00", false));
         // SpringCore (PID xx61): two-byte registers 5882, reset 8E
         Assert.Equal(DialogResult.OK, Write(ProjectFile.Mode.PCSC, "VeldaNix Sim SpringCore 00 00", null, out needReset));
         Assert.False(needReset);
-        Assert.Equal("0C=05\n22=" + Value22 + "\n", ReadBack("VeldaNix Sim SpringCore 00 00", true));
+        Assert.Equal("0C=05\n62=" + Value62 + "\n", ReadBack("VeldaNix Sim SpringCore 00 00", true));
     }
 
     static ProjectFile.Mode SelectedMode(ProjectFile.Mode remembered, params ProjectFile.Mode[] supported)
@@ -158,7 +158,7 @@ public class ReaderTests
         File.WriteAllText(sim, "pin=1234\nreg.0D=0102\n");
         bool needReset;
         Assert.Equal(DialogResult.OK, Write(ProjectFile.Mode.RdrHID, "VeldaNix RFID Scanner (USB HID 1C34:7241)", "1234", out needReset));
-        Assert.Equal("pin=1234\nreg.0C=05\nreg.22=" + Value22 + "\nresets=1\n", Regs(sim));
+        Assert.Equal("pin=1234\nreg.0C=05\nreg.62=" + Value62 + "\nresets=1\n", Regs(sim));
     }
 
     [Fact]
@@ -189,7 +189,7 @@ public class ReaderTests
         File.WriteAllText(sim, "reg.0D=0102\n");
         bool needReset;
         Assert.Equal(DialogResult.OK, Write(ProjectFile.Mode.BluetoothLE, "C0:FF:EE:00:7F:01", null, out needReset));
-        Assert.Equal("reg.0C=05\nreg.22=" + Value22 + "\nresets=1\nwinks=1\n", Regs(sim));
+        Assert.Equal("reg.0C=05\nreg.62=" + Value62 + "\nresets=1\nwinks=1\n", Regs(sim));
     }
 
     [Fact]
@@ -201,7 +201,7 @@ public class ReaderTests
         {
             bool needReset;
             Assert.Equal(DialogResult.OK, Write(ProjectFile.Mode.RdrTelnet, "127.0.0.7", "secret", out needReset));
-            Assert.Equal("# resets=1\n0C=05\n22=" + Value22 + "\n", Regs(regs));
+            Assert.Equal("# resets=1\n0C=05\n62=" + Value62 + "\n", Regs(regs));
         }
         finally
         {
@@ -234,9 +234,9 @@ public class ReaderTests
         try
         {
             Assert.True(Batch("--autorun --mode=rdr-serial --device=/dev/ttyUSB97 " + project, shim));
-            Assert.Equal("# resets=1\n0C=05\n22=" + Value22 + "\n", Regs(iwm2Regs));
+            Assert.Equal("# resets=1\n0C=05\n62=" + Value62 + "\n", Regs(iwm2Regs));
             Assert.True(Batch("--autorun --mode=osdp-serial --device=/dev/ttyUSB98 " + project, shim));
-            Assert.Equal("# clears=1\n# resets=1\n0C=05\n22=" + Value22 + "\n", Regs(osdpRegs));
+            Assert.Equal("# clears=1\n# resets=1\n0C=05\n62=" + Value62 + "\n", Regs(osdpRegs));
         }
         finally
         {
