@@ -26,8 +26,8 @@ namespace MultiConf.Classes
             this.productId = productId;
             // The defaults file is keyed on the product id, so it must be set before
             // LoadConfiguration, which checks for it.
-            this.defaultValuesFilename = Path.Combine(AppUtils.BaseDirectory, "conf", this.productId + ".defaults");
-            return LoadConfiguration(Path.Combine(AppUtils.BaseDirectory, "conf", fileName), out ErrorMsg);
+            this.defaultValuesFilename = AppUtils.BaseDirectory + "\\conf\\" + this.productId + ".defaults";
+            return LoadConfiguration(AppUtils.BaseDirectory + "\\conf\\" + fileName, out ErrorMsg);
         }
 
         private void productHasDefaultValues()
@@ -348,7 +348,7 @@ namespace MultiConf.Classes
                             if (xmlNode.Attributes["size"] != null)
                             {
                                 int size = BinConvert.ParseInt(xmlNode.Attributes["size"].Value);
-                                Logger.Trace("size={0}->{1}", xmlNode.Attributes["size"].Value, size);
+                                Logger.Fatal("size={0}->{1}", xmlNode.Attributes["size"].Value, size);
                                 registers[id].SetSize(size);
                             }
                             else

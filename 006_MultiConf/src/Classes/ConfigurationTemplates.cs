@@ -21,7 +21,7 @@ namespace MultiConf.Classes
         public bool LoadFromFile(string fileName, out string ErrorMsg)
         {
             defines = new RfidScannerConfig.Iwm2Defines();
-            return defines.LoadFromFile(System.IO.Path.Combine(AppUtils.BaseDirectory, "conf", fileName), out ErrorMsg);
+            return defines.LoadFromFile(AppUtils.BaseDirectory + "\\conf\\" + fileName, out ErrorMsg);
         }
 
         public void PopulateConfigurationTree(TreeNode rootNode, Registers registers)

@@ -253,7 +253,7 @@ namespace MultiConf.Classes
                     }
 
                     flipToggle = !flipToggle;
-                    // Example: 40 bytes go as 18, 19, then 3, with headers 0x33, 0xF3, 0x83.
+                    // Example: 40 bytes go as 18, 19, then 3, with headers 0x33, 0xD3, 0x03.
                     offset += currentFragmentSize;
                 }
             }
