@@ -19,8 +19,8 @@ namespace MultiConf.Forms
 		readonly string readerName;
 		readonly TextBox eOutput = new TextBox { ReadOnly = true, Dock = DockStyle.Top, Height = 24, Font = new Font(FontFamily.GenericMonospace, 11) };
 		readonly TextBox eTrace = new TextBox { ReadOnly = true, Multiline = true, ScrollBars = ScrollBars.Vertical, Dock = DockStyle.Fill, Font = new Font(FontFamily.GenericMonospace, 9) };
-		readonly Button btnRead = new Button { Text = "Read the card", Width = 120 };
-		readonly Button btnClose = new Button { Text = "Close", Width = 120, DialogResult = DialogResult.Cancel };
+		readonly Button btnRead = new Button { Text = T._("Read the card"), Width = 120 };
+		readonly Button btnClose = new Button { Text = T._("Close"), Width = 120, DialogResult = DialogResult.Cancel };
 		readonly StringBuilder trace = new StringBuilder();
 		// Kept referenced while the library may call them
 		readonly Iwm2OnPcsc.CBRead cbRead;
@@ -29,7 +29,7 @@ namespace MultiConf.Forms
 		public TestTemplateForm(string pcscReaderName, Registers registers)
 		{
 			readerName = pcscReaderName;
-			Text = "Test the templates on " + pcscReaderName;
+			Text = T._("Test the templates on {0}", pcscReaderName);
 			ClientSize = new Size(560, 360);
 			StartPosition = FormStartPosition.CenterParent;
 			FlowLayoutPanel buttons = new FlowLayoutPanel { Dock = DockStyle.Bottom, Height = 34, FlowDirection = FlowDirection.RightToLeft };

@@ -20,15 +20,15 @@ namespace MultiConf.Forms
 		readonly string zipName;
 		readonly Label lbMessage = new Label { Left = 12, Top = 12, Width = 416, Height = 60 };
 		readonly ProgressBar progress = new ProgressBar { Left = 12, Top = 78, Width = 416, Height = 20 };
-		readonly Button btnDownload = new Button { Text = "Download", Left = 12, Top = 110, Width = 120 };
-		readonly Button btnNever = new Button { Text = "Don't ask again", Left = 160, Top = 110, Width = 120, DialogResult = DialogResult.Abort };
-		readonly Button btnCancel = new Button { Text = "Cancel", Left = 308, Top = 110, Width = 120, DialogResult = DialogResult.Cancel };
+		readonly Button btnDownload = new Button { Text = T._("Download"), Left = 12, Top = 110, Width = 120 };
+		readonly Button btnNever = new Button { Text = T._("Don't ask again"), Left = 160, Top = 110, Width = 120, DialogResult = DialogResult.Abort };
+		readonly Button btnCancel = new Button { Text = T._("Cancel"), Left = 308, Top = 110, Width = 120, DialogResult = DialogResult.Cancel };
 		string archive;
 
 		public UpdateConfigurationForm(string newConfigurationZipName)
 		{
 			zipName = newConfigurationZipName;
-			Text = "Configuration update";
+			Text = T._("Configuration update");
 			ClientSize = new System.Drawing.Size(440, 146);
 			FormBorderStyle = FormBorderStyle.FixedDialog;
 			StartPosition = FormStartPosition.CenterParent;
@@ -79,7 +79,7 @@ namespace MultiConf.Forms
 			if (e.Error != null || e.Cancelled)
 			{
 				MultiConfUtils.DeleteFile(archive);
-				MultiConfUtils.ShowError("There was an error while downloading the file: " + (e.Error != null ? e.Error.Message : "cancelled"));
+				MultiConfUtils.ShowError(T._("There was an error while downloading the file: {0}", e.Error != null ? e.Error.Message : T._("cancelled")));
 				btnDownload.Enabled = btnNever.Enabled = true;
 				return;
 			}
