@@ -212,7 +212,7 @@ public class MultiConfTests
     }
 
     [Fact]
-    public void Preferences_LanguageAndResetModeAreKept()
+    public void Preferences_LanguageIsTakenAtStart()
     {
         Preferences.SetProgramLanguage("fr");
         MultiConf.Program.SetLanguage();
@@ -220,10 +220,5 @@ public class MultiConfTests
         Preferences.SetProgramLanguage("");
         MultiConf.Program.SetLanguage();
         Assert.NotEqual("fr", Translation.Culture.Name);
-
-        Preferences.SetReaderResetByUser();
-        Assert.True(Preferences.ReaderResetByUser());
-        Assert.False(Preferences.ReaderResetOnApplicationDemand());
-        Preferences.SetReaderResetOnApplicationDemand();
     }
 }

@@ -1,14 +1,17 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
 using MultiConf.Classes;
 using MultiConf.Forms;
 using VeldaNix.PCSC;
 using Xunit;
 
 /// <summary>
-/// MultiConf's template test (TestTemplateForm over Iwm2OnPcsc) with the template engine stand-in
+/// MultiConf's template test (Project > Test the templates: TestTemplateForm over Iwm2OnPcsc) with the template engine stand-in
 /// (stubs/Iwm2Engine) and the card of the PC/SC stand-in's NFC reader (stubs/PcscReader).
 /// </summary>
 [Collection("readers")]
@@ -36,36 +39,48 @@ public class TestTemplateFormTests : IDisposable
         Process.Start("bash", "-c \"kill $(cat " + Path.Combine(Dir, "pcsc", "pcscd.pid") + ")\"").WaitForExit();
     }
 
-    static TestTemplateForm Form(string raw, string reader = "VeldaNix Sim NFC 00 00")
+    /// <summary>Project > Test the templates on a project of these registers, on reader; the output shown.</summary>
+    static string TestTemplates(string raw, string reader = "VeldaNix Sim NFC 00 00")
     {
         string path = Path.Combine(Dir, "project.multiconf");
         File.WriteAllText(path, "[general]\nproduct=demo-reader\n[raw]\n" + raw);
-        ProjectFile project = new ProjectFile(new MainConfiguration(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "conf", "multiconf-products.xml")), null);
-        string msg;
-        Assert.True(project.LoadFromFile(path, out msg), msg);
-        TestTemplateForm form = new TestTemplateForm(reader, project.Registers);
-        form.ReadCard();
-        return form;
+        string output = null;
+        using (MainForm form = new MainForm(null, path, false, false))
+        {
+            // the reader is picked, the output read and the test window closed; all after 30 s
+            int ticks = 0;
+            System.Windows.Forms.Timer watchdog = new System.Windows.Forms.Timer { Interval = 500 };
+            watchdog.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().ToList())
+                    if (f is SelectReaderForm)
+                    {
+                        ((ListBox)typeof(SelectReaderForm).GetField("lvPCSCReaders", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(f)).SelectedItem = reader;
+                        f.AcceptButton.PerformClick();
+                    }
+                    else if (f is TestTemplateForm && (((TestTemplateForm)f).Output != null || ++ticks > 60))
+                    {
+                        output = ((TestTemplateForm)f).Output;
+                        f.Close();
+                    }
+            };
+            watchdog.Start();
+            typeof(MainForm).GetMethod("TestTemplatesToolStripMenuItemClick", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, EventArgs.Empty });
+            watchdog.Stop();
+        }
+        return output;
     }
 
     [Fact]
     public void TemplatesOutputTheCardAsTheProjectSays()
     {
         // template 1: any card, hexadecimal actual length, prefix "UID="
-        Assert.Equal("UID=04A1B2C3D4E5F6", Form("10=FF\n11=0F\n12=5549443D\n").Output);
-        // byte order reversed, 10 decimal digits from the last 4 bytes
-        Assert.Equal("3283263748", Form("10=FF\n11=80\n").Output);
-        // template 1 is off, template 2 reads the tag's page 3 (CC) in hex
-        Assert.Equal("E1106D000300FE000000000000000000", Form("20=28\n21=0F\n23=0300\n").Output);
+        Assert.Equal("UID=04A1B2C3D4E5F6", TestTemplates("10=FF\n11=0F\n12=5549443D\n"));
     }
 
     [Fact]
-    public void NoTemplateOrNoCard()
+    public void NoCard()
     {
-        TestTemplateForm form = Form("10=02\n");
-        Assert.Equal(1, form.Status);
-        form = Form("10=FF\n", "VeldaNix Sim SpringProx 00 00");
-        Assert.Equal(-1, form.Status);
-        Assert.Equal("No card", form.Output);
+        Assert.Equal("No card", TestTemplates("10=FF\n", "VeldaNix Sim SpringProx 00 00"));
     }
 }

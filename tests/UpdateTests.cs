@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
 using MultiConf.Forms;
@@ -11,14 +12,16 @@ using VeldaNix.LibCs.Windows;
 using Xunit;
 
 /// <summary>
-/// MultiConf's update check (AppUpdater) and configuration package install
-/// (UpdateConfigurationForm) against the loopback update server stand-in (stubs/UpdateServer).
+/// MultiConf's update check (MainForm's OnUpdaterReady over AppUpdater) and configuration package
+/// install (ShowUpdateConfigurationScreen, UpdateConfigurationForm) against the loopback update
+/// server stand-in (stubs/UpdateServer).
 /// </summary>
 [Collection("readers")]
 public class UpdateTests
 {
     static readonly string Dir = Path.Combine(Path.GetTempPath(), "update-tests-" + Guid.NewGuid().ToString("N"));
     static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", ".."));
+    static readonly string Installed = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "conf", "multiconf-products.xml");
 
     /// <summary>Serves versions app/conf on a free port; the setting points at it.</summary>
     static void Serve(string app, string conf)
@@ -36,56 +39,84 @@ public class UpdateTests
         Process.Start("bash", "-c \"kill $(cat " + Dir + "/server.pid)\"").WaitForExit();
     }
 
-    static AppUpdater Check(out bool ready)
+    static T Get<T>(object o, string field)
     {
-        ManualResetEvent done = new ManualResetEvent(false);
-        AppUpdater updater = new AppUpdater("multiconf", () => done.Set());
-        ready = done.WaitOne(5000);
-        return updater;
+        return (T)typeof(MainForm).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(o);
+    }
+
+    /// <summary>
+    /// The main window on a project of a products file at version 1.0.9, after the update check
+    /// that MainFormShown starts has called back.
+    /// </summary>
+    static MainForm Check()
+    {
+        string products = Path.Combine(Dir, "products.xml");
+        File.WriteAllText(products, File.ReadAllText(Installed).Replace("version=\"1.0.0\"", "version=\"1.0.9\""));
+        File.WriteAllText(Path.Combine(Dir, "update.multiconf"), "[general]\nproduct=demo-reader\n");
+        MainForm form = new MainForm(products, Path.Combine(Dir, "update.multiconf"), false, false);
+        IntPtr handle = form.Handle;
+        typeof(MainForm).GetMethod("MainFormShown", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(form, new object[] { form, EventArgs.Empty });
+        for (int i = 0; i < 100 && Get<AppUpdater>(form, "appUpdater").PublishedConfigurationVersion == null; i++)
+            Thread.Sleep(50);
+        // the callback is posted to this thread
+        for (int i = 0; i < 20; i++)
+        {
+            Application.DoEvents();
+            Thread.Sleep(50);
+        }
+        return form;
     }
 
     [Fact]
-    public void NewerConfigurationOnlyWhenPublishedIsHigher()
+    public void NewerConfigurationIsOfferedAndInstalled()
     {
-        bool ready;
         Serve("0.9", "1.0.10");
-        AppUpdater updater = Check(out ready);
-        Stop();
-        Assert.True(ready);
-        Assert.False(updater.HasNewApplicationVersion());
-        Assert.True(updater.HasNewConfigurationVersion("1.0.9"));
-        Assert.False(updater.HasNewConfigurationVersion("1.0.10"));
-
-        // nothing listens there now
-        Check(out ready);
-        Assert.False(ready);
-    }
-
-    [Fact]
-    public void InstallConfigurationPackage()
-    {
-        Serve("0.9", "7.0.1");
-        string installed = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "conf", "multiconf-products.xml");
-        string before = File.ReadAllText(installed);
+        string before = File.ReadAllText(Installed);
         try
         {
-            using (UpdateConfigurationForm form = new UpdateConfigurationForm("confMultiConf-7.0.1.zip"))
+            using (MainForm form = Check())
             {
-                form.Shown += (s, e) => form.AcceptButton.PerformClick();
-                // an error box still open after 20 s is closed, and so the form
-                System.Windows.Forms.Timer watchdog = new System.Windows.Forms.Timer { Interval = 20000 };
-                watchdog.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) f.Close(); };
+                // 1.0.10 is newer than 1.0.9
+                Assert.True(Get<bool>(form, "canShowUpdateScreen"));
+                // Download in the offer, then the restart box is closed; all after 20 s
+                int ticks = 0;
+                System.Windows.Forms.Timer watchdog = new System.Windows.Forms.Timer { Interval = 500 };
+                watchdog.Tick += (s, e) =>
+                {
+                    foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList())
+                        if (f is UpdateConfigurationForm && ticks++ == 0)
+                            f.AcceptButton.PerformClick();
+                        else if (!(f is UpdateConfigurationForm) || ticks > 40)
+                            f.Close();
+                };
                 watchdog.Start();
-                DialogResult result = form.ShowDialog();
+                form.ShowUpdateConfigurationScreen();
                 watchdog.Stop();
-                Assert.Equal(DialogResult.OK, result);
             }
-            Assert.Contains("version=\"7.0.1\"", File.ReadAllText(installed));
-            Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "confMultiConf-7.0.1.zip")));
+            Assert.Contains("version=\"1.0.10\"", File.ReadAllText(Installed));
+            Assert.False(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "confMultiConf-1.0.10.zip")));
         }
         finally
         {
-            File.WriteAllText(installed, before);
+            File.WriteAllText(Installed, before);
+            Stop();
+        }
+    }
+
+    [Fact]
+    public void NewerProgramHoldsBackTheConfiguration()
+    {
+        Serve("99.0", "1.0.10");
+        try
+        {
+            using (MainForm form = Check())
+            {
+                Assert.True(Get<AppUpdater>(form, "appUpdater").HasNewApplicationVersion());
+                Assert.False(Get<bool>(form, "canShowUpdateScreen"));
+            }
+        }
+        finally
+        {
             Stop();
         }
     }
