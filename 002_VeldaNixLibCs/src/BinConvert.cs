@@ -74,11 +74,6 @@ namespace VeldaNix.LibCs
             return Convert.ToByte(text, 16);
         }
 
-        public static string AsciiToHex(string text)
-        {
-            return ToHex(Encoding.ASCII.GetBytes(text ?? ""));
-        }
-
         /// <summary>
         /// Bytes of a hex text that may carry a "0x" prefix and separators (space, ':', '-');
         /// null when it can't be read.

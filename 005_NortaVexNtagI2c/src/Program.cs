@@ -282,11 +282,6 @@ namespace NortaVexNtagI2c
 
                     case 'b':
                         i2cBaudrate = stringOpt;
-                        if (!uint.TryParse(i2cBaudrate, out uint baud))
-                        {
-                            Console.WriteLine("Invalid I2C baudrate: " + i2cBaudrate);
-                            return false;
-                        }
                         break;
 
                     case 'q':
@@ -922,11 +917,6 @@ namespace NortaVexNtagI2c
                 if (int.TryParse(interfaceIndexOrLocation, out parsedInteger))
                 {
                     Console.WriteLine("Interface Index set to " + parsedInteger);
-                    if (parsedInteger < 0 || parsedInteger >= ftdiDevices.Length)
-                    {
-                        Console.WriteLine("No FTDI interface at index {0}", parsedInteger);
-                        return false;
-                    }
                     locationId = ftdiDevices[parsedInteger].LocId;
                 }
                 else

@@ -54,21 +54,6 @@ namespace VeldaNix.SmartReader.OSDP
                         uplinkFrame.Code = 0x40;
                     }
                     break;
-
-                // MFG test: answer MFGREP test with the number of bytes asked for
-                case 0x80:
-                    if (BinUtils.Equals(downlinkFrame.MfgOui, OSDP.OUI) && downlinkFrame.MfgCode == OSDP.MFG_TEST && downlinkFrame.MfgData.Length >= 2)
-                    {
-                        int uplinkLength = downlinkFrame.MfgData[0] | (downlinkFrame.MfgData[1] << 8);
-                        uplinkFrame = OSDPFrame.CreateMfg(Address, downlinkFrame.Sequence, OSDP.MFGREP, OSDP.OUI, OSDP.MFG_TEST, new byte[uplinkLength]);
-                        uplinkFrame.IsReply = true;
-                        uplinkFrame.UseCrc16 = downlinkFrame.UseCrc16;
-                    }
-                    else
-                    {
-                        uplinkFrame.Code = 0x41;
-                    }
-                    break;
             }
         }
 
