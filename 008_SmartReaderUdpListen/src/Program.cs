@@ -215,17 +215,19 @@ namespace SmartReaderUdpListen
             // Fields are printed in the order the block lists them, one per line, with the tag in
             // hex and the value as a hex string.
             if (showContent)
-            foreach (KeyValuePair<UInt16, byte[]> pair in Block.DataPieces)
             {
-                if (showNames)
+                foreach (KeyValuePair<UInt16, byte[]> pair in Block.DataPieces)
                 {
-                    // The tag name comes from the protocol table, so the dump stays readable
-                    // without looking up tag numbers.
-                    Console.WriteLine("\t{0:X02} ({1})={2}", pair.Key, Mk2Protocol.GetDeviceToHostTagName(pair.Key), BinConvert.ToHex(pair.Value));
-                }
-                else
-                {
-                    Console.WriteLine("\t{0:X02}={1}", pair.Key, BinConvert.ToHex(pair.Value));
+                    if (showNames)
+                    {
+                        // The tag name comes from the protocol table, so the dump stays readable
+                        // without looking up tag numbers.
+                        Console.WriteLine("\t{0:X02} ({1})={2}", pair.Key, Mk2Protocol.GetDeviceToHostTagName(pair.Key), BinConvert.ToHex(pair.Value));
+                    }
+                    else
+                    {
+                        Console.WriteLine("\t{0:X02}={1}", pair.Key, BinConvert.ToHex(pair.Value));
+                    }
                 }
             }
         }

@@ -142,7 +142,7 @@ namespace VeldaNix.SmartReader.OSDP {
         public const byte SMART_CARD_SUPPORT = 0x0C;
         public const byte READERS = 0x0D; /* legacy, this is the old tuple Function Code,Number of Bodies */
         public const byte BIOMETRICS = 0x0E;
-            /* The same codes under the names the control panel and the peripheral device use */
+        /* The same codes under the names the control panel and the peripheral device use */
         public const byte OsdpSom = SOM;
         public const byte AddressMask = ADDR_MASK;
         public const byte Command_Poll = POLL;
