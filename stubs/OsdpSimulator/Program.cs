@@ -1,8 +1,8 @@
 // Stand-in for the outside OSDP peripheral device simulator that osdp-tool's --test-sim1/2/3 talk
 // to over UDP: it listens on 127.0.0.1:1030 and answers to 127.0.0.1:1029 (both can be changed on
 // the command line). The device itself is the OSDP library's own OSDPVirtualPeripheralDevice at
-// address 0, with key 0 = 303132333435363738393A3B3C3D3E3F; a POLL with sequence 0 starts a fresh
-// device, as a real one resets its session then.
+// address 0, with key 0 = 303132333435363738393A3B3C3D3E3F, and the MFG test reply added below; a
+// POLL with sequence 0 starts a fresh device, as a real one resets its session then.
 using System;
 using System.Net;
 using System.Net.Sockets;
@@ -47,6 +47,19 @@ namespace OsdpSimulator
                 OSDPFrame uplink = device.Exchange(frame);
                 if (uplink == null)
                     continue;
+                // The library's virtual device NAKs manufacturer commands; the MFG test is answered
+                // here, with as many bytes as it asks for, as the outside simulator does.
+                if (BinUtils.Equals(frame.MfgOui, OSDP.OUI) && frame.MfgCode == OSDP.MFG_TEST && frame.MfgData.Length >= 2)
+                {
+                    int length = frame.MfgData[0] | (frame.MfgData[1] << 8);
+                    uplink.Code = OSDP.MFGREP;
+                    uplink.Data = OSDPFrame.CreateMfg(0, OSDP.MFGREP, OSDP.OUI, OSDP.MFG_TEST, new byte[length]).Data;
+                    if (uplink.HasCmac)
+                    {
+                        uplink.AddSecBlock(0x18);
+                        uplink.IsCiphered = true;
+                    }
+                }
                 byte[] buffer = uplink.Serialize();
                 udp.Send(buffer, buffer.Length, reply);
             }
