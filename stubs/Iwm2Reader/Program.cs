@@ -86,7 +86,6 @@ namespace Iwm2ReaderSim
             Pty pty = new Pty(link);
             Console.WriteLine("IWM2 serial reader on " + link + " (" + pty.SlavePath + ")");
             AppDomain.CurrentDomain.ProcessExit += (s, e) => pty.Remove();
-            Console.CancelKeyPress += (s, e) => pty.Remove();
             byte[] buffer = new byte[256];
             StringBuilder line = new StringBuilder();
             for (;;)

@@ -5,6 +5,8 @@ using System;
 using System.IO;
 using System.Runtime.InteropServices;
 using System.Threading;
+using Mono.Unix;
+using Mono.Unix.Native;
 
 namespace VeldaNixStubs
 {
@@ -47,6 +49,9 @@ namespace VeldaNixStubs
                 if (symlink(SlavePath, link) != 0)
                     throw new IOException("cannot create " + link);
                 LinkPath = link;
+                // Ctrl+C or kill PID run no exit handler under Mono, so the link is removed here.
+                UnixSignal[] stop = { new UnixSignal(Signum.SIGINT), new UnixSignal(Signum.SIGTERM) };
+                new Thread(() => { UnixSignal.WaitAny(stop); Remove(); Environment.Exit(1); }) { IsBackground = true }.Start();
             }
         }
 
