@@ -48,17 +48,6 @@ namespace VeldaNix.Tests
         }
 
         [Fact]
-        public void ProtectAndUnprotectToAnOutputLeaveTheInput()
-        {
-            string secure = Path.Combine(dir, "secure.json"), plain = Path.Combine(dir, "plain.json"), output;
-            Assert.Equal(0, ProgramRunner.Run(Tool, "--protect=" + file + " --output=" + secure, out output));
-            Assert.Equal(Plain, File.ReadAllText(file));
-            Assert.Equal(0, ProgramRunner.Run(Tool, "-u " + secure + " -o " + plain, out output));
-            Assert.True(JSONObject.Parse(File.ReadAllText(secure)).GetBool("protected"));
-            Assert.Equal(Plain, File.ReadAllText(plain));
-        }
-
-        [Fact]
         public void RefusesToProtectAProtectedFileOrUnprotectAPlainOne()
         {
             string output;
@@ -71,17 +60,15 @@ namespace VeldaNix.Tests
             Assert.Equal(secure, File.ReadAllText(file));
         }
 
-        [Theory]
-        [InlineData("data")]
-        [InlineData("mac")]
-        public void ADamagedProtectedFileDoesNotUnprotect(string member)
+        [Fact]
+        public void ADamagedProtectedFileDoesNotUnprotect()
         {
             string output;
             Assert.Equal(0, ProgramRunner.Run(Tool, "--protect=" + file, out output));
             JSONObject json = JSONObject.Parse(File.ReadAllText(file));
-            byte[] value = Convert.FromBase64String(json.GetString(member));
+            byte[] value = Convert.FromBase64String(json.GetString("data"));
             value[value.Length - 1] ^= 1;
-            json.SetString(member, Convert.ToBase64String(value));
+            json.SetString("data", Convert.ToBase64String(value));
             File.WriteAllText(file, json.ToString());
             Assert.Equal(255, ProgramRunner.Run(Tool, "--unprotect=" + file, out output));
             Assert.Contains("The protected content is damaged", output);

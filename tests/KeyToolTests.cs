@@ -27,11 +27,11 @@ namespace VeldaNix.Tests
         {
             string output;
             Assert.Equal(0, ProgramRunner.Run(Tool, "--help", out output));
-            Assert.Contains("-G -b <brand> -t <title> [-o <output file>]", output);
+            Assert.Contains("Generate a key-pair", output);
             Assert.Equal(0, ProgramRunner.Run(Tool, "--version", out output));
             Assert.Contains("nortavex-key-tool version 1.0.0", output);
-            Assert.Equal(0, ProgramRunner.Run(Tool, "--selftest", out output));
-            Assert.DoesNotContain("failed", output);
+            Assert.Equal(0, ProgramRunner.Run(Tool, "--selftest -v", out output));
+            Assert.Contains("NortaVexV2 self-test passed", output);
         }
 
         [Fact]
@@ -39,7 +39,7 @@ namespace VeldaNix.Tests
         {
             string output;
             Assert.Equal(0, ProgramRunner.Run(Tool, "--generate -b 12AB -t Title -q", out output));
-            JSONObject json = JSONObject.Parse(output);
+            JSONObject json = JSONObject.Parse(output.Substring(output.IndexOf('{')));
             Assert.Equal("Title", json.GetString("title"));
             Assert.Equal("12AB", json.GetString("brand"));
             Assert.NotNull(json.GetString("private"));

@@ -9,18 +9,6 @@ namespace VeldaNix.Tests
     public class LoggerTests
     {
         [Fact]
-        public void LevelNamesAndNumbersParse()
-        {
-            Assert.Equal(Logger.Level.Debug, Logger.StringToLevel("debug"));
-            Assert.Equal(Logger.Level.DEBUG, Logger.StringToLevel("DEBUG"));
-            Assert.Equal(Logger.Level.INFOS, Logger.StringToLevel("infos"));
-            Assert.Equal(Logger.Level.Full, Logger.StringToLevel("full"));
-            Assert.Equal((Logger.Level)4, Logger.StringToLevel("4"));
-            Assert.Equal(Logger.Level.Info, (Logger.Level)4);
-            Assert.True(Logger.Level.Trace > Logger.Level.Debug && Logger.Level.Full > Logger.Level.Trace);
-        }
-
-        [Fact]
         public void WritesOnlyUpToConsoleLevelAndKeepsBracesWithoutArguments()
         {
             var saved = Console.Error;

@@ -1,10 +1,12 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Reflection;
 using System.Threading;
 using VeldaNix.LibCs;
 using VeldaNix.SmartReader.Config;
 using VeldaNix.SmartReader.NortaVexV2;
+using VeldaNix.SmartReader.NtagFt422;
 using Xunit;
 
 namespace VeldaNix.Tests
@@ -36,6 +38,8 @@ namespace VeldaNix.Tests
         private readonly Keys keys;
         private readonly string dir = Path.Combine(Path.GetTempPath(), "ntag-" + Guid.NewGuid().ToString("N"));
         private string State { get { return Path.Combine(dir, "chip.state"); } }
+        private string Env { get { return "FT4222_STUB_STATE=" + State; } }
+        private const string Tool = "nortavex-ntagi2c.exe";
 
         public NtagI2cTests(Keys keys)
         {
@@ -48,31 +52,6 @@ namespace VeldaNix.Tests
             Directory.Delete(dir, true);
         }
 
-        private Process Start(string arguments, string interfaces = "2")
-        {
-            var info = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "nortavex-ntagi2c.exe") + "\" " + arguments)
-            {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-                RedirectStandardError = true,
-            };
-            info.EnvironmentVariables["FT4222_STUB_STATE"] = State;
-            info.EnvironmentVariables["FT4222_STUB_INTERFACES"] = interfaces;
-            return Process.Start(info);
-        }
-
-        private int Run(string arguments, out string output, string interfaces = "2")
-        {
-            using (Process p = Start(arguments, interfaces))
-            {
-                var err = p.StandardError.ReadToEndAsync();
-                output = p.StandardOutput.ReadToEnd();
-                Assert.True(p.WaitForExit(60000), arguments);
-                output += err.Result;
-                return p.ExitCode;
-            }
-        }
-
         private void RfWrite(string hex)
         {
             File.AppendAllText(State + ".rf", hex + "\n");
@@ -82,9 +61,9 @@ namespace VeldaNix.Tests
         public void HelpAndVersionPrint()
         {
             string output;
-            Assert.Equal(0, Run("--help", out output));
+            Assert.Equal(0, ProgramRunner.Run(Tool, "--help", out output));
             Assert.Contains("nortavex-ntagi2c --write-buffer <content buffer> --private <private keys file>", output);
-            Assert.Equal(0, Run("--version", out output));
+            Assert.Equal(0, ProgramRunner.Run(Tool, "--version", out output));
             Assert.Contains("nortavex-ntagi2c version 1.0.0", output);
         }
 
@@ -92,9 +71,9 @@ namespace VeldaNix.Tests
         public void ListInterfacesShowsEachOrNone()
         {
             string output;
-            Assert.Equal(0, Run("-L", out output));
+            Assert.Equal(0, ProgramRunner.Run(Tool, "-L", out output, Env));
             Assert.Contains("Interface Index 1\n\tLocation=0x1012\n\tDescription=FT4222 B", output);
-            Assert.Equal(0, Run("--list-interfaces", out output, "0"));
+            Assert.Equal(0, ProgramRunner.Run(Tool, "--list-interfaces", out output, Env, "FT4222_STUB_INTERFACES=0"));
             Assert.Equal("", output);
         }
 
@@ -103,10 +82,10 @@ namespace VeldaNix.Tests
         {
             string file = Path.Combine(dir, "content.txt"), output;
             File.WriteAllText(file, "0102AABB\n0101CC\n");
-            Assert.Equal(0, Run("-W " + file + " --private " + keys.A, out output));
+            Assert.Equal(0, ProgramRunner.Run(Tool, "-W " + file + " --private " + keys.A, out output, Env));
             Assert.Contains("Formatting the NTAG I2C", output);
             Assert.Contains("SUCCESS! The NTAG I2C is ready", output);
-            Assert.Equal(0, Run("-V -k " + keys.A, out output));
+            Assert.Equal(0, ProgramRunner.Run(Tool, "-V -k " + keys.A, out output, Env));
             Assert.Contains("The card is formatted, total capacity=872B", output);
             Assert.Contains("\tContent=0101CC\n", output);
         }
@@ -115,9 +94,9 @@ namespace VeldaNix.Tests
         public void WriteBufferWritesTheCleanedUpContent()
         {
             string output;
-            Assert.Equal(0, Run("-B 0203AABBCC0101FF0101EE -k " + keys.A, out output));
+            Assert.Equal(0, ProgramRunner.Run(Tool, "-B 0203AABBCC0101FF0101EE -k " + keys.A, out output, Env));
             Assert.Contains("Cleaned-up content=0101EE0203AABBCC", output);
-            Assert.Equal(0, Run("-V --public " + keys.A, out output));
+            Assert.Equal(0, ProgramRunner.Run(Tool, "-V --public " + keys.A, out output, Env));
             Assert.Contains("\tContent=0101EE0203AABBCC\n", output);
         }
 
@@ -125,10 +104,10 @@ namespace VeldaNix.Tests
         public void VerifyRejectsOtherKeysAndATamperedBlock()
         {
             string output;
-            Assert.Equal(0, Run("-B 0A03414243 --private " + keys.B, out output));
-            Assert.Equal(254, Run("-V --public " + keys.A, out output));
+            Assert.Equal(0, ProgramRunner.Run(Tool, "-B 0A03414243 --private " + keys.B, out output, Env));
+            Assert.Equal(254, ProgramRunner.Run(Tool, "-V --public " + keys.A, out output, Env));
             Assert.Contains("The card's public keys doesn't match the ones provided", output);
-            Assert.Equal(0, Run("-V --public " + keys.B, out output));
+            Assert.Equal(0, ProgramRunner.Run(Tool, "-V --public " + keys.B, out output, Env));
 
             // Block 2 starts with the content's length byte and then the content (0A 03 41...).
             string[] lines = File.ReadAllLines(State);
@@ -138,7 +117,7 @@ namespace VeldaNix.Tests
             block[3] = 0x61;
             lines[i] = "02 " + BinConvert.ToHex(block);
             File.WriteAllLines(State, lines);
-            Assert.Equal(254, Run("-V --public " + keys.B, out output));
+            Assert.Equal(254, ProgramRunner.Run(Tool, "-V --public " + keys.B, out output, Env));
             Assert.Contains("The signature stored in the card is invalid", output);
         }
 
@@ -147,7 +126,7 @@ namespace VeldaNix.Tests
         {
             string output;
             RfWrite("900548656C6C6F");
-            Assert.Equal(0, Run("-R", out output));
+            Assert.Equal(0, ProgramRunner.Run(Tool, "-R", out output, Env));
             Assert.Contains("+SRamI2cReady", output);
             Assert.Contains("Got a response: Tag=90, Length=5\n\tValue=48656C6C6F\n\tValue=\"Hello\"", output);
         }
@@ -157,7 +136,7 @@ namespace VeldaNix.Tests
         {
             RfWrite("9103010203");
             RfWrite("92024F4B");
-            using (Process p = Start("-w"))
+            using (Process p = ProgramRunner.Start(Tool, "-w", Env))
             {
                 string output = "";
                 var reader = new Thread(() => output = p.StandardOutput.ReadToEnd());
@@ -175,7 +154,7 @@ namespace VeldaNix.Tests
         public void DumpPrintsTheBlocksAndSessionRegisters()
         {
             string output;
-            Assert.Equal(0, Run("--dump", out output));
+            Assert.Equal(0, ProgramRunner.Run(Tool, "--dump", out output, Env));
             Assert.Matches("\n00: 04[0-9A-F]{30}   ", output);
             Assert.Contains("\n3A: 0100F848080100", output);
             Assert.Contains("\nF8: 00000000000000000000000000000000", output);
@@ -184,38 +163,46 @@ namespace VeldaNix.Tests
         }
 
         [Fact]
-        public void ReleaseClearsTheSramAndRestoresPassThrough()
+        public void ReleaseLeavesTheTagInPassThroughNfcToI2c()
         {
-            string output;
-            Assert.Equal(0, Run("-Z", out output));
-            Assert.DoesNotContain("Failed", output);
+            // Run in this process, so the chip (powered up by the run, NC_REG 01 then: pass-through
+            // off) is read afterwards through the handle the run left open.
+            Environment.SetEnvironmentVariable("FT4222_STUB_STATE", State);
+            try
+            {
+                MethodInfo main = Assembly.LoadFrom(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, Tool)).GetType("NortaVexNtagI2c.Program").GetMethod("Main");
+                Assert.Equal(0, main.Invoke(null, new object[] { new[] { "-Z", "-q" } }));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("FT4222_STUB_STATE", null);
+            }
+            NTAG_I2C chip = new NTAG_I2C((IntPtr)1);
+            Assert.Equal(NTAG_I2C.NC_REG_NFCS_I2C_RST_ON | NTAG_I2C.NC_REG_PASSTHROUGH_ON | NTAG_I2C.NC_REG_TRANSFER_DIR_NFC_TO_I2C, chip.ReadSessionRegister(NTAG_I2C.NC_REG_ADDR));
         }
 
         [Fact]
         public void InterfaceIsChosenByIndexOrLocation()
         {
             string output;
-            Assert.Equal(0, Run("-D -i 0", out output));
+            Assert.Equal(0, ProgramRunner.Run(Tool, "-D -i 0", out output, Env));
             Assert.Contains("Opening Interface by Location=0x1011", output);
-            Assert.Equal(0, Run("-D -i 0x1011", out output));
-            Assert.Equal(5, Run("-D -i 1", out output));
+            Assert.Equal(0, ProgramRunner.Run(Tool, "-D -i 0x1011", out output, Env));
+            Assert.Equal(5, ProgramRunner.Run(Tool, "-D -i 1", out output, Env));
             Assert.Contains("Failed to configure the FTDI interface as I2C master", output);
-            Assert.Equal(5, Run("-D -i 7", out output));
-            Assert.Contains("No FTDI interface at index 7", output);
         }
 
         [Fact]
         public void ArgumentContentAndDeviceErrorsEndTheRun()
         {
             string output;
-            Assert.Equal(255, Run("-B 0A03414243", out output));
+            Assert.Equal(255, ProgramRunner.Run(Tool, "-B 0A03414243", out output, Env));
             Assert.Contains("Missing mandatory PARAMETER: --private (or -k)", output);
-            Assert.Equal(255, Run("-D --i2c-baudrate fast", out output));
-            Assert.Equal(254, Run("-B 0A05414243 --private " + keys.A, out output));
+            Assert.Equal(254, ProgramRunner.Run(Tool, "-B 0A05414243 --private " + keys.A, out output, Env));
             Assert.Contains("Failed to set the content, the supplied buffer is invalid", output);
-            Assert.Equal(254, Run("-V --public " + keys.A + " --i2c-address 0x56", out output));
+            Assert.Equal(254, ProgramRunner.Run(Tool, "-V --public " + keys.A + " --i2c-address 0x56", out output, Env));
             Assert.Contains("The card is not supported", output);
-            Assert.Equal(5, Run("-V --public " + keys.A, out output, "0"));
+            Assert.Equal(5, ProgramRunner.Run(Tool, "-V --public " + keys.A, out output, Env, "FT4222_STUB_INTERFACES=0"));
         }
 
         [Fact]

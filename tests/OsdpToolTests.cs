@@ -31,16 +31,20 @@ namespace VeldaNix.Tests
             Assert.Contains("Invalid argument on command line", output);
         }
 
-        [Fact]
-        public void SimulatorTestRunsThroughTheStandIn()
+        // sim1: discovery POLL, POLL, then uplink, downlink and exchange tests: five frames.
+        // sim3 (secure channel): 12 frames to open the session, POLL and ask the ID, then the
+        // three tests for lengths 0 and 1.
+        [Theory]
+        [InlineData("--test-sim1 --test-length 40", 5)]
+        [InlineData("--test-sim3 --test-length 2", 18)]
+        public void SimulatorTestRunsThroughTheStandIn(string arguments, int frames)
         {
             using (var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 1030)))
             {
-                // Discovery POLL, POLL, then uplink, downlink and exchange tests: five frames
-                var simulator = new Thread(() => OsdpSimulator.Program.Serve(udp, 1029, 5));
+                var simulator = new Thread(() => OsdpSimulator.Program.Serve(udp, 1029, frames));
                 simulator.Start();
                 string output;
-                Assert.Equal(0, ProgramRunner.Run("osdp-tool.exe", "--test-sim1 --test-length 40", out output));
+                Assert.Equal(0, ProgramRunner.Run("osdp-tool.exe", arguments, out output));
                 Assert.Contains("OK!", output);
                 Assert.True(simulator.Join(10000));
             }

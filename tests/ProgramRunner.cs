@@ -10,7 +10,8 @@ namespace VeldaNix.Tests
     /// </summary>
     public static class ProgramRunner
     {
-        public static int Run(string exe, string arguments, out string output)
+        /// <summary>Starts it with its output redirected; env holds NAME=VALUE settings.</summary>
+        public static Process Start(string exe, string arguments, params string[] env)
         {
             var info = new ProcessStartInfo("mono", "\"" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, exe) + "\" " + arguments)
             {
@@ -19,7 +20,14 @@ namespace VeldaNix.Tests
                 RedirectStandardError = true,
                 RedirectStandardInput = true,
             };
-            using (Process p = Process.Start(info))
+            foreach (string setting in env)
+                info.EnvironmentVariables[setting.Split('=')[0]] = setting.Substring(setting.IndexOf('=') + 1);
+            return Process.Start(info);
+        }
+
+        public static int Run(string exe, string arguments, out string output, params string[] env)
+        {
+            using (Process p = Start(exe, arguments, env))
             {
                 var err = p.StandardError.ReadToEndAsync();
                 output = p.StandardOutput.ReadToEnd();
