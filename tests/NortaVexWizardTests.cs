@@ -3,9 +3,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Threading;
-using System.Windows.Forms;
 using MultiConf.Classes;
-using MultiConf.Forms;
 using MultiConf.Wizards;
 using VeldaNix.LibCs;
 using VeldaNix.PCSC;
@@ -94,6 +92,9 @@ public class NortaVexWizardTests : IDisposable
         string[] pages = File.ReadAllLines(Card);
         Assert.Equal("FDFF0116", pages[4]);
         Assert.Contains("00090C01056204C0A80001", string.Concat(pages.Skip(4)));
+        // read without a project: what the card holds
+        Assert.True(Run(null, ProjectFile.Mode.NortaVexRead, out message), message);
+        Assert.Matches("^NortaVex card 04A1B2C3D4E5F6: version 02, brand 12AB, key id [0-9A-F]{16}, registers: 0C=05 62=C0A80001$", message);
 
         Assert.True(Run(null, ProjectFile.Mode.NortaVexErase, out message), message);
         card = ReadV2(out read);
@@ -101,25 +102,22 @@ public class NortaVexWizardTests : IDisposable
         Assert.Equal(new[] { "E1106D00", "0300FE00", "00000000" }, File.ReadAllLines(Card).Skip(3).Take(3));
     }
 
+    /// <summary>
+    /// MultiConf's batch start: a card job that succeeds ends the program by itself (a box left
+    /// waiting times the run out); erase needs no project.
+    /// </summary>
     [Fact]
-    public void BatchModeWritesTheCard()
+    public void BatchModeWritesAndErasesTheCard()
     {
         StartReaders(true);
         Project("demo-card-v2");
-        using (SimpleForm form = new SimpleForm(SimpleForm.SimpleRunMode.Autorun, Path.Combine(Dir, "products.xml"), Path.Combine(Dir, "demo-card-v2.multiconf"), ProjectFile.Mode.NortaVexV2, Nfc, null))
-        {
-            // the result box is closed (Autorun then closes the form on success); all after 30 s
-            int ticks = 0;
-            System.Windows.Forms.Timer watchdog = new System.Windows.Forms.Timer { Interval = 500 };
-            watchdog.Tick += (s, e) => { foreach (Form f in Application.OpenForms.Cast<Form>().ToList()) if (f != form || ++ticks > 60) f.Close(); };
-            watchdog.Start();
-            form.ShowDialog();
-            watchdog.Stop();
-            Assert.True(ticks <= 60);
-        }
+        string device = " --device=\"" + Nfc + "\"";
+        Assert.Equal(0, SimpleFormTests.Batch("--autorun --mode=nortavex-v2 --products=" + Path.Combine(Dir, "products.xml") + device + " " + Path.Combine(Dir, "demo-card-v2.multiconf")));
         bool read;
-        NortaVexV2 card = ReadV2(out read);
-        Assert.True(read && card.VerifySignature());
+        Assert.True(ReadV2(out read).VerifySignature());
+        Assert.Equal(0, SimpleFormTests.Batch("--autorun --mode=nortavex-erase" + device));
+        ReadV2(out read);
+        Assert.False(read);
     }
 
     [Fact]

@@ -19,9 +19,9 @@ namespace MultiConf
 			Console.WriteLine("Usage:");
 			Console.WriteLine("  {0} [--products=FILE] [--registers] [PROJECT.multiconf]", ProgName);
 			Console.WriteLine("      Opens the main window (with the project if one is given).");
-			Console.WriteLine("  {0} --simple|--autorun [--products=FILE] [--mode=MODE] [--device=DEVICE] [--pin=PIN] PROJECT.multiconf", ProgName);
+			Console.WriteLine("  {0} --simple|--autorun [--products=FILE] [--mode=MODE] [--device=DEVICE] [--pin=PIN] [PROJECT.multiconf]", ProgName);
 			Console.WriteLine("      Writes the project into a reader from a small window; --autorun starts at once");
-			Console.WriteLine("      and closes when done.");
+			Console.WriteLine("      and closes when done. nortavex-erase and nortavex-read need no project.");
 			Console.WriteLine("Options:");
 			Console.WriteLine("  -c, --products=FILE   products file (default: conf/multiconf-products.xml)");
 			Console.WriteLine("  -r, --registers       opens the register window at start");
@@ -30,7 +30,6 @@ namespace MultiConf
 			Console.WriteLine("  -m, --mode=MODE       pcsc, rdr-hid, bluetooth-le, rdr-serial, rdr-telnet, osdp-serial, nortavex-v1...");
 			Console.WriteLine("  -d, --device=DEVICE   reader name, port or address");
 			Console.WriteLine("  -p, --pin=PIN         user PIN or password of the reader");
-			Console.WriteLine("  -v, --verbose[=LEVEL] log level on the console");
 			Console.WriteLine("  -h, --help            this text");
 		}
 
@@ -76,14 +75,13 @@ namespace MultiConf
 			opts.Add(new LongOpt("mode", LongOpt.Argument.Required, null, 'm'));
 			opts.Add(new LongOpt("device", LongOpt.Argument.Required, null, 'd'));
 			opts.Add(new LongOpt("pin", LongOpt.Argument.Required, null, 'p'));
-			opts.Add(new LongOpt("verbose", LongOpt.Argument.Optional, null, 'v'));
 			opts.Add(new LongOpt("help", LongOpt.Argument.No, null, 'h'));
 
 			SetLanguage();
 			Application.EnableVisualStyles();
 			Application.SetCompatibleTextRenderingDefault(false);
 
-			Getopt g = new Getopt(ProgName, args, "c:rsam:d:p:v::h", opts.ToArray());
+			Getopt g = new Getopt(ProgName, args, "c:rsam:d:p:h", opts.ToArray());
 			g.Opterr = false;
 			int option;
 			while ((option = g.getopt()) != -1)
@@ -117,9 +115,6 @@ namespace MultiConf
 					case 'p':
 						userPinOrPassword = arg;
 						break;
-					case 'v':
-						Logger.ConsoleLevel = (arg != null) ? Logger.StringToLevel(arg) : Logger.Level.Debug;
-						break;
 					case 'h':
 						Usage();
 						return 0;
@@ -152,7 +147,7 @@ namespace MultiConf
 			}
 			else
 			{
-				if (projectFilename == null)
+				if (projectFilename == null && actionMode != ProjectFile.Mode.NortaVexErase && actionMode != ProjectFile.Mode.NortaVexRead)
 				{
 					CommandLineFailure(Translations.MissingParameters, null);
 					return 1;

@@ -43,6 +43,8 @@ namespace MultiConf.Forms
 			
 			this.deviceName = deviceName;
 			this.userPinOrPassword = userPinOrPassword;
+			// The network mode takes its address from this box
+			this.eDevice.Text = deviceName;
 
 			System.Diagnostics.FileVersionInfo versionInfo = System.Diagnostics.FileVersionInfo.GetVersionInfo(System.Reflection.Assembly.GetExecutingAssembly().Location);
 			this.Text = versionInfo.CompanyName + " " + versionInfo.FileDescription + " " + versionInfo.FileVersion + " (Simple mode)";
@@ -387,7 +389,7 @@ namespace MultiConf.Forms
 			if (actionMode == ProjectFile.Mode.NortaVexV1 || actionMode == ProjectFile.Mode.NortaVexV2 || actionMode == ProjectFile.Mode.NortaVexErase || actionMode == ProjectFile.Mode.NortaVexRead)
 			{
 				// A NortaVex card is written by the wizard; Reader.Create has no reader for it.
-				success = MultiConf.Wizards.WizardNortaVex.Run(this, projectFile, actionMode, deviceName);
+				success = MultiConf.Wizards.WizardNortaVex.Run(this, projectFile, actionMode, deviceName, runMode == SimpleRunMode.Autorun);
 			}
 			else if (actionMode != ProjectFile.Mode.None)
 			{

@@ -27,6 +27,7 @@ namespace MultiConf.Wizards
 	public static class WizardNortaVex
 	{
 		const byte V1RecordVersion = 0x01;
+		const byte V2RecordVersion = 0x02;
 
 		public static void RunWrite(Form owner, ProjectFile projectFile)
 		{
@@ -55,7 +56,7 @@ namespace MultiConf.Wizards
 		static string SelectReader(Form owner, ProjectFile.Mode mode)
 		{
 			SelectReaderForm form = new SelectReaderForm();
-			form.Text = ProjectFile.ModeToText_Title(mode) + "card: select the PC/SC reader";
+			form.Text = ProjectFile.ModeToText_Title(mode) + T._("card: select the PC/SC reader");
 			form.Mode = ProjectFile.Mode.PCSC;
 			form.SupportedModes = new List<ProjectFile.Mode> { ProjectFile.Mode.PCSC };
 			form.deviceName = AppConfig.ReadSettingString("NortaVexReader", "");
@@ -68,22 +69,26 @@ namespace MultiConf.Wizards
 
 		/// <summary>
 		/// Runs the job (NortaVexV1/V2: write, NortaVexErase, NortaVexRead) on the card of the
-		/// reader and shows the result. True on success.
+		/// reader and shows the result; with autorun a success goes to the console, so nothing waits
+		/// for a click. True on success.
 		/// </summary>
-		public static bool Run(Form owner, ProjectFile projectFile, ProjectFile.Mode mode, string deviceName)
+		public static bool Run(Form owner, ProjectFile projectFile, ProjectFile.Mode mode, string deviceName, bool autorun = false)
 		{
 			Cursor.Current = Cursors.WaitCursor;
 			string message;
 			bool ok = Execute(projectFile, mode, deviceName, out message);
 			Cursor.Current = Cursors.Default;
-			MessageBox.Show(owner, message, ProjectFile.ModeToText_Title(mode) + "card", MessageBoxButtons.OK, ok ? MessageBoxIcon.Information : MessageBoxIcon.Error);
+			if (ok && autorun)
+				Console.WriteLine(message);
+			else
+				MessageBox.Show(owner, message, ProjectFile.ModeToText_Title(mode) + T._("card"), MessageBoxButtons.OK, ok ? MessageBoxIcon.Information : MessageBoxIcon.Error);
 			return ok;
 		}
 
 		public static bool Execute(ProjectFile projectFile, ProjectFile.Mode mode, string deviceName, out string message)
 		{
 			bool write = (mode == ProjectFile.Mode.NortaVexV1 || mode == ProjectFile.Mode.NortaVexV2);
-			if (projectFile == null && mode != ProjectFile.Mode.NortaVexErase)
+			if (projectFile == null && mode != ProjectFile.Mode.NortaVexErase && mode != ProjectFile.Mode.NortaVexRead)
 			{
 				message = Translations.MiWriteCardClickCalledCithoutProject;
 				return false;
@@ -108,7 +113,7 @@ namespace MultiConf.Wizards
 				}
 				if (!card.IsFormatted(out capacity) && (!card.IsFormattable(out capacity) || !card.Format(out interaction) || !card.IsFormatted(out capacity)))
 				{
-					message = interaction != null ? interaction.Message : "The card is neither formatted nor formattable";
+					message = interaction != null ? interaction.Message : T._("The card is neither formatted nor formattable");
 					return false;
 				}
 
@@ -119,6 +124,18 @@ namespace MultiConf.Wizards
 					return erased;
 				}
 
+				// A read shows what the card holds; the project's keys, when there is one, check it
+				string held = null;
+				if (mode == ProjectFile.Mode.NortaVexRead)
+				{
+					held = Describe(card.ReadData(out interaction));
+					if (projectFile == null)
+					{
+						message = T._("NortaVex card {0}: {1}", BinConvert.ToHex(card.UID), held ?? T._("no NortaVex record"));
+						return held != null;
+					}
+				}
+
 				bool v2 = projectFile.SupportedModes.Contains(ProjectFile.Mode.NortaVexV2);
 				byte[] authKey = null, signKey = null;
 				WriterKeys keys = null;
@@ -127,7 +144,7 @@ namespace MultiConf.Wizards
 					keys = WriterKeys.LoadFromFile(keyFile, ref interaction);
 				if (v2 ? keys == null : !LoadV1Keys(projectFile, keyFile, out authKey, out signKey))
 				{
-					message = v2 ? interaction.Message : "The project holds no NortaVex V1 keys (auth and sign, 16 bytes each)";
+					message = v2 ? interaction.Message : T._("The project holds no NortaVex V1 keys (auth and sign, 16 bytes each)");
 					return false;
 				}
 
@@ -139,7 +156,7 @@ namespace MultiConf.Wizards
 						written = NortaVexV2.CreateWriter(card, keys, config).Write(ref interaction);
 					else
 						written = card.WriteData(V1Record(card.UID, authKey, signKey, config == null ? new byte[0] : config.Serialize()), out interaction);
-					message = written ? string.Format("NortaVex {0} card {1} written ({2} bytes of content)", v2 ? "V2" : "V1", BinConvert.ToHex(card.UID), config == null ? 0 : config.Serialize().Length)
+					message = written ? T._("NortaVex {0} card {1} written ({2} bytes of content)", v2 ? "V2" : "V1", BinConvert.ToHex(card.UID), config == null ? 0 : config.Serialize().Length)
 						: Translations.ErrorWritingDataToCard + " " + interaction;
 					return written;
 				}
@@ -158,8 +175,9 @@ namespace MultiConf.Wizards
 					read = record != null && record.Length > 11 + 32;
 					valid = read && BinUtils.Equals(record, V1Record(card.UID, authKey, signKey, BinUtils.Copy(record, 11, record.Length - 11 - 32)));
 				}
-				message = string.Format("NortaVex card {0}: {1}", BinConvert.ToHex(card.UID), valid ? "valid, signed with the project's keys"
-					: read ? "not signed with the project's keys" : interaction != null ? interaction.Message : "no NortaVex record");
+				message = T._("NortaVex card {0}: {1}", BinConvert.ToHex(card.UID), valid ? T._("valid, signed with the project's keys")
+					: read ? T._("not signed with the project's keys") : interaction != null ? interaction.Message : T._("no NortaVex record"))
+					+ (held == null ? "" : "\n" + held);
 				return valid;
 			}
 			finally
@@ -188,6 +206,26 @@ namespace MultiConf.Wizards
 					if (!set[register])
 						buffer.AddRange(new ConfigData.TLV((byte)register, null).Serialize());
 			return buffer.ToArray();
+		}
+
+		/// <summary>
+		/// The version, brand (V2), key id and content registers of a card's record; null when it
+		/// is no NortaVex record.
+		/// </summary>
+		static string Describe(byte[] record)
+		{
+			if (record == null || record.Length == 0 || (record[0] != V1RecordVersion && record[0] != V2RecordVersion))
+				return null;
+			// V2 has the 2-byte brand after the version
+			int keyId = (record[0] == V2RecordVersion) ? 3 : 1;
+			int end = (record.Length < keyId + 10) ? int.MaxValue : keyId + 10 + ((record[keyId + 8] << 8) | record[keyId + 9]);
+			if (end > record.Length)
+				return null;
+			string registers = "";
+			for (int i = keyId + 10; i + 1 < end; i += 2 + record[i + 1])
+				registers += string.Format(" {0:X2}={1}", record[i], BinConvert.ToHex(record, i + 2, record[i + 1]));
+			return T._("version {0:X2}{1}, key id {2}, registers:{3}", record[0], keyId == 3 ? T._(", brand {0}", BinConvert.ToHex(record, 1, 2)) : "",
+				BinConvert.ToHex(record, keyId, 8), registers);
 		}
 
 		static bool LoadV1Keys(ProjectFile projectFile, string keyFile, out byte[] authKey, out byte[] signKey)
