@@ -476,6 +476,10 @@ namespace MultiConf.Classes
                 return false;
             }
 
+            // The field is right-aligned in value, and offset counts from its top bit (as in
+            // DoWriteValueBit)
+            if (bitmap != null)
+                offset += 8 * value.Length - BinUtils.CountConsecutiveOnes(bitmap);
             return BinUtils.GetBitAt(value, offset);
         }
         public bool GetBit(byte[] bitmap)
