@@ -123,7 +123,10 @@ namespace MultiConf.Forms
 			FileVersionInfo myFileVersionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
 
 			if (ShowRegisters)
+			{
 				showRegistersForm.Show();
+				ProjectWatcher();
+			}
 
 			if (UseWelcome && !initialProjectOpen)
 				WelcomeScreen();
