@@ -138,10 +138,6 @@ namespace MultiConf.Classes
 		/// </summary>
 		public void UpdateTreeviewForObservers(int registerIndex, byte[] registerValue)
 		{
-			// A register without a value (no default, no user value) leaves the nodes as they are
-			if (registerValue == null)
-				return;
-
 			Logger.Trace("Search for some observers and call them for register 0x" + BinConvert.ToHex((byte)registerIndex));
 
 			Observers previouslyObserved = observers;
@@ -277,6 +273,7 @@ namespace MultiConf.Classes
 				{
 					authKey = value;
 					keyChanged = true;
+					RegistersWatcher();
 				}
 			}
 			get
@@ -293,6 +290,7 @@ namespace MultiConf.Classes
 				{
 					signKey = value;
 					keyChanged = true;
+					RegistersWatcher();
 				}
 			}
 			get
@@ -368,13 +366,6 @@ namespace MultiConf.Classes
 			uint register = UInt32.MaxValue;
 
 			ErrorMsg = "";
-
-			// Only [keep] takes bare lines; elsewhere an entry needs a value
-			if (data == null && !section.Trim().Equals("keep"))
-			{
-				ErrorMsg = T._("Entry {0} has no value", name);
-				return false;
-			}
 
 			//-- [general] section --
 			if (section.Equals("general"))
