@@ -1,5 +1,4 @@
 using VeldaNix.LibCs;
-using VeldaNix.LibCs.Windows;
 using VeldaNix.RFIDScanner;
 using System;
 
@@ -42,10 +41,7 @@ namespace MultiConf.Classes
 
             // A failed connect or handshake clears readerChannel so a half-open channel is never
             // kept.
-            // The picked scanner's place in the device list is its index among the scanners.
-            var scanners = USB.EnumDevices_RFIDScanners();
-            int index = (scanners == null) ? -1 : scanners.FindIndex(d => d.FriendlyName == readerPort);
-            if (!readerChannel.Connect(index < 0 ? 0 : index))
+            if (!readerChannel.Connect(0))
             {
                 readerChannel = null;
                 return false;

@@ -146,12 +146,9 @@ namespace MultiConf.Forms
 			// Default mode will be the first one in the list
 			for (int i = 0; i < SupportedModes.Count; i++)
 			{
-				// A remembered Mode the product supports is kept; otherwise the first supported
-				// mode that is not NortaVexV1 or NortaVexV2 replaces it; with an empty list Mode
-				// is kept.
-				if (SupportedModes.Contains(Mode) && (Mode != Mode.NortaVexV1) && (Mode != Mode.NortaVexV2))
-					break;
-				if ((SupportedModes[i] != Mode.NortaVexV1) && (SupportedModes[i] != Mode.NortaVexV2))
+				// Unless Mode is NortaVexV1 or NortaVexV2, the first supported mode replaces
+				// the incoming Mode on the first pass; with an empty list Mode is kept.
+				if ((Mode != Mode.NortaVexV1) && (Mode != Mode.NortaVexV2))
 				{
 					Mode = SupportedModes[i];
 					Logger.Trace("Taking default mode: " + Mode.ToString());

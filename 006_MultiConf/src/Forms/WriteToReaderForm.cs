@@ -212,7 +212,7 @@ namespace MultiConf.Forms
 			{
 				this.ShowProgress(T._("Establishing connection with the reader..."), 0, 400);
 				
-				if (reader == null || !reader.Connect())
+				if (!reader.Connect())
 				{
 					Logger.Trace("WriteToReaderForm:failed to connect to the device");
 					OnError(T._("MultiConf has been unable to open a connection to the reader") + ".");
