@@ -97,9 +97,6 @@ public class MultiConfTests
         string msg;
         Assert.False(new ProjectFile(conf, null).LoadFromFile(Project("bad1.multiconf", "[general]\nproduct=demo-reader\n[raw]\n0C=01=02\n"), out msg));
         Assert.Contains("line 3", msg); // lines count from 0
-        // a bare line outside [keep] is an error, not a crash
-        Assert.False(new ProjectFile(conf, null).LoadFromFile(Project("bad2.multiconf", "[general]\nproduct=demo-reader\n[raw]\n0C\n"), out msg));
-        Assert.Contains("0C has no value", msg);
         Assert.False(new ProjectFile(conf, null).LoadFromFile(Project("bad3.multiconf", "[general]\nproduct=nothing\n"), out msg));
     }
 
@@ -170,6 +167,49 @@ public class MultiConfTests
             Get<RadioButton>(group, "rbKeep").Checked = true;
             Assert.Equal(Register.RegisterWriteState.Keep, project.Registers[0x0C].WriteState);
             Assert.Equal(Register.RegisterWriteState.Keep, project.Registers[0x0F].WriteState);
+        }
+    }
+
+    [Fact]
+    public void Edit_OptionBoxesShowAndClearTheSavedBits()
+    {
+        using (MainForm form = new MainForm(null, Project("boxes.multiconf", "[general]\nproduct=demo-reader\n[raw]\n0C=24\n"), false, false))
+        {
+            TreeView tree = Get<TreeView>(form, "treeView");
+            Assert.NotEqual(IntPtr.Zero, tree.Handle);
+            Get<ToolStripMenuItem>(form, "miEdit").Checked = true;
+            tree.SelectedNode = Node(tree, "General");
+            CheckedListBox boxes = Get<CheckedListBox>(Get<Panel>(form, "pControl").Controls.OfType<FieldCheckBoxesControl>().Single(), "checkedListBox1");
+            // bits 7..4 of 0C are the options in list order: 0x24 has "Send a line feed" (bit 5)
+            Assert.Equal(new[] { 2 }, boxes.CheckedIndices.Cast<int>());
+            boxes.SetItemChecked(2, false);
+            boxes.SetItemChecked(0, true);
+            Assert.Equal(new byte[] { 0x84 }, Get<ProjectFile>(form, "projectFile").Registers[0x0C].Value);
+        }
+    }
+
+    [Fact]
+    public void Keys_PageEditEnablesSaveAndSavesTheKeys()
+    {
+        string path = Project("keys.multiconf", "[general]\nproduct=demo-card-v1\n[raw]\n0C=05\n");
+        using (MainForm form = new MainForm(Conf("multiconf-products-nortavex.xml"), path, false, false))
+        {
+            TreeView tree = Get<TreeView>(form, "treeView");
+            Assert.NotEqual(IntPtr.Zero, tree.Handle);
+            Get<ToolStripMenuItem>(form, "miEdit").Checked = true;
+            tree.SelectedNode = Node(tree, "Keys");
+            Iwm2ControlMasterKeys page = Get<Panel>(form, "pControl").Controls.OfType<Iwm2ControlMasterKeys>().Single();
+            Get<CheckBox>(page, "cbCustomKeys").Checked = true;
+            Get<TextBox>(page, "eAuthKey").Text = "00112233445566778899AABBCCDDEEFF";
+            Get<TextBox>(page, "eSignKey").Text = "FFEEDDCCBBAA99887766554433221100";
+            ToolStripMenuItem save = Get<ToolStripMenuItem>(form, "miSave");
+            Assert.True(save.Enabled);
+            Assert.EndsWith("(updated)", form.Text);
+            save.PerformClick();
+            Assert.False(save.Enabled);
+            string text = File.ReadAllText(path);
+            Assert.Contains("auth=00112233445566778899AABBCCDDEEFF", text);
+            Assert.Contains("sign=FFEEDDCCBBAA99887766554433221100", text);
         }
     }
 

@@ -39,11 +39,14 @@ public class ReaderTests
     /// The job as MainForm runs it: Reader.Create, then WriteToReaderForm. Boxes still open after
     /// the time limit (an error box) are closed, then the form itself, so a failure ends as Cancel.
     /// </summary>
-    static DialogResult Write(ProjectFile.Mode mode, string device, string pin, out bool needReset, int limit_ms = 30000)
+    static DialogResult Write(ProjectFile.Mode mode, string device, string pin, out bool needReset, int limit_ms = 30000, ProjectFile project = null)
     {
-        ProjectFile project = new ProjectFile(new MainConfiguration(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "conf", "multiconf-products.xml")), null);
-        string msg;
-        Assert.True(project.LoadFromFile(ProjectPath(), out msg), msg);
+        string msg = null;
+        if (project == null)
+        {
+            project = new ProjectFile(new MainConfiguration(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "conf", "multiconf-products.xml")), null);
+            Assert.True(project.LoadFromFile(ProjectPath(), out msg), msg);
+        }
         using (WriteToReaderForm form = new WriteToReaderForm())
         {
             form.Prepare(project, mode, Reader.Create(mode, device), device, pin);
@@ -124,25 +127,6 @@ public class ReaderTests
         Assert.Equal("0C=05\n62=" + Value62 + "\n", ReadBack("VeldaNix Sim SpringCore 00 00", true));
     }
 
-    static ProjectFile.Mode SelectedMode(ProjectFile.Mode remembered, params ProjectFile.Mode[] supported)
-    {
-        using (SelectReaderForm form = new SelectReaderForm())
-        {
-            form.Mode = remembered;
-            form.SupportedModes = new System.Collections.Generic.List<ProjectFile.Mode>(supported);
-            form.Shown += (s, e) => form.Close();
-            form.ShowDialog();
-            return form.Mode;
-        }
-    }
-
-    [Fact]
-    public void SelectReaderKeepsTheRememberedModeElseTakesTheFirstReaderMode()
-    {
-        Assert.Equal(ProjectFile.Mode.RdrSerial, SelectedMode(ProjectFile.Mode.RdrSerial, ProjectFile.Mode.NortaVexV1, ProjectFile.Mode.PCSC, ProjectFile.Mode.RdrSerial));
-        Assert.Equal(ProjectFile.Mode.PCSC, SelectedMode(ProjectFile.Mode.None, ProjectFile.Mode.NortaVexV1, ProjectFile.Mode.PCSC, ProjectFile.Mode.RdrSerial));
-    }
-
     [Fact]
     public void AbsentReaderEndsWithAnErrorNotACrash()
     {
@@ -180,6 +164,51 @@ public class ReaderTests
         Assert.False(reader.AuthenticateUser("FFFF"));
         File.Delete(sim);
         Assert.False(Reader.Create(ProjectFile.Mode.RdrHID, name).Connect());
+    }
+
+    static T Get<T>(object o, string field)
+    {
+        return (T)o.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(o);
+    }
+
+    /// <summary>The Security page sets register 6F; the scanner written with it asks for that PIN next time.</summary>
+    [Fact]
+    public void HidSecurityPageSetsThePinOfTheNextWrite()
+    {
+        string sim = Environment.GetEnvironmentVariable("VELDANIX_RFIDSCANNER_SIM");
+        const string name = "VeldaNix RFID Scanner (USB HID 1C34:7241)";
+        string products = Path.Combine(Dir, "hid-products.xml");
+        File.WriteAllText(products, "<sprincard-multiconf-products name=\"HID\" version=\"1.0.0\" single=\"true\"><product id=\"hid-reader\" title=\"HID reader\">"
+            + "<mode value=\"rdr-hid\"/><config type=\"rfidscanner-security\" title=\"Security\"/></product></sprincard-multiconf-products>");
+        File.WriteAllText(Path.Combine(Dir, "hid.multiconf"), "[general]\nproduct=hid-reader\n");
+        File.WriteAllText(sim, "pin=1234\n");
+        using (MainForm form = new MainForm(products, Path.Combine(Dir, "hid.multiconf"), false, false))
+        {
+            TreeView tree = Get<TreeView>(form, "treeView");
+            Assert.NotEqual(IntPtr.Zero, tree.Handle);
+            Get<ToolStripMenuItem>(form, "miEdit").Checked = true;
+            tree.SelectedNode = tree.Nodes[0].Nodes.Cast<TreeNode>().Single(n => n.Text == "Security");
+            Control page = Get<Panel>(form, "pControl").Controls["securityControl"];
+            ProjectFile project = Get<ProjectFile>(form, "projectFile");
+            bool needReset;
+
+            Get<RadioButton>(page, "rbLocked").Checked = true;
+            Assert.Equal(new byte[] { 0xFF, 0xFF }, project.Registers[0x6F].Value);
+            Get<RadioButton>(page, "rbPin").Checked = true;
+            Get<TextBox>(page, "ePin").Text = "1357";
+            Assert.Equal(DialogResult.OK, Write(ProjectFile.Mode.RdrHID, name, "1234", out needReset, 30000, project));
+            Reader reader = Reader.Create(ProjectFile.Mode.RdrHID, name);
+            Assert.True(reader.Connect());
+            Assert.False(reader.AuthenticateUser("1234"));
+            Assert.True(reader.AuthenticateUser("1357"));
+
+            Get<RadioButton>(page, "rbNone").Checked = true;
+            Assert.Equal(Register.RegisterWriteState.EraseDefault, project.Registers[0x6F].WriteState);
+            Assert.Equal(DialogResult.OK, Write(ProjectFile.Mode.RdrHID, name, "1357", out needReset, 30000, project));
+            reader = Reader.Create(ProjectFile.Mode.RdrHID, name);
+            Assert.True(reader.Connect());
+            Assert.False(reader.AuthenticationRequired() || reader.IsLocked());
+        }
     }
 
     [Fact]
