@@ -8,6 +8,7 @@ using MultiConf.Wizards;
 using VeldaNix.LibCs;
 using VeldaNix.PCSC;
 using VeldaNix.SmartReader.NortaVexV2;
+using VeldaNix.Tests;
 using Xunit;
 
 /// <summary>
@@ -111,11 +112,11 @@ public class NortaVexWizardTests : IDisposable
     {
         StartReaders(true);
         Project("demo-card-v2");
-        string device = " --device=\"" + Nfc + "\"";
-        Assert.Equal(0, SimpleFormTests.Batch("--autorun --mode=nortavex-v2 --products=" + Path.Combine(Dir, "products.xml") + device + " " + Path.Combine(Dir, "demo-card-v2.multiconf")));
+        string device = " --device=\"" + Nfc + "\"", output;
+        Assert.Equal(0, ProgramRunner.Run("MultiConf.exe", "--autorun --mode=nortavex-v2 --products=" + Path.Combine(Dir, "products.xml") + device + " " + Path.Combine(Dir, "demo-card-v2.multiconf"), out output));
         bool read;
         Assert.True(ReadV2(out read).VerifySignature());
-        Assert.Equal(0, SimpleFormTests.Batch("--autorun --mode=nortavex-erase" + device));
+        Assert.Equal(0, ProgramRunner.Run("MultiConf.exe", "--autorun --mode=nortavex-erase" + device, out output));
         ReadV2(out read);
         Assert.False(read);
     }

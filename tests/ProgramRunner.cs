@@ -30,13 +30,13 @@ namespace VeldaNix.Tests
             using (Process p = Start(exe, arguments, env))
             {
                 var err = p.StandardError.ReadToEndAsync();
-                output = p.StandardOutput.ReadToEnd();
+                var text = p.StandardOutput.ReadToEndAsync();
                 if (!p.WaitForExit(120000))
                 {
                     p.Kill();
                     throw new TimeoutException(exe + " " + arguments);
                 }
-                output += err.Result;
+                output = text.Result + err.Result;
                 return p.ExitCode;
             }
         }

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Windows.Forms;
 using MultiConf.Classes;
 using MultiConf.Forms;
+using VeldaNix.Tests;
 using Xunit;
 
 /// <summary>
@@ -230,6 +231,23 @@ public class ReaderTests
         {
             bool needReset;
             Assert.Equal(DialogResult.OK, Write(ProjectFile.Mode.RdrTelnet, "127.0.0.7", "secret", out needReset));
+            Assert.Equal("# resets=1\n0C=05\n62=" + Value62 + "\n", Regs(regs));
+        }
+        finally
+        {
+            Stop(sim);
+        }
+    }
+
+    /// <summary>The batch start takes the telnet address from --device.</summary>
+    [Fact]
+    public void TelnetWritesFromBatchMode()
+    {
+        string regs = Path.Combine(Dir, "telnet-batch.regs"), output;
+        Process sim = Start("iwm2-reader-sim.exe", "--telnet --listen 127.0.0.8 --password secret --regs " + regs);
+        try
+        {
+            Assert.Equal(0, ProgramRunner.Run("MultiConf.exe", "--autorun --mode=rdr-telnet --device=127.0.0.8 --pin=secret " + ProjectPath(), out output));
             Assert.Equal("# resets=1\n0C=05\n62=" + Value62 + "\n", Regs(regs));
         }
         finally
