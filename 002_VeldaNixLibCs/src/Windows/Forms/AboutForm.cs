@@ -23,18 +23,18 @@ namespace VeldaNix.LibCs.Windows.Forms
         {
             System.Diagnostics.FileVersionInfo info = System.Diagnostics.FileVersionInfo.GetVersionInfo(
                 (System.Reflection.Assembly.GetEntryAssembly() ?? System.Reflection.Assembly.GetExecutingAssembly()).Location);
-            Text = "About " + AppUtils.ApplicationTitle(false);
+            Text = T._("About {0}", AppUtils.ApplicationTitle(false));
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = MinimizeBox = false;
             ShowInTaskbar = false;
             StartPosition = FormStartPosition.CenterParent;
             ClientSize = new Size(400, 170);
 
-            lbTitle.Text = AppUtils.ApplicationTitle(false) + "\nVersion " + AppInfo.FullVersion + "\n" + info.LegalCopyright;
+            lbTitle.Text = AppUtils.ApplicationTitle(false) + "\n" + T._("Version {0}", AppInfo.FullVersion) + "\n" + info.LegalCopyright;
             lbTitle.Font = new Font(FontFamily.GenericSansSerif, 11f, FontStyle.Bold);
             lbTitle.SetBounds(12, 12, 376, 70);
             lbMore.SetBounds(12, 90, 376, 36);
-            btnOK.Text = "OK";
+            btnOK.Text = T._("OK");
             btnOK.DialogResult = DialogResult.OK;
             btnOK.SetBounds(313, 135, 75, 25);
             Controls.AddRange(new Control[] { lbTitle, lbMore, btnOK });
