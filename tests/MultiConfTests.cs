@@ -236,18 +236,22 @@ public class MultiConfTests
     [Fact]
     public void Registers_WindowListsEachRegisterByAddress()
     {
-        ProjectFile project = new ProjectFile(new MainConfiguration(null), null);
-        string msg;
-        Assert.True(project.LoadFromFile(Project("regs.multiconf", DemoProject), out msg), msg);
-        Assert.True(project.CreateConfigurationTree(new TreeView(), out msg), msg);
-        using (ProjectRawContentForm window = new ProjectRawContentForm())
+        using (MainForm form = new MainForm(null, Project("regs.multiconf", DemoProject), false, false))
         {
-            window.ShowRegisters(project.Registers);
+            form.Show();
+            PictureBox picture = Get<PictureBox>(form, "pictureProduct");
+            Assert.True(picture.Visible);
+            Assert.NotNull(picture.Image);
+            // double-clicking the product picture opens the register window
+            Call(form, "PictureProductDoubleClick", picture, EventArgs.Empty);
+            ProjectRawContentForm window = Get<ProjectRawContentForm>(form, "showRegistersForm");
+            Assert.True(window.Visible);
             ListView list = Get<ListView>(window, "lvRegisters");
             ListViewItem row = list.Items.Cast<ListViewItem>().Single(i => i.SubItems[0].Text == "0D");
             Assert.Equal("03E8", row.SubItems[1].Text);
             Assert.Equal("W", row.SubItems[3].Text);
             Assert.Equal("K", list.Items.Cast<ListViewItem>().Single(i => i.SubItems[0].Text == "70").SubItems[3].Text);
+            window.Close();
         }
     }
 

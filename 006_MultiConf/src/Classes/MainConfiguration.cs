@@ -212,7 +212,7 @@ namespace MultiConf.Classes
                 if (productNode != null)
                 {
                     String strIconFilename = productNode.Attributes["icon"].Value;
-                    string appPath = AppUtils.BaseDirectory + @"\icons\" + strIconFilename;
+                    string appPath = Path.Combine(AppUtils.BaseDirectory, "icons", strIconFilename);
                     if (File.Exists(appPath))
                     {
                         // The Bitmap keeps the file open while the image lives.
@@ -221,7 +221,7 @@ namespace MultiConf.Classes
                     }
                     else
                     {
-                        appPath = AppUtils.BaseDirectory + @"\icons\" + @"default.png";
+                        appPath = Path.Combine(AppUtils.BaseDirectory, "icons", "default.png");
                         if (File.Exists(appPath))
                         {
                             pictureBox.Image = new System.Drawing.Bitmap(appPath);
@@ -253,7 +253,7 @@ namespace MultiConf.Classes
             try
             {
                 String strIconFilename = xmlLeaf.Attributes["icon"].Value;
-                string appPath = AppUtils.BaseDirectory + @"\icons\" + strIconFilename;
+                string appPath = Path.Combine(AppUtils.BaseDirectory, "icons", strIconFilename);
                 if (File.Exists(appPath))
                 {
                     // The image is stored under the icon filename, so a missing icon still gets
@@ -263,7 +263,7 @@ namespace MultiConf.Classes
                 }
                 else
                 {
-                    appPath = AppUtils.BaseDirectory + @"\icons\" + @"default.png";
+                    appPath = Path.Combine(AppUtils.BaseDirectory, "icons", "default.png");
                     if (File.Exists(appPath))
                     {
                         listView.LargeImageList.Images.Add(strIconFilename, System.Drawing.Image.FromFile(appPath));
