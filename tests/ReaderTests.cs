@@ -293,4 +293,21 @@ public class ReaderTests
             File.Delete("/dev/ttyUSB98");
         }
     }
+
+    /// <summary>A cancelled password prompt closes the connection, so the reader takes the next one.</summary>
+    [Fact]
+    public void TelnetPasswordCancelReleasesTheReader()
+    {
+        Process sim = Start("iwm2-reader-sim.exe", "--telnet --listen 127.0.0.9 --password secret --regs " + Path.Combine(Dir, "telnet-cancel.regs"));
+        try
+        {
+            bool needReset;
+            Assert.Equal(DialogResult.Cancel, Write(ProjectFile.Mode.RdrTelnet, "127.0.0.9", null, out needReset, 3000));
+            Assert.Equal(DialogResult.OK, Write(ProjectFile.Mode.RdrTelnet, "127.0.0.9", "secret", out needReset, 10000));
+        }
+        finally
+        {
+            Stop(sim);
+        }
+    }
 }

@@ -84,8 +84,8 @@ namespace MultiConf.Forms
 		
 		/// <summary>
 		/// Runs on the UI thread after the worker has already returned. The connection is left
-		/// open, so the new worker started on OK skips Connect. HID readers take a PIN, Iwm2Telnet
-		/// readers a password; any other reader type throws here.
+		/// open, so the new worker started on OK skips Connect; a cancel closes it. HID readers
+		/// take a PIN, Iwm2Telnet readers a password; any other reader type throws here.
 		/// </summary>
 		private void OnPasswordRequired(string msg)
 		{
@@ -111,6 +111,7 @@ namespace MultiConf.Forms
 				else
 				{
 					Logger.Trace("Cancelled (no PIN entered)");
+					Disconnect();
 					DialogResult = DialogResult.Cancel;
 					userPassword = null;
 					DialogResult = DialogResult.Cancel;
@@ -131,6 +132,7 @@ namespace MultiConf.Forms
 				else
 				{
 					Logger.Trace("Cancelled (no password entered)");
+					Disconnect();
 					DialogResult = DialogResult.Cancel;
 					userPassword = null;
 					DialogResult = DialogResult.Cancel;
