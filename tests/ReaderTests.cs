@@ -310,4 +310,35 @@ public class ReaderTests
             Stop(sim);
         }
     }
+
+    /// <summary>The batch window's network mode takes the empty address box, not the serial port picked before, and the address typed in.</summary>
+    [Fact]
+    public void SimpleFormNetworkModeTakesTheAddressBox()
+    {
+        Process sim = Start("iwm2-reader-sim.exe", "--serial /dev/ttyUSB94");
+        string products = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "conf", "multiconf-products.xml");
+        try
+        {
+            using (SimpleForm form = new SimpleForm(SimpleForm.SimpleRunMode.Interactive, products, ProjectPath(), ProjectFile.Mode.RdrSerial, null, null))
+            {
+                Assert.NotEqual(IntPtr.Zero, form.Handle);
+                form.GetType().GetMethod("SimpleFormShown", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(form, new object[] { form, EventArgs.Empty });
+                Button program = Get<Button>(form, "btnProgram");
+                Assert.True(program.Enabled);
+                Get<RadioButton>(form, "rbModeRdrTelnet").Checked = true;
+                Assert.False(program.Enabled);
+                // Typing the address keeps the focus in its box
+                TextBox address = Get<TextBox>(form, "eDevice");
+                form.Show();
+                address.Focus();
+                address.Text = "1";
+                Assert.True(program.Enabled && address.Focused);
+            }
+        }
+        finally
+        {
+            Stop(sim);
+            File.Delete("/dev/ttyUSB94");
+        }
+    }
 }

@@ -28,6 +28,7 @@ namespace MultiConf.Forms
 		
 		private String deviceName;
 		private String userPinOrPassword;
+		private List<Serial.CommPortInfo> commPortsName;
 
 		private MainConfiguration mainConfiguration;
 		private ProjectFile projectFile;
@@ -87,11 +88,15 @@ namespace MultiConf.Forms
 			}
 			
 			// Network mode takes the device from the free text box; the other modes take it from
-			// the list. With no list selection, the earlier name, possibly from the constructor,
-			// is kept.
+			// the list, the serial modes as the port name behind the shown name. With no list
+			// selection, the earlier name, possibly from the constructor, is kept.
 			if (this.actionMode == ProjectFile.Mode.RdrTelnet)
 			{
 				this.deviceName = eDevice.Text;
+			}
+			else if (this.cbDevice.SelectedIndex >= 0 && (this.actionMode == ProjectFile.Mode.RdrSerial || this.actionMode == ProjectFile.Mode.OSDPSerial))
+			{
+				this.deviceName = commPortsName[cbDevice.SelectedIndex].PortName;
 			}
 			else if (this.cbDevice.SelectedIndex >= 0)
 			{
@@ -104,7 +109,8 @@ namespace MultiConf.Forms
 			}
 			
 			this.btnProgram.Enabled = ok;
-			if (this.btnProgram.Enabled)
+			// The focus stays in the address box while it is typed into.
+			if (this.btnProgram.Enabled && !this.eDevice.Focused)
 			{
 				this.btnProgram.Focus();
 			}
@@ -302,6 +308,7 @@ namespace MultiConf.Forms
 					this.cbDevice.Visible = true;
 					break;
 			}
+			this.UpdateStatus();
 		}
 		
 		private void RefreshPCSC(bool skip_card_present)
@@ -338,7 +345,7 @@ namespace MultiConf.Forms
 
 		private void RefreshRdrSerial()
 		{
-			List<Serial.CommPortInfo> commPortsName = Serial.EnumCommPorts();
+			commPortsName = Serial.EnumCommPorts();
 			
 			this.cbDevice.Items.Clear();
 			if (commPortsName != null)
