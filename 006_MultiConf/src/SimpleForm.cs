@@ -22,6 +22,7 @@ namespace MultiConf
 		ProjectFile.Mode actionMode;
 		string deviceName;
         string userPinOrPassword;
+		List<VeldaNix.LibCs.Windows.Serial.CommPortInfo> commList;
 
 		MainConfiguration mainConfiguration;
 		ProjectFile projectFile;
@@ -70,16 +71,19 @@ namespace MultiConf
 				enable = false;
 			
 			// Telnet takes a free-typed address from eDevice; other modes keep deviceName unless a
-			// combo entry is selected.
+			// combo entry is selected, serial as the port name behind the shown name.
 			if (actionMode == ProjectFile.Mode.RdrTelnet)
 				deviceName = eDevice.Text;
+			else if (cbDevice.SelectedIndex >= 0 && actionMode == ProjectFile.Mode.RdrSerial)
+				deviceName = commList[cbDevice.SelectedIndex].PortName;
 			else if (cbDevice.SelectedIndex >= 0)
 				deviceName = cbDevice.Text;
 			if (string.IsNullOrEmpty(deviceName))
 				enable = false;
 			
 			btnProgram.Enabled = enable;
-			if (btnProgram.Enabled)
+			// The focus stays in the address box while it is typed into.
+			if (btnProgram.Enabled && !eDevice.Focused)
 				btnProgram.Focus();
 		}
 		
@@ -241,7 +245,7 @@ namespace MultiConf
                     cbDevice.Visible = true;
                     break;
             }
-
+            UpdateStatus();
 		}
 
 		void RefreshPCSC(bool skip_card_present)
@@ -274,7 +278,7 @@ namespace MultiConf
 		
 		void RefreshRdrSerial()
 		{
-			List<VeldaNix.LibCs.Windows.Serial.CommPortInfo> commList = VeldaNix.LibCs.Windows.Serial.EnumCommPorts();
+			commList = VeldaNix.LibCs.Windows.Serial.EnumCommPorts();
 			cbDevice.Items.Clear();
 
 			if(commList != null)
