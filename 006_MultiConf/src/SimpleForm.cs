@@ -175,12 +175,12 @@ namespace MultiConf
 			else
 			{
 				// With no mode given, the first enabled button in this order wins; card write
-				// always maps to NortaVexV1.
+				// maps to the card format the project supports.
 				if (rbModePCSC.Enabled) { rbModePCSC.Checked = true; actionMode = ProjectFile.Mode.PCSC; }
 				else if (rbModeRdrHID.Enabled) { rbModeRdrHID.Checked = true; actionMode = ProjectFile.Mode.RdrHID; }
 				else if (rbModeRdrSerial.Enabled) { rbModeRdrSerial.Checked = true; actionMode = ProjectFile.Mode.RdrSerial; }
 				else if (rbModeRdrTelnet.Enabled) { rbModeRdrTelnet.Checked = true; actionMode = ProjectFile.Mode.RdrTelnet; }
-				else if (rbModeNortaVexWrite.Enabled) { rbModeNortaVexWrite.Checked = true; actionMode = ProjectFile.Mode.NortaVexV1; }
+				else if (rbModeNortaVexWrite.Enabled) { rbModeNortaVexWrite.Checked = true; actionMode = SelectedMode(); }
 				else if (rbModeNortaVexErase.Enabled) { rbModeNortaVexErase.Checked = true; actionMode = ProjectFile.Mode.NortaVexErase; }
 				else if (rbModeNortaVexRead.Enabled) { rbModeNortaVexRead.Checked = true; actionMode = ProjectFile.Mode.NortaVexRead; }
 			}
@@ -196,10 +196,10 @@ namespace MultiConf
                 return ProjectFile.Mode.RdrSerial;
 			if (rbModeRdrTelnet.Checked)
                 return ProjectFile.Mode.RdrTelnet;
-			// The write button always reports NortaVexV1, even when the project supports only
-			// NortaVexV2.
+			// The write button reports NortaVexV2 when it was asked for or is the only format the
+			// project supports, else NortaVexV1.
 			if (rbModeNortaVexWrite.Checked)
-                return ProjectFile.Mode.NortaVexV1;
+                return (actionMode == ProjectFile.Mode.NortaVexV2 || (projectFile != null && !projectFile.SupportedModes.Contains(ProjectFile.Mode.NortaVexV1))) ? ProjectFile.Mode.NortaVexV2 : ProjectFile.Mode.NortaVexV1;
 			if (rbModeNortaVexErase.Checked)
                 return ProjectFile.Mode.NortaVexErase;
 			if (rbModeNortaVexRead.Checked)
@@ -236,6 +236,7 @@ namespace MultiConf
                     eDevice.Visible = true;
                     break;
                 case ProjectFile.Mode.NortaVexV1:
+                case ProjectFile.Mode.NortaVexV2:
                 case ProjectFile.Mode.NortaVexErase:
                 case ProjectFile.Mode.NortaVexRead:
                     // Card modes list PC/SC readers with false for skip_card_present, where the
