@@ -165,6 +165,12 @@ namespace VeldaNix.Tests
             output.SetSequence(new byte[] { 0, 0, 0, 1, 0, 0, 0, 2 });
             output.SetValue(Mk2Protocol.HostToDeviceTag.SetOutput, 3, new byte[] { 1 });
             Assert.Equal("1403" + "001122334455" + "0000000100000002" + "9003" + "0101", output.Serialize().ToHex());
+
+            // Tags set without a value still carry their (zero) length byte
+            var queries = new Mk2Protocol.HostToDeviceBlock(Mk2Protocol.BlockType.I);
+            queries.SetValue(Mk2Protocol.HostToDeviceTag.GetDeviceName, null);
+            queries.SetValue(Mk2Protocol.HostToDeviceTag.GetDeviceSerialNumber, null);
+            Assert.Equal("0600" + "0100" + "0300", queries.Serialize().ToHex());
         }
 
         [Fact]

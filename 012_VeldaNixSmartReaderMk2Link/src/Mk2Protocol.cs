@@ -188,7 +188,7 @@ namespace VeldaNix.SmartReader.Mk2Link
                 foreach (var item in DataPieces)
                 {
                     // Tags with a non-zero high byte take two bytes on the wire, other tags one
-                    // byte; each entry with a value adds one length byte.
+                    // byte; each entry adds one length byte.
                     if ((item.Key & 0xFF00) != 0)
                         size += 3;
                     else
@@ -216,10 +216,10 @@ namespace VeldaNix.SmartReader.Mk2Link
                     }
                     else
                         Payload[offset++] = (byte)(item.Key & 0xFF);
-                    // An entry whose value is null writes the tag alone, with no length byte.
+                    // An entry whose value is null writes the tag and a zero length byte.
+                    Payload[offset++] = (byte)((item.Value != null) ? item.Value.Length : 0);
                     if (item.Value != null)
                     {
-                        Payload[offset++] = (byte)item.Value.Length;
                         Array.Copy(item.Value, 0, Payload, offset, item.Value.Length);
                         offset += item.Value.Length;
                     }
