@@ -190,13 +190,28 @@ namespace VeldaNix.SmartReader.Mk2Link
             {
                 if (running)
                 {
-                    // EndReceive overwrites this with the sender's address; the initial value only
-                    // satisfies the ref parameter.
-                    IPEndPoint endpoint = new IPEndPoint(IPAddress.Any, udpPort);
-                    byte[] buffer = udpListener.EndReceive(ar, ref endpoint);
-                    Logger.Debug(endpoint.Address.ToString() + ">" + BinConvert.ToHex(buffer));
+                    // An error while receiving or handling a datagram is traced and skipped, so the
+                    // receive is re-armed below.
+                    try
+                    {
+                        // EndReceive overwrites this with the sender's address; the initial value
+                        // only satisfies the ref parameter.
+                        IPEndPoint endpoint = new IPEndPoint(IPAddress.Any, udpPort);
+                        byte[] buffer = udpListener.EndReceive(ar, ref endpoint);
+                        Logger.Debug(endpoint.Address.ToString() + ">" + BinConvert.ToHex(buffer));
 
-                    HandleIncomingFrame(endpoint, buffer);
+                        HandleIncomingFrame(endpoint, buffer);
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                        // A receive still pending when Stop closed its client ends here; a client
+                        // started since then has its own receive.
+                        return;
+                    }
+                    catch (Exception ex)
+                    {
+                        Logger.Trace(ex.Message);
+                    }
 
                     // The receive is re-armed only after the current datagram has been handled, so
                     // handling runs one datagram at a time. Once Stop has closed the client,
