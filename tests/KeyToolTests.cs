@@ -28,6 +28,7 @@ namespace VeldaNix.Tests
             string output;
             Assert.Equal(0, ProgramRunner.Run(Tool, "--help", out output));
             Assert.Contains("Generate a key-pair", output);
+            Assert.Contains("-G -b <brand> -t <title> [-o <output file>]", output);
             Assert.Equal(0, ProgramRunner.Run(Tool, "--version", out output));
             Assert.Contains("nortavex-key-tool version 1.0.0", output);
             Assert.Equal(0, ProgramRunner.Run(Tool, "--selftest -v", out output));

@@ -46,8 +46,8 @@ namespace MasterKeyTool
             Console.WriteLine("Possible ACTIONs are: generate");
             Console.WriteLine();
             Console.WriteLine("Generate a key-pair");
-            Console.WriteLine("  nortavex-key-tool --generate <output file> --brand-id <brand> --title <title>");
-            Console.WriteLine("  nortavex-key-tool -G <output file> -b <brand> -t <title>");
+            Console.WriteLine("  nortavex-key-tool --generate --brand <brand> --title <title> [--output-file <output file>]");
+            Console.WriteLine("  nortavex-key-tool -G -b <brand> -t <title> [-o <output file>]");
             Console.WriteLine();
             Console.WriteLine("OPTIONS:");
             Console.WriteLine("  -y --overwrite");
