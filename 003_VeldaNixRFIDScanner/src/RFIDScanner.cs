@@ -413,7 +413,9 @@ namespace VeldaNix.RFIDScanner
                             ReportSize = hid.Capabilities.FeatureReportByteLength;
 
                             // The handle is kept open and is now owned by this instance; every
-                            // other probed handle is closed.
+                            // other probed handle is closed, and so is the one of an earlier Connect.
+                            if (hidHandle != null)
+                                hidHandle.Close();
                             hidHandle = deviceHandle;
                             hidObject = hid;
 
