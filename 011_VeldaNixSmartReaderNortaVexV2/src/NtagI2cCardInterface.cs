@@ -107,7 +107,8 @@ namespace VeldaNix.SmartReader.NortaVexV2
 			tagHeader[14] = 0x6D;
 			tagHeader[15] = 0x00;
 
-			// Block 0 is rewritten whole, so its first 12 bytes are the ones read at construction.
+			// Block 0 is rewritten whole: bytes 1 to 11 are the ones read at construction, and
+			// Write16 puts the chip's I2C address in byte 0, which reads back as 0x04.
 			if (!ntagI2c.Write16(0x00, tagHeader))
 			{
 				interaction = new Interaction(InteractionType.ProgrammingError, "Format NTAG I2C failed");
