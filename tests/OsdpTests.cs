@@ -1,3 +1,6 @@
+using System;
+using System.Diagnostics;
+using System.IO;
 using VeldaNix.LibCs;
 using VeldaNix.SmartReader.OSDP;
 using Xunit;
@@ -23,6 +26,34 @@ namespace VeldaNix.Tests
             Assert.Equal((byte)0x0E, back.MfgCode);
             wire[wire.Length - 1] ^= 0xFF;
             Assert.Null(OSDPFrame.Deserialize(wire));
+        }
+
+        // A frame cut short by the line timing out is no frame. The line is a pseudo-terminal that
+        // python opens; csharp reads it with the pty shim (README) and python then writes 10 of the
+        // 12 bytes the header declares.
+        [Fact]
+        public void SerialFrameCutShortIsNull()
+        {
+            string bin = AppDomain.CurrentDomain.BaseDirectory;
+            string shim = Path.Combine(Path.GetTempPath(), "osdp-tests-ptyfix.so");
+            Process.Start("gcc", "-shared -fPIC -o " + shim + " \"" + Path.Combine(bin, "..", "..", "stubs", "ptyfix", "ptyfix.c") + "\" -ldl").WaitForExit();
+            string script = Path.Combine(Path.GetTempPath(), "osdp-tests-line.py");
+            File.WriteAllText(script, @"import os, pty, subprocess, sys
+m, s = pty.openpty()
+read = 'var c = new VeldaNix.SmartReader.OSDP.OSDPCommSerial(""' + os.ttyname(s) + '"", 9600); print(c.Open()); print(c.ReceiveFrame(1000) == null);'
+p = subprocess.Popen(['csharp', '-r:' + os.path.join(sys.argv[1], 'VeldaNix.LibCs.dll'), '-r:' + os.path.join(sys.argv[1], 'VeldaNix.SmartReader.OSDP.dll'), '-e', read],
+                     env=dict(os.environ, LD_PRELOAD=sys.argv[2]), stdout=subprocess.PIPE, text=True)
+p.stdout.readline()
+os.write(m, bytes.fromhex('53800C00054000000000'))
+print(p.communicate()[0])
+");
+            var info = new ProcessStartInfo("python3", "\"" + script + "\" \"" + bin + "\" \"" + shim + "\"") { UseShellExecute = false, RedirectStandardOutput = true };
+            using (Process p = Process.Start(info))
+            {
+                string output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                Assert.Equal("True", output.Trim());
+            }
         }
     }
 }

@@ -103,6 +103,7 @@ namespace VeldaNix.SmartReader.OSDP {
                     }
                 }catch(Exception) {
                     /* Port timeout */
+                    wanted = 0;
                     break;
                 }
             }
