@@ -1,6 +1,10 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
 using VeldaNix.LibCs;
 using VeldaNix.SmartReader.OSDP;
 using Xunit;
@@ -53,6 +57,34 @@ print(p.communicate()[0])
                 string output = p.StandardOutput.ReadToEnd();
                 p.WaitForExit();
                 Assert.Equal("True", output.Trim());
+            }
+        }
+
+        // The simulator answers discovery, POLL and one test, then stays silent.
+        [Fact]
+        public async Task TestWithoutReplyTimesOutAndFails()
+        {
+            using (var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 1030)))
+            {
+                var simulator = new Thread(() => OsdpSimulator.Program.Serve(udp, 1029, 3));
+                simulator.Start();
+                var comm = new OSDPCommUDP();
+                comm.Open();
+                try
+                {
+                    var cp = new OSDPControlPanel(comm);
+                    cp.Discovery(0, 0);
+                    cp.SingleStep(0);
+                    Assert.True(cp.GetPeripheralDeviceAt(0).TestUplink(4));
+                    Assert.True(simulator.Join(10000));
+                    var again = Task.Run(() => cp.GetPeripheralDeviceAt(0).TestUplink(4));
+                    Assert.Same(again, await Task.WhenAny(again, Task.Delay(5000)));
+                    Assert.False(await again);
+                }
+                finally
+                {
+                    comm.Close();
+                }
             }
         }
     }

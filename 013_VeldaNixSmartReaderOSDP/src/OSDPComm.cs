@@ -179,9 +179,12 @@ namespace VeldaNix.SmartReader.OSDP {
             var buffer = new byte[1500];
             System.Net.EndPoint remote =
                     new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
-            // Blocks without a timeout; timeout_ms is ignored on this link, and calling before
-            // Open throws because sk is null.
-            var length = sk.ReceiveFrom(buffer, ref remote);
+            // Waits up to timeout_ms and returns null when nothing arrives; calling before Open
+            // throws because sk is null.
+            sk.ReceiveTimeout = timeout_ms;
+            int length;
+            try { length = sk.ReceiveFrom(buffer, ref remote); }
+            catch (System.Net.Sockets.SocketException) { return null; }
 
             return BinUtils.Copy(buffer, 0, length);
         }

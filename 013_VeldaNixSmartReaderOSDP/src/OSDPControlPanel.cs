@@ -254,6 +254,8 @@ namespace VeldaNix.SmartReader.OSDP
             // This performs one request/response exchange. The reply goes through
             // HandleUplinkBuffer so the device object sees it before it builds its next frame.
             var data = GetNextDownlinkBuffer(address);
+            if (data == null)
+                return;
             Logger.Debug("< " + BinConvert.ToHex(data));
 
             commInterface.SendFrame(data);
@@ -261,6 +263,9 @@ namespace VeldaNix.SmartReader.OSDP
             byte[] response = commInterface.ReceiveFrame(200);   // must accomodate the slowest PD 
             Logger.Debug("> " + BinConvert.ToHex(response));
 
+            // No reply within the timeout: nothing to hand to the device
+            if (response == null)
+                return;
             HandleUplinkBuffer(response);
         }
 

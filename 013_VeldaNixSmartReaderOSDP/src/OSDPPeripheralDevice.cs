@@ -382,6 +382,8 @@ namespace VeldaNix.SmartReader.OSDP
             }
 
             lastSentFrame = txFrame;
+            // Only a reply to this frame may be checked from now on
+            lastReceivedFrame = null;
 
             return txFrame;
         }
