@@ -60,6 +60,26 @@ print(p.communicate()[0])
             }
         }
 
+        // The first CHLNG goes unanswered (no device on the line yet): the handshake starts again.
+        [Fact]
+        public void SecureSessionOpensAfterAnUnansweredChallenge()
+        {
+            byte[] key = BinConvert.HexToBytes("303132333435363738393A3B3C3D3E3F");
+            var comm = new OSDPCommVirtual();
+            var cp = new OSDPControlPanel(comm);
+            cp.SetKey(0, key, false);
+            cp.DeclarePeripheralDevice(0, null, true);
+            cp.RequestSecureSession(0, 0);
+            cp.SingleStep(0);
+            Assert.Null(cp.GetPeripheralDeviceAt(0).LastReceivedFrame);
+            var pd = new OSDPVirtualPeripheralDevice(0, BinConvert.HexToBytes("00068E0000000000"));
+            pd.SetKey(0, key);
+            comm.AddVirtualPeripheralDevice(pd);
+            for (int i = 0; i < 4 && !cp.InSecureSession(0); i++)
+                cp.SingleStep(0);
+            Assert.True(cp.InSecureSession(0));
+        }
+
         // The simulator answers discovery, POLL and one test, then stays silent.
         [Fact]
         public async Task TestWithoutReplyTimesOutAndFails()

@@ -293,8 +293,11 @@ namespace VeldaNix.SmartReader.OSDP
                         break;
 
                     // A fresh secure channel is built on every open, including after an error, so
-                    // values from an earlier handshake are never reused.
+                    // values from an earlier handshake are never reused. A CHLNG or SCRYPT that got
+                    // no reply before this turn starts the handshake again.
                     case SecureSessionStatusE.OpenRequested:
+                    case SecureSessionStatusE.SentCHLNGWaitCCRYPT:
+                    case SecureSessionStatusE.SentSCRYPTWaitRMACI:
                         // I'm asked to open a secure session:
                         // - build a new instance of my secure channel
                         secureChannel = new OSDPSecureChannel(OSDPSecureChannel.SecureChannelRole.Controller);
