@@ -80,6 +80,14 @@ print(p.communicate()[0])
             Assert.True(cp.InSecureSession(0));
         }
 
+        [Fact]
+        public void CommandToAnUndeclaredAddressIsSent()
+        {
+            var cp = new OSDPControlPanel(new OSDPCommVirtual());
+            Assert.True(cp.SendId(0x7F));
+            Assert.True(cp.WriteRegister(0x7F, 0x0C, new byte[] { 0x05 }));
+        }
+
         // The simulator answers discovery, POLL and one test, then stays silent.
         [Fact]
         public async Task TestWithoutReplyTimesOutAndFails()

@@ -514,7 +514,7 @@ namespace VeldaNix.SmartReader.OSDP
         {
             byte[] datas = new byte[1];
             datas[0] = OSDP.Command_ID;
-            return SendCommand(GetPeripheralDeviceAt(addr), datas);
+            return SendCommand(GetPeripheralDeviceAt(addr) ?? new OSDPPeripheralDevice(this, addr, null), datas);
         }
 
         /// <summary>
@@ -533,7 +533,7 @@ namespace VeldaNix.SmartReader.OSDP
             datas.AddRange(OSDP.OUI);
             datas.Add((byte)MfgRepCmds.OSDP_MFGREP_CMD_RESET);
 
-            return SendCommand(GetPeripheralDeviceAt(addr), datas.ToArray());
+            return SendCommand(GetPeripheralDeviceAt(addr) ?? new OSDPPeripheralDevice(this, addr, null), datas.ToArray());
         }
 
         /// <summary>
@@ -550,7 +550,7 @@ namespace VeldaNix.SmartReader.OSDP
             datas.AddRange(OSDP.OUI);
             datas.Add((byte)MfgRepCmds.OSDP_MFGREP_CMD_CLEAR_REGISTERS);
 
-            return SendCommand(GetPeripheralDeviceAt(addr), datas.ToArray());
+            return SendCommand(GetPeripheralDeviceAt(addr) ?? new OSDPPeripheralDevice(this, addr, null), datas.ToArray());
         }
 
         /// <summary>
@@ -572,7 +572,7 @@ namespace VeldaNix.SmartReader.OSDP
             // null.
             datas.AddRange(data);
 
-            return SendCommand(GetPeripheralDeviceAt(addr), datas.ToArray());
+            return SendCommand(GetPeripheralDeviceAt(addr) ?? new OSDPPeripheralDevice(this, addr, null), datas.ToArray());
         }
 
         /// <summary>
@@ -594,7 +594,7 @@ namespace VeldaNix.SmartReader.OSDP
             if (data != null)
                 datas.AddRange(data);
 
-            return SendCommand(GetPeripheralDeviceAt(addr), datas.ToArray());
+            return SendCommand(GetPeripheralDeviceAt(addr) ?? new OSDPPeripheralDevice(this, addr, null), datas.ToArray());
         }
 
 
