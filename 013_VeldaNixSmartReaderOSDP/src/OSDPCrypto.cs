@@ -17,7 +17,7 @@ namespace VeldaNix.SmartReader.OSDP
             if (iv == null)
                 iv = new byte[16];
 
-            AesCryptoServiceProvider AES = new AesCryptoServiceProvider();
+            using AesCryptoServiceProvider AES = new AesCryptoServiceProvider();
             AES.BlockSize = 128;
             // The key length selects the AES variant: 16 bytes for AES-128 or 32 bytes for
             // AES-256.
@@ -28,7 +28,7 @@ namespace VeldaNix.SmartReader.OSDP
             // 32 bytes, and decryption returns all 32.
             AES.Padding = PaddingMode.Zeros; //PS: Do not use PKCS or you risk an erroneous padding!
             AES.Mode = CipherMode.CBC;
-            ICryptoTransform AesEncrypt = AES.CreateEncryptor(key, iv);
+            using ICryptoTransform AesEncrypt = AES.CreateEncryptor(key, iv);
 
             byte[] CypherText = AesEncrypt.TransformFinalBlock(PlainText, 0, PlainText.Length);
 
@@ -44,13 +44,13 @@ namespace VeldaNix.SmartReader.OSDP
             if (iv == null)
                 iv = new byte[16];
 
-            AesCryptoServiceProvider AES = new AesCryptoServiceProvider();
+            using AesCryptoServiceProvider AES = new AesCryptoServiceProvider();
             AES.BlockSize = 128;
             AES.Key = key;
             AES.IV = iv;
             AES.Padding = PaddingMode.Zeros; //PS: Do not use PKCS or you risk an erroneous padding!
             AES.Mode = CipherMode.CBC;
-            ICryptoTransform AesDecrypt = AES.CreateDecryptor(key, iv);
+            using ICryptoTransform AesDecrypt = AES.CreateDecryptor(key, iv);
 
             // The ciphertext length must be a multiple of 16 bytes.
             byte[] PlainText = AesDecrypt.TransformFinalBlock(CypherText, 0, CypherText.Length);
