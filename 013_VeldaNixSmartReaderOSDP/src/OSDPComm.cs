@@ -148,7 +148,7 @@ namespace VeldaNix.SmartReader.OSDP {
             sk = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);
             // ReuseAddress lets the fixed local port be bound again while an earlier socket still
             // holds it.
-            sk.SetSocketOption(System.Net.Sockets.SocketOptionLevel.IP, System.Net.Sockets.SocketOptionName.ReuseAddress, true);
+            sk.SetSocketOption(System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.ReuseAddress, true);
             sk.Bind(new System.Net.IPEndPoint(System.Net.IPAddress.Any, localPort));
 
             return true;
