@@ -163,18 +163,25 @@ namespace VeldaNix.SmartReader.OSDP
             OSDPCommUDP comm = new OSDPCommUDP();
             comm.Open();
 
-            OSDPControlPanel cp = new OSDPControlPanel(comm);
+            try
+            {
+                OSDPControlPanel cp = new OSDPControlPanel(comm);
 
-            cp.Discovery(0, 0);
-            cp.SingleStep(0); // POLL
-            if (!cp.GetPeripheralDeviceAt(0).TestUplink(TestLength))
-                throw new Exception("TestWithSimulator1 failed on TestUplink " + TestLength);
+                cp.Discovery(0, 0);
+                cp.SingleStep(0); // POLL
+                if (!cp.GetPeripheralDeviceAt(0).TestUplink(TestLength))
+                    throw new Exception("TestWithSimulator1 failed on TestUplink " + TestLength);
 
-            if (!cp.GetPeripheralDeviceAt(0).TestDownlink(TestLength))
-                throw new Exception("TestWithSimulator1 failed on TestDownlink " + TestLength);
+                if (!cp.GetPeripheralDeviceAt(0).TestDownlink(TestLength))
+                    throw new Exception("TestWithSimulator1 failed on TestDownlink " + TestLength);
 
-            if (!cp.GetPeripheralDeviceAt(0).TestExchange(TestLength, -1))
-                throw new Exception("TestWithSimulator1 failed on TestExchange " + TestLength);
+                if (!cp.GetPeripheralDeviceAt(0).TestExchange(TestLength, -1))
+                    throw new Exception("TestWithSimulator1 failed on TestExchange " + TestLength);
+            }
+            finally
+            {
+                comm.Close();
+            }
         }
 
         public static void TestWithSimulator2(int MaxTestLength = -1)
