@@ -165,7 +165,11 @@ namespace OsdpTool
                         break;
 
                     case optTestLength:
-                        testLength = Int32.Parse(arg);
+                        if (!Int32.TryParse(arg, out testLength))
+                        {
+                            Console.WriteLine("Invalid test length");
+                            return false;
+                        }
                         break;
 
                     // Returns at once, so any arguments after --version are never read and the "No
