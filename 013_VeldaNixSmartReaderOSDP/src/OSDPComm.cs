@@ -103,6 +103,7 @@ namespace VeldaNix.SmartReader.OSDP {
                     }
                 }catch(Exception) {
                     /* Port timeout */
+                    wanted = 0;
                     break;
                 }
             }
@@ -147,7 +148,7 @@ namespace VeldaNix.SmartReader.OSDP {
             sk = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Dgram, System.Net.Sockets.ProtocolType.Udp);
             // ReuseAddress lets the fixed local port be bound again while an earlier socket still
             // holds it.
-            sk.SetSocketOption(System.Net.Sockets.SocketOptionLevel.IP, System.Net.Sockets.SocketOptionName.ReuseAddress, true);
+            sk.SetSocketOption(System.Net.Sockets.SocketOptionLevel.Socket, System.Net.Sockets.SocketOptionName.ReuseAddress, true);
             sk.Bind(new System.Net.IPEndPoint(System.Net.IPAddress.Any, localPort));
 
             return true;
@@ -178,9 +179,12 @@ namespace VeldaNix.SmartReader.OSDP {
             var buffer = new byte[1500];
             System.Net.EndPoint remote =
                     new System.Net.IPEndPoint(System.Net.IPAddress.Any, 0);
-            // Blocks without a timeout; timeout_ms is ignored on this link, and calling before
-            // Open throws because sk is null.
-            var length = sk.ReceiveFrom(buffer, ref remote);
+            // Waits up to timeout_ms and returns null when nothing arrives; calling before Open
+            // throws because sk is null.
+            sk.ReceiveTimeout = timeout_ms;
+            int length;
+            try { length = sk.ReceiveFrom(buffer, ref remote); }
+            catch (System.Net.Sockets.SocketException) { return null; }
 
             return BinUtils.Copy(buffer, 0, length);
         }

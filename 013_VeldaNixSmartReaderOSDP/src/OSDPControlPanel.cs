@@ -254,6 +254,8 @@ namespace VeldaNix.SmartReader.OSDP
             // This performs one request/response exchange. The reply goes through
             // HandleUplinkBuffer so the device object sees it before it builds its next frame.
             var data = GetNextDownlinkBuffer(address);
+            if (data == null)
+                return;
             Logger.Debug("< " + BinConvert.ToHex(data));
 
             commInterface.SendFrame(data);
@@ -261,6 +263,9 @@ namespace VeldaNix.SmartReader.OSDP
             byte[] response = commInterface.ReceiveFrame(200);   // must accomodate the slowest PD 
             Logger.Debug("> " + BinConvert.ToHex(response));
 
+            // No reply within the timeout: nothing to hand to the device
+            if (response == null)
+                return;
             HandleUplinkBuffer(response);
         }
 
@@ -509,7 +514,7 @@ namespace VeldaNix.SmartReader.OSDP
         {
             byte[] datas = new byte[1];
             datas[0] = OSDP.Command_ID;
-            return SendCommand(GetPeripheralDeviceAt(addr), datas);
+            return SendCommand(GetPeripheralDeviceAt(addr) ?? new OSDPPeripheralDevice(this, addr, null), datas);
         }
 
         /// <summary>
@@ -528,7 +533,7 @@ namespace VeldaNix.SmartReader.OSDP
             datas.AddRange(OSDP.OUI);
             datas.Add((byte)MfgRepCmds.OSDP_MFGREP_CMD_RESET);
 
-            return SendCommand(GetPeripheralDeviceAt(addr), datas.ToArray());
+            return SendCommand(GetPeripheralDeviceAt(addr) ?? new OSDPPeripheralDevice(this, addr, null), datas.ToArray());
         }
 
         /// <summary>
@@ -545,7 +550,7 @@ namespace VeldaNix.SmartReader.OSDP
             datas.AddRange(OSDP.OUI);
             datas.Add((byte)MfgRepCmds.OSDP_MFGREP_CMD_CLEAR_REGISTERS);
 
-            return SendCommand(GetPeripheralDeviceAt(addr), datas.ToArray());
+            return SendCommand(GetPeripheralDeviceAt(addr) ?? new OSDPPeripheralDevice(this, addr, null), datas.ToArray());
         }
 
         /// <summary>
@@ -567,7 +572,7 @@ namespace VeldaNix.SmartReader.OSDP
             // null.
             datas.AddRange(data);
 
-            return SendCommand(GetPeripheralDeviceAt(addr), datas.ToArray());
+            return SendCommand(GetPeripheralDeviceAt(addr) ?? new OSDPPeripheralDevice(this, addr, null), datas.ToArray());
         }
 
         /// <summary>
@@ -589,7 +594,7 @@ namespace VeldaNix.SmartReader.OSDP
             if (data != null)
                 datas.AddRange(data);
 
-            return SendCommand(GetPeripheralDeviceAt(addr), datas.ToArray());
+            return SendCommand(GetPeripheralDeviceAt(addr) ?? new OSDPPeripheralDevice(this, addr, null), datas.ToArray());
         }
 
 
