@@ -265,4 +265,35 @@ public class MultiConfTests
         MultiConf.Program.SetLanguage();
         Assert.NotEqual("fr", Translation.Culture.Name);
     }
+
+    static FieldNumberControl NumberField(string register, Registers regs)
+    {
+        System.Xml.XmlDocument doc = new System.Xml.XmlDocument();
+        doc.LoadXml(register);
+        FieldNumberControl field = new FieldNumberControl();
+        field.Prepare(doc.DocumentElement.FirstChild, regs);
+        return field;
+    }
+
+    [Fact]
+    public void Number_HexFieldOverFourBytesShowsTheValue()
+    {
+        Registers regs = new Registers(null);
+        FieldNumberControl field = NumberField("<register id=\"10\" size=\"8\"><field type=\"number\"/></register>", regs);
+        Assert.Equal("00000000", Get<TextBox>(field, "eValue").Text);
+    }
+
+    [Fact]
+    public void Number_TypedDigitsStayAsTypedAndAreSaved()
+    {
+        Registers regs = new Registers(null);
+        regs.SetWritable(true);
+        FieldNumberControl field = NumberField("<register id=\"0D\" size=\"2\"><field type=\"number\"/></register>", regs);
+        TextBox box = Get<TextBox>(field, "eValue");
+        box.Text = "1";
+        Assert.Equal("1", box.Text);
+        box.Text = "12";
+        Assert.Equal("12", box.Text);
+        Assert.Equal(0x12u, regs[0x0D].GetUInt32(null));
+    }
 }

@@ -155,8 +155,9 @@ namespace MultiConf.Controls
             }
             else
             {
-                // Two hex digits per byte, e.g. 2 bytes allows 4 characters.
-                eValue.MaxLength = 2 * lengthBytes;
+                // Two hex digits per byte, e.g. 2 bytes allows 4 characters, and at most the
+                // eight digits of the uint value.
+                eValue.MaxLength = 2 * Math.Min(lengthBytes, sizeof(uint));
                 string hex = readValue.ToHex();
                 // The offset 8 expects the hex text of a uint to be eight digits long. Only the
                 // last MaxLength digits are kept, e.g. 0x000000AB over 2 bytes shows "00AB".
@@ -222,11 +223,10 @@ namespace MultiConf.Controls
                 newValue = MaxValue;
             }
 
-            // On sauvegarde
+            // On sauvegarde; the text being typed stays as it is until the box is left
             if (newValue != currentValue)
             {
                 register.DoWriteValueMask(bitmap, newValue);
-                RenderValue();
             }
 
             return true;
@@ -301,6 +301,12 @@ namespace MultiConf.Controls
                 {
                     e.Cancel = true;
                 }
+            }
+
+            // A valid text is shown again as saved, padded and limited to the field.
+            if (!e.Cancel)
+            {
+                RenderValue();
             }
         }
     }
