@@ -143,8 +143,8 @@ namespace MultiConf
             }
             else
             {
-                // Hex text is limited to two digits per byte.
-                eValue.MaxLength = 2 * lengthBytes;
+                // Hex text is limited to two digits per byte, and to the eight digits of a uint.
+                eValue.MaxLength = 2 * Math.Min(lengthBytes, 4);
 
                 string txt = BinConvert.ToHex(value);
                 // ToHex of a uint is assumed here to give 8 digits; keeping the last 2 *
@@ -162,30 +162,25 @@ namespace MultiConf
             uint value = register.GetUInt32(bitmap);
             uint newValue = 0;
 
-            if (rbDecimal.Checked)
+            // Transform the content of the EditBox to a value
+            try
             {
-                // Transform the content of the EditBox to a value
-                UInt32.TryParse(eValue.Text, out newValue);
-            }
-            else
-            {
-                // Transform the content of the EditBox to a value
-                try
-                {
+                if (rbDecimal.Checked)
+                    newValue = UInt32.Parse(eValue.Text);
+                else
                     newValue = BinConvert.ParseHexUInt32(eValue.Text);
-                }
-                catch (Exception Ex)
+            }
+            catch (Exception Ex)
+            {
+                // While typing, a bad or empty text is not saved; only on Leave is the error
+                // shown and focus returned.
+                if (!whileKeyUp)
                 {
-                    // While typing, a bad hex string is silently ignored and newValue stays 0;
-                    // only on Leave is the error shown and focus returned.
-                    if (!whileKeyUp)
-                    {
-                        System.Windows.Forms.MessageBox.Show(this, string.Format(Translations.ProblemWhileValidatingContent, Ex.Message));
+                    System.Windows.Forms.MessageBox.Show(this, string.Format(Translations.ProblemWhileValidatingContent, Ex.Message));
 
-                        eValue.Focus();
-                        return;
-                    }
+                    eValue.Focus();
                 }
+                return;
             }
 
             // Clamping to [MinValue, MaxValue] happens before comparing, so out-of-range input is
