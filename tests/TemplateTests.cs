@@ -167,4 +167,36 @@ public class TemplateTests
             Assert.Equal(new byte[] { 0x03 }, d.TemplateGet(regs, template, 1, ident));
         }
     }
+
+    static Iwm2Defines LoadedDefines()
+    {
+        Iwm2Defines d = new Iwm2Defines();
+        string err;
+        Assert.True(d.LoadFromFile(TemplatesFile(), out err), err);
+        return d;
+    }
+
+    /// <summary>
+    /// Authentication records of a DESFire data template (parameter 5) are shown and saved back
+    /// unchanged: a single DES key on 9 (all firmwares) or 10 bytes (EV0 1.69), an AES key with
+    /// diversification (bit 5).
+    /// </summary>
+    [Fact]
+    public void DesfireAuth_RecordsRenderAndSaveUnchanged()
+    {
+        Iwm2Defines d = LoadedDefines();
+        byte[] des = { 0x10, 0x21, 0x32, 0x43, 0x54, 0x65, 0x76, 0x87 };
+        byte[] aes = Enumerable.Range(0xA0, 16).Select(i => (byte)i).ToArray();
+        foreach (byte[] aut in new[] { new byte[] { 0x02 }.Concat(des).ToArray(),
+                                       new byte[] { 0x43, 0x01 }.Concat(des).ToArray(),
+                                       new byte[] { 0xE4, 0x03 }.Concat(aes).ToArray() })
+        {
+            Registers regs = NewRegisters();
+            d.TemplateSet(regs, 2, 0, 0x31);
+            d.TemplateSet(regs, 2, 5, aut);
+            d.TemplateSet(regs, 2, 6, new byte[] { 0x12, 0x34 });
+            ShowTemplate(d, 2, regs).SaveValue();
+            Assert.Equal(aut, d.TemplateGet(regs, 2, 5, null));
+        }
+    }
 }

@@ -119,8 +119,8 @@ namespace MultiConf.Controls
 				}
 
 				// The length selects the layout. 9 or 17 bytes: one header byte, then an 8- or
-				// 16-byte key from offset 1. 18 or 26 bytes: two header bytes, then a 16- or
-				// 24-byte key from offset 2. 2 to 4 bytes: no key in the template at all.
+				// 16-byte key from offset 1. 10, 18 or 26 bytes: two header bytes, then an 8-, 16-
+				// or 24-byte key from offset 2. 2 to 4 bytes: no key in the template at all.
 				switch(target.Length)
 				{
 					case 2:
@@ -142,6 +142,7 @@ namespace MultiConf.Controls
 						keyStart = 1;
 						AuthMode = AuthModeE.EV0_DES_3DES2K_All_Firmwares;
 						break;
+					case 10:
 					case 18:
 						keySize = 16;
 						keyStart = 2;
@@ -216,7 +217,12 @@ namespace MultiConf.Controls
 				{
 					Logger.Debug("DesfireAuth:Reading the key from the template");
 					byte[] key = new byte[keySize];
-					Array.ConstrainedCopy(target, keyStart, key, 0, keySize);
+					// A single DES key is stored on its 8 bytes: as a 16-byte key both halves are
+					// these 8 bytes.
+					int stored = Math.Min(keySize, target.Length - keyStart);
+					Array.ConstrainedCopy(target, keyStart, key, 0, stored);
+					if (stored == 8)
+						Array.Copy(key, 0, key, 8, 8);
 					Logger.Debug("Desfire:KeyValue={0}", BinConvert.ToHex(key));
 					eKeyValue.MaxLength = keySize * 2;
 					eKeyValue.Text = BinConvert.ToHex(key);
@@ -447,7 +453,7 @@ namespace MultiConf.Controls
 							aut[0] <<= 6;
 							aut[0] |= keyNo;
 							if (cbKeyDiversification.Checked)
-								aut[0] |= 0x10;
+								aut[0] |= 0x20;
 							aut[1] = (byte)0x03;
 
 							break;
