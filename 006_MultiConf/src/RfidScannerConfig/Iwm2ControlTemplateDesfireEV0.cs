@@ -152,10 +152,10 @@ namespace RfidScannerConfig
             byte algoIndex = 0;
             switch (AUT.Length)
             {
-                // The record length alone selects the layout: 17 bytes is the mode byte plus a
-                // 16-byte key, 18 is mode byte, algorithm byte and 16-byte key, 26 is mode byte,
-                // algorithm byte and 24-byte key. An unknown length falls to the default and shows
-                // no authentication.
+                // The record length alone selects the layout: 9 or 17 bytes is the mode byte plus
+                // an 8-byte (single DES) or 16-byte key, 10 or 18 is mode byte, algorithm byte and
+                // 8- or 16-byte key, 26 is mode byte, algorithm byte and 24-byte key. An unknown
+                // length falls to the default and shows no authentication.
                 case 9://EV1 - DES/3DES2K 1 byte IV AES 1 byte IV
                 {
                     keySize = 16;
@@ -170,6 +170,7 @@ namespace RfidScannerConfig
                     algoIndex = 1;
                     break;
                 }
+                case 10:
                 case 18://EV1 - DES/3DES2K/AES 16 bytes IV
                 {
                     byte[] aut = AUT;
@@ -221,7 +222,11 @@ namespace RfidScannerConfig
             if(keySize > 0)
             {
                 byte[] key = new byte[keySize];
-                System.Array.ConstrainedCopy(AUT, keyStartOffset, key, 0, keySize);
+                // A single DES key is stored on its 8 bytes: both halves of the 16-byte key
+                int stored = Math.Min(keySize, AUT.Length - keyStartOffset);
+                System.Array.ConstrainedCopy(AUT, keyStartOffset, key, 0, stored);
+                if (stored == 8)
+                    System.Array.Copy(key, 0, key, 8, 8);
                 eKeyValue.Text = BinConvert.ToHex(key);
                 eKeyValue.MaxLength = keySize * 2;
                 cbAuthMode.SelectedIndex = algoIndex;
