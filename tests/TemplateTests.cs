@@ -199,4 +199,17 @@ public class TemplateTests
             Assert.Equal(aut, d.TemplateGet(regs, 2, 5, null));
         }
     }
+
+    [Fact]
+    public void MifarePlus_KeyBIsShownAndSavedBack()
+    {
+        Iwm2Defines d = LoadedDefines();
+        Registers regs = NewRegisters();
+        byte[] rb = new byte[] { 0x83 }.Concat(Enumerable.Range(0, 16).Select(i => (byte)i)).ToArray();
+        d.TemplateSet(regs, 3, 0, 0x41);
+        d.TemplateSet(regs, 3, 5, rb);
+        ShowTemplate(d, 3, regs).SaveValue();
+        Assert.Equal(rb, d.TemplateGet(regs, 3, 5, null));
+    }
+
 }

@@ -73,6 +73,9 @@ namespace MultiConf.Controls
             // bytes 1 to 16 hold the AES key. Any other length leaves the screen as it was.
             if ((null != rb) && (17 == rb.Length))
             {
+                // Bit 7 set means key B, as saved below.
+                rbKeyB.Checked = ((rb[0] & 0x80) != 0);
+                rbKeyA.Checked = !rbKeyB.Checked;
                 setReadModeListIndex(rb[0]);
                 tbAESKey.Text = BinConvert.ToHex(rb, 1, 16);
             }
