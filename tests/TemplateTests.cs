@@ -212,4 +212,18 @@ public class TemplateTests
         Assert.Equal(rb, d.TemplateGet(regs, 3, 5, null));
     }
 
+    [Fact]
+    public void OrangeNfc_RetailChosenOverOfficeStaysRetail()
+    {
+        Iwm2Defines d = LoadedDefines();
+        Registers regs = NewRegisters();
+        d.TemplateSet(regs, 3, 0, 0x61);
+        d.TemplateSet(regs, 3, 3, new byte[] { 0x00, 0x02, 0x00 });
+        d.TemplateSet(regs, 3, 5, new byte[] { 0xA1, 0xA2, 0xA3 });
+        Control editor = ShowTemplate(d, 3, regs);
+        ((RadioButton)editor.Controls.Find("rbTypeRetail", true).Single()).PerformClick();
+        editor.Controls.Find("eID", true).Single().Text = "01020304";
+        ((Iwm2ControlAbstract)editor).SaveValue();
+        Assert.True(((RadioButton)ShowTemplate(d, 3, regs).Controls.Find("rbTypeRetail", true).Single()).Checked);
+    }
 }

@@ -364,9 +364,12 @@ namespace MultiConf.Controls
             retail_value[5] = (byte)eByteOffset.Value;
 			retail_value[6] = (byte)eShitBits.Value;
 
-            // Entry 0x01 is cleared in both modes before entry 0x03 is written.
+            // Entry 0x01 is cleared in both modes before entry 0x03 is written. The office
+            // entries 0x05 to 0x07 are cleared too, since an entry 0x05 reads back as office.
             defines.TemplateClear(registers, template, 0x01);
             defines.TemplateSet(registers, template, 0x03, retail_value);
+            for (byte i = 0x05; i <= 0x07; i++)
+                defines.TemplateClear(registers, template, i);
         }
 
         public void saveValuesFromOfficeTemplate()
