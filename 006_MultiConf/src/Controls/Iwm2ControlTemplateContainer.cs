@@ -328,6 +328,8 @@ namespace MultiConf.Controls
 
                 // The control that cover the body of the Template Acceptance parameter
                 CreateTemplateAcceptanceControl(type);
+
+                this.ResumeLayout();
             }
             else
             {
