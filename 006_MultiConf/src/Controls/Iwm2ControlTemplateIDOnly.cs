@@ -150,9 +150,8 @@ namespace MultiConf.Controls
                 _step4 |= 0x02;
             }
 
-            // The writes are in parameter order. If one throws, the exception is swallowed and the
-            // later parameters keep their previous values, while the earlier ones are already
-            // written.
+            // The writes are in parameter order. If one throws, the error is shown and the later
+            // parameters keep their previous values, while the earlier ones are already written.
             try
             {
                 this.defines.TemplateSet(this.registers, this.template, 1, _step1);
@@ -163,8 +162,9 @@ namespace MultiConf.Controls
                 this.defines.TemplateSet(this.registers, this.template, 3, (byte)this.cbOffset.SelectedIndex);
                 this.defines.TemplateSet(this.registers, this.template, 4, _step4);
             }
-            catch (Exception)
+            catch (Exception E)
             {
+                MessageBox.Show(this, T._("An exception has occured: {0}", E.Message));
             }
         }
 

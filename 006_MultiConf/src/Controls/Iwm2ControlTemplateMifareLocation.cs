@@ -130,13 +130,14 @@ namespace MultiConf.Controls
 			decimal oA = eBitOffset.Value;
 			value[4] = (byte)oA;
 
-			// Any failure while writing is swallowed, so an edit is lost without notice.
+			// A failure while writing is shown, so an edit is not lost without notice.
 			try
 			{
 				defines.TemplateSet(registers, template, TemplateTag, value);
 			}
-			catch (Exception)
+			catch (Exception E)
 			{
+				MessageBox.Show(this, T._("An exception has occured: {0}", E.Message));
 			}
 		}
 
