@@ -98,6 +98,8 @@ public class MultiConfTests
         Assert.False(new ProjectFile(conf, null).LoadFromFile(Project("bad1.multiconf", "[general]\nproduct=demo-reader\n[raw]\n0C=01=02\n"), out msg));
         Assert.Contains("line 3", msg); // lines count from 0
         Assert.False(new ProjectFile(conf, null).LoadFromFile(Project("bad3.multiconf", "[general]\nproduct=nothing\n"), out msg));
+        Assert.False(new ProjectFile(conf, null).LoadFromFile(Project("bad4.multiconf", "[general]\nproduct=demo-reader\n[raw]\n0C\n"), out msg));
+        Assert.Contains("line 3", msg);
     }
 
     [Fact]
@@ -264,5 +266,71 @@ public class MultiConfTests
         Preferences.SetProgramLanguage("");
         MultiConf.Program.SetLanguage();
         Assert.NotEqual("fr", Translation.Culture.Name);
+    }
+
+    [Fact]
+    public void Tree_NodeFlagsReachItsChildrenOnlyAndPickItsIcon()
+    {
+        string regs = Conf("flags-test-registers.xml");
+        File.WriteAllText(regs, "<veldanix-multiconf-registers><tree><node title=\"Kept\" keep=\"true\"><register id=\"20\" size=\"1\" default=\"01\"/></node>"
+            + "<node title=\"Plain\"><register id=\"21\" size=\"1\" default=\"01\"/></node></tree></veldanix-multiconf-registers>");
+        string products = Project("flags-products.xml", "<sprincard-multiconf-products name=\"T\" version=\"1.0.0\" single=\"true\"><product id=\"flags\" title=\"Flags\">"
+            + "<mode value=\"pcsc\"/><config type=\"registers\" title=\"Settings\" file=\"flags-test-registers.xml\"/></product></sprincard-multiconf-products>");
+        try
+        {
+            ProjectFile project = new ProjectFile(new MainConfiguration(products), null);
+            TreeView tree = new TreeView();
+            string msg;
+            Assert.True(project.LoadFromFile(Project("flags.multiconf", "[general]\nproduct=flags\n"), out msg), msg);
+            Assert.True(project.CreateConfigurationTree(tree, out msg), msg);
+            Assert.Equal(Register.RegisterWriteState.Keep, project.Registers[0x20].WriteState);
+            Assert.Equal(Register.RegisterWriteState.EraseDefault, project.Registers[0x21].WriteState);
+            Assert.Equal((int)ProjectFile.TreeImages.GroupPreserved, Node(tree, "Kept").ImageIndex);
+            Assert.Equal((int)ProjectFile.TreeImages.GroupDefault, Node(tree, "Plain").ImageIndex);
+        }
+        finally
+        {
+            File.Delete(regs);
+        }
+    }
+
+    [Fact]
+    public void Tree_HiddenTopLevelNodeIsShownAgain()
+    {
+        TreeView tree = new TreeView();
+        tree.Nodes.Add("First");
+        tree.Nodes.Add("Second");
+        HiddenNodes hidden = new HiddenNodes();
+        hidden.HideNode("Second", tree, tree.Nodes);
+        Assert.Null(Node(tree, "Second"));
+        hidden.ShowHiddenNode(hidden.getNodeFromTitle("Second"));
+        Assert.Equal(1, Node(tree, "Second").Index);
+    }
+
+    [Fact]
+    public void Open_AnotherProjectOnTheSameInstanceTakesNothingFromTheOneBefore()
+    {
+        ProjectFile project = new ProjectFile(new MainConfiguration(Conf("multiconf-products-nortavex.xml")), null);
+        string msg;
+        Assert.True(project.LoadFromFile(Project("keys1.multiconf", "[general]\nproduct=demo-card-v1\n[keys]\nauth=00112233445566778899AABBCCDDEEFF\n"), out msg), msg);
+        Assert.True(project.LoadFromFile(Project("keys2.multiconf", "[raw]\n0C=05\n"), out msg), msg);
+        Assert.Null(project.CustomAuthKey);
+        // no product in the second file
+        Assert.False(project.CreateConfigurationTree(new TreeView(), out msg));
+    }
+
+    [Fact]
+    public void Archive_FileInAFolderWithNoEntryOfItsOwnIsExtracted()
+    {
+        string zip = Path.Combine(Dir, "nested.zip"), output = Path.Combine(Dir, "nested");
+        System.Diagnostics.Process.Start("python3", "-c \"import zipfile; z = zipfile.ZipFile('" + zip + "', 'w'); z.writestr('icons/a.txt', 'a'); z.close()\"").WaitForExit();
+        // an error box is closed after a while
+        Timer close = new Timer { Interval = 3000 };
+        close.Tick += (s, e) => Application.OpenForms.Cast<Form>().ToList().ForEach(f => f.Close());
+        close.Start();
+        object extracted = typeof(ProjectFile).Assembly.GetType("MultiConf.Classes.MultiConfUtils").GetMethod("ExtractZipToDirectoryEx").Invoke(null, new object[] { zip, output });
+        close.Stop();
+        Assert.True((bool)extracted);
+        Assert.Equal("a", File.ReadAllText(Path.Combine(output, "icons", "a.txt")));
     }
 }

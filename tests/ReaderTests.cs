@@ -293,4 +293,18 @@ public class ReaderTests
             File.Delete("/dev/ttyUSB98");
         }
     }
+
+    /// <summary>A soft reset closes the channel; the next register call connects again.</summary>
+    [Fact]
+    public void PcscConnectsAgainAfterASoftReset()
+    {
+        string[] readers = VeldaNix.PCSC.SCARD.Readers;
+        if (readers == null || !readers.Contains("VeldaNix Sim SpringCore 00 00"))
+            Process.Start("bash", "\"" + Path.Combine(Root, "stubs", "PcscReader", "start-pcscd.sh") + "\"").WaitForExit();
+        Reader reader = Reader.Create(ProjectFile.Mode.PCSC, "VeldaNix Sim SpringCore 00 00");
+        Assert.True(reader.Connect());
+        Assert.True(reader.SoftReset());
+        Assert.True(reader.WriteRegister2(0x62, new byte[] { 0x0A, 0x0B }));
+        reader.Disconnect();
+    }
 }

@@ -120,4 +120,20 @@ public class UpdateTests
             Stop();
         }
     }
+
+    /// <summary>With a program and a configuration update, the link names both.</summary>
+    [Fact]
+    public void ProgramUpdateLinkNamesBothUpdates()
+    {
+        Directory.CreateDirectory(Dir);
+        string versions = Path.Combine(Dir, "versions.xml");
+        File.WriteAllText(versions, "<multiconf><versions><appversion version=\"99.0\"/><confversion version=\"99.0\"/></versions></multiconf>");
+        using (ToolStrip strip = new ToolStrip())
+        {
+            strip.Items.Add(new ToolStripLabel { Name = "linkUpdate" });
+            Assert.NotEqual(IntPtr.Zero, strip.Handle);
+            new MultiConf.Classes.ProgramUpdate(versions, "1.0", "1.0", (canShow, file) => { }).getUpdateInformation(strip);
+            Assert.StartsWith("Updated MultiConf program version", strip.Items["linkUpdate"].Text);
+        }
+    }
 }
