@@ -160,13 +160,13 @@ namespace MultiConf.Classes
                         case Register.RegisterWriteState.Protect:
                         case Register.RegisterWriteState.Keep:
                             is_valid = true;
-                            is_kept = false;
+                            is_erased = false;
                             is_protected = false;
                             break;
                         case Register.RegisterWriteState.EraseDefault:
                         case Register.RegisterWriteState.WriteDefault:
                             is_valid = true;
-                            is_erased = false;
+                            is_kept = false;
                             is_protected = false;
                             break;
                         case Register.RegisterWriteState.WriteValue:
@@ -300,15 +300,17 @@ namespace MultiConf.Classes
                         // store XmlNode in the tag of the TreeNode (coupling between xml file and tree view)
                         tnNode.Tag = n;
 
-                        // Updates the local copies, so flags set on this node also apply to the
-                        // nodes that follow it at the same level.
-                        UpdateFlags(xmlNode, ref keepFlag, ref protectFlag);
+                        // Node-level flags are copied so they reach this node's children only,
+                        // not the nodes that follow it at the same level.
+                        bool nodeKeep = keepFlag;
+                        bool nodeProtect = protectFlag;
+                        UpdateFlags(xmlNode, ref nodeKeep, ref nodeProtect);
 
                         if (xmlNode.HasChildNodes)
                         {
                             // The recursion runs before tnNode is attached, so the subtree is
                             // complete when it is added.
-                            AddNodesToTree(xmlNode, rootNode, tnNode, registers, keepFlag, protectFlag);
+                            AddNodesToTree(xmlNode, rootNode, tnNode, registers, nodeKeep, nodeProtect);
                         }
 
                         // Add TreeNode in the TreeView hierarchy
