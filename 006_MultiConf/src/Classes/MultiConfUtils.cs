@@ -154,7 +154,9 @@ namespace MultiConf.Classes
                         // Else extract the file
                         try {
                             // Existing files are overwritten. The first failure stops extraction
-                            // and leaves earlier files in place.
+                            // and leaves earlier files in place. A file's folder may have no entry
+                            // of its own, so it is created here.
+                            Directory.CreateDirectory(Path.GetDirectoryName(destination));
                             System.IO.Compression.ZipFileExtensions.ExtractToFile(entry, destination, true);
                         } catch (Exception e) {
                             ShowError("Error: " + e.Message, "Error", MessageBoxIcon.Error);
