@@ -135,9 +135,9 @@ namespace MultiConf.Classes
                     break;
             }
 
-            // The channel is closed but connected stays true, so the next register call skips
-            // Connect on a closed channel.
+            // The channel is closed, so the next register call connects again.
             channel.Disconnect();
+            connected = false;
 
             // A null answer counts as success, since the reader may reset before replying; Unknown
             // and SpringProxMaybe also land here and report success.
