@@ -113,7 +113,8 @@ namespace MultiConf.Classes
             Logger.Trace("   [receiving]");
             string data = e.Data;
             Logger.Trace(data);
-            telnet_data.Add(data);
+            lock (telnet_data)
+                telnet_data.Add(data);
         }
 
         /*
@@ -278,9 +279,12 @@ namespace MultiConf.Classes
                         response = "";
                     }
                     // telnet_data is filled by the receive callback and drained here; the two
-                    // share the list with no lock.
-                    response += telnet_data[0];
-                    telnet_data.RemoveAt(0);
+                    // share the list under its lock.
+                    lock (telnet_data)
+                    {
+                        response += telnet_data[0];
+                        telnet_data.RemoveAt(0);
+                    }
                     if (prompt1 != null && response.Contains(prompt1))
                     {
                         Logger.Trace(">> " + response);
@@ -318,8 +322,11 @@ namespace MultiConf.Classes
                     {
                         response = "";
                     }
-                    response += telnet_data[0];
-                    telnet_data.RemoveAt(0);
+                    lock (telnet_data)
+                    {
+                        response += telnet_data[0];
+                        telnet_data.RemoveAt(0);
+                    }
                     if (prompt != null && response.Contains(prompt))
                     {
                         Logger.Trace(">> " + response);
