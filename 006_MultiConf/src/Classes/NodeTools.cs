@@ -19,6 +19,8 @@ namespace MultiConf.Classes
     public class HiddenNodes
     {
         List<HiddenNode> hiddenNodes = new List<HiddenNode>();
+        // The view of the last HideNode; top-level nodes go back into its Nodes
+        TreeView treeView;
 
         public HiddenNodes()
         {
@@ -75,14 +77,15 @@ namespace MultiConf.Classes
 
         public void ShowHiddenNode(HiddenNode hiddenNode)
         {
-            // Needs a non-null Parent. HideNode stores null for top-level nodes.
-            hiddenNode.Parent.Nodes.Insert(hiddenNode.Index, hiddenNode.Node);
+            // HideNode stores a null Parent for top-level nodes, which go back into the view.
+            (hiddenNode.Parent != null ? hiddenNode.Parent.Nodes : treeView.Nodes).Insert(hiddenNode.Index, hiddenNode.Node);
             Remove(hiddenNode);
             return;
         }
 
         public void HideNode(string nodeTitle, TreeView treeview, TreeNodeCollection nodes)
         {
+            treeView = treeview;
             foreach(TreeNode node in nodes)
             {
                 // Matching here is exact and case-sensitive, unlike HasNode.
