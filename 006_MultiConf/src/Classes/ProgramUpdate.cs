@@ -141,7 +141,7 @@ namespace MultiConf.Classes
                 }
             }
             // This text and the one set below go into the same link. When both updates exist, the
-            // data text is written last and is the one that remains.
+            // data text is written last, after the program text and "also".
             if (IsThereProgramUpdate)
             {
                 toolStrip.Invoke((MethodInvoker)delegate
@@ -154,12 +154,12 @@ namespace MultiConf.Classes
                 String also = "";
                 if (IsThereProgramUpdate)
                 {
-                    also = Translations.Also + " ";
+                    also = Translations.UpdatedProgramVersion + Translations.Also + " ";
                 }
 
                 toolStrip.Invoke((MethodInvoker)delegate
                 {
-                    ts.Items["linkUpdate"].Text = Translations.UpdateDataVersion;
+                    ts.Items["linkUpdate"].Text = also + Translations.UpdateDataVersion;
                 });
             }
         }
