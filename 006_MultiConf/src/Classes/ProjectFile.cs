@@ -338,6 +338,13 @@ namespace MultiConf.Classes
 
 			supportedModes = new List<Mode>();
 			options = new Dictionary<string, string>();			
+
+			// The product, keys and erase-all flag of a project loaded before go too
+			productID = null;
+			productXmlNode = null;
+			isEraseAll = false;
+			authKey = null;
+			signKey = null;
         }
 
         ////////////////////////////////////////////////////////////////////////////////////
@@ -979,6 +986,9 @@ namespace MultiConf.Classes
 					case Register.RegisterWriteState.DontCare:
 					case Register.RegisterWriteState.Protect:
 						file.Erase("raw", key);
+						// A protected register goes back to the [keep] section, which holds 01 to FE
+						if (registers[addr].WriteState == Register.RegisterWriteState.Protect && addr > 0)
+							file.WriteString("keep", key, "");
 						break;
 
 					case Register.RegisterWriteState.Keep:
@@ -1130,6 +1140,12 @@ namespace MultiConf.Classes
                     }
                     else
                     {
+                        // Only the [keep] section takes a name without a value
+                        if (!section.Trim().Equals("keep"))
+                        {
+                            ErrorMsg = String.Format(T._("Syntax error in file {0}, line {1}: expected a 'field=value' pattern"), fileName, ln);
+                            return false;
+                        }
                         if (!DecodeConfigurationEntry(section, line, null, out ErrorMsg))
                         {
                             Logger.Trace("ProjectFile:LoadFromFile(" + fileName + "): invalid enum on line " + ln);
