@@ -90,6 +90,8 @@ namespace MultiConf.Classes
                 return EraseRegister1(ident);
             }
 
+            // A written register makes the configuration no longer empty
+            isConfigEmpty = false;
             if (!controlPanel.WriteRegister(peripheralDeviceAddr, ident, value))
                 return false;
 
@@ -102,7 +104,8 @@ namespace MultiConf.Classes
         }
 
         /// <summary>
-        /// After clearing everything, isConfigEmpty makes later single-register erases no-ops.
+        /// After clearing everything, isConfigEmpty makes later single-register erases no-ops
+        /// until a register is written.
         /// </summary>
         public bool EraseAllRegisters(byte addr)
         {
@@ -113,9 +116,9 @@ namespace MultiConf.Classes
             if (response == null)
                 return false;
 
-            // The flag is set once a reply arrives, even if that reply is not an ACK.
-            isConfigEmpty = true;
-            return ResponseIsAck(response);
+            // The flag is set only when the device acknowledges the clear.
+            isConfigEmpty = ResponseIsAck(response);
+            return isConfigEmpty;
         }
 
         public override bool EraseRegister1(byte ident)
