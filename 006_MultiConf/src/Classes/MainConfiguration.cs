@@ -206,6 +206,12 @@ namespace MultiConf.Classes
         public void LoadProductIcon(String productID, PictureBox pictureBox)
         {
             pictureBox.Hide();
+            // The picture of the product shown before is released with its file
+            if (pictureBox.Image != null)
+            {
+                pictureBox.Image.Dispose();
+                pictureBox.Image = null;
+            }
             try
             {
                 XmlNode productNode = FindProductNode(productID);
@@ -257,8 +263,10 @@ namespace MultiConf.Classes
                 if (File.Exists(appPath))
                 {
                     // The image is stored under the icon filename, so a missing icon still gets
-                    // its own key pointing at the default image.
-                    listView.LargeImageList.Images.Add(strIconFilename, System.Drawing.Image.FromFile(appPath));
+                    // its own key pointing at the default image. The list keeps a copy, and the
+                    // image read from the file is released with its file.
+                    using (System.Drawing.Image image = System.Drawing.Image.FromFile(appPath))
+                        listView.LargeImageList.Images.Add(strIconFilename, new System.Drawing.Bitmap(image));
                     lviLeaf.ImageKey = strIconFilename;
                 }
                 else
@@ -266,7 +274,8 @@ namespace MultiConf.Classes
                     appPath = Path.Combine(AppUtils.BaseDirectory, "icons", "default.png");
                     if (File.Exists(appPath))
                     {
-                        listView.LargeImageList.Images.Add(strIconFilename, System.Drawing.Image.FromFile(appPath));
+                        using (System.Drawing.Image image = System.Drawing.Image.FromFile(appPath))
+                            listView.LargeImageList.Images.Add(strIconFilename, new System.Drawing.Bitmap(image));
                         lviLeaf.ImageKey = strIconFilename;
                     }
                 }
