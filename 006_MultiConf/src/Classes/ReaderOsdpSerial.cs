@@ -232,8 +232,8 @@ namespace MultiConf.Classes
 
                 /* We greet the reader */
 
-                // No reply (or a bad one) makes SingleStep throw: the reader is absent at this
-                // baud rate.
+                // No reply leaves no frame and a bad one makes SingleStep throw: either way the
+                // reader is absent at this baud rate.
                 uint version;
                 try
                 {
