@@ -268,9 +268,11 @@ namespace MultiConf.Forms
             bleAdapter = BLE.WindowsAdapter.Instance;
 
             // A failed Open closes and drops the adapter so the next refresh starts from the
-            // shared instance again; the form stays disabled in this case.
+            // shared instance again; the form is enabled again in this case.
             if (!bleAdapter.Open())
             {
+                Enabled = true;
+                Cursor.Current = Cursors.Default;
                 MessageBox.Show("No access to the BLE interface!");
                 bleAdapter.Close();
                 bleAdapter = null;
@@ -399,17 +401,17 @@ namespace MultiConf.Forms
                     pRdrSerial.Dock = DockStyle.Fill;
                     btnRefresh.Visible = true;
                     RefreshRdrSerial();
-                    btnOK.Enabled = true;
+                    LvRdrSerialSelectedIndexChanged(this, EventArgs.Empty);
 
                     break;
 
                 case Mode.RdrTelnet:
                     pRdrTelnet.Visible = true;
                     pRdrTelnet.Dock = DockStyle.Fill;
-                    // Setting the text fires ETelnetReaderTextChanged, which sets deviceName and
-                    // OK from the stored address and writes it back.
+                    // Setting the text fires ETelnetReaderTextChanged only when the text changes,
+                    // so it is called again to set deviceName and OK from the stored address.
                     eRdrTelnetAddress.Text = AppConfig.ReadSettingString("TelnetAddr", "");
-                    btnOK.Enabled = true;
+                    ETelnetReaderTextChanged(this, EventArgs.Empty);
                     break;
                     
                 case Mode.SpringProx:
@@ -424,7 +426,7 @@ namespace MultiConf.Forms
                     pRdrSerial.Dock = DockStyle.Fill;
                     btnRefresh.Visible = true;
                     RefreshRdrSerial();
-                    btnOK.Enabled = true;
+                    LvRdrSerialSelectedIndexChanged(this, EventArgs.Empty);
 
                     break;
                 
