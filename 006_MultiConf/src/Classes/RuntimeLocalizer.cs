@@ -60,9 +60,7 @@ namespace MultiConf.Classes
                 // Do not act on separators
                 if (col[i] is ToolStripSeparator) continue;
 
-                // Any item that is neither a separator nor a ToolStripMenuItem, such as a combo
-                // box, makes this cast throw.
-                ToolStripMenuItem child = (ToolStripMenuItem)col[i];
+                ToolStripItem child = col[i];
 
                 // if the type is a menu item, recursively deal with items
                 if (child.GetType() == typeof(ToolStripMenuItem))
