@@ -275,7 +275,7 @@ namespace MultiConf {
         /// </summary>
         internal static string DesOr3DesKey16Bytes {
             get {
-                return ResourceManager.GetString("DecJf1SogQkw18Ndqee", resourceCulture);
+                return ResourceManager.GetString("DesOr3DesKey16Bytes", resourceCulture);
             }
         }
         
