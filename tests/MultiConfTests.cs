@@ -265,4 +265,146 @@ public class MultiConfTests
         MultiConf.Program.SetLanguage();
         Assert.NotEqual("fr", Translation.Culture.Name);
     }
+
+    /// <summary>Closes every other open box (as Cancel) while action runs.</summary>
+    static void CancelBoxes(Form form, Action action)
+    {
+        System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 };
+        timer.Tick += (s, e) =>
+        {
+            foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != form).ToList())
+                f.Close();
+        };
+        timer.Start();
+        action();
+        timer.Stop();
+    }
+
+    [Fact]
+    public void Edit_NodeChangeDisposesEveryEditor()
+    {
+        using (MainForm form = new MainForm(null, Project("dispose.multiconf", DemoProject), false, false))
+        {
+            TreeView tree = Get<TreeView>(form, "treeView");
+            Assert.NotEqual(IntPtr.Zero, tree.Handle);
+            tree.SelectedNode = Node(tree, "General");
+            Control[] editors = Get<Panel>(form, "pControl").Controls.Cast<Control>().ToArray();
+            Assert.True(editors.Length > 2);
+            tree.SelectedNode = Node(tree, "Output");
+            Assert.All(editors, c => Assert.True(c.IsDisposed));
+        }
+    }
+
+    [Fact]
+    public void Edit_LeavingEditModeWithChangesIsRefusedAndShown()
+    {
+        using (MainForm form = new MainForm(null, Project("leave.multiconf", DemoProject), false, false))
+        {
+            TreeView tree = Get<TreeView>(form, "treeView");
+            Assert.NotEqual(IntPtr.Zero, tree.Handle);
+            ToolStripMenuItem edit = Get<ToolStripMenuItem>(form, "miEdit");
+            edit.Checked = true;
+            tree.SelectedNode = Node(tree, "General");
+            Get<RadioButton>(Get<Panel>(form, "pControl").Controls.OfType<FieldCheckBoxControl>().Single(), "Off").Checked = true;
+            // the refusal box is closed
+            CancelBoxes(form, () => edit.Checked = false);
+            Assert.True(edit.Checked);
+            Assert.True(Get<ProjectFile>(form, "projectFile").Registers.Writable);
+            // the button shows the edit mode image (1), as changeEditMode sets it
+            System.Drawing.Bitmap shown = (System.Drawing.Bitmap)Get<ToolStripButton>(form, "toolStripBtnEditMode").Image;
+            System.Drawing.Bitmap editImage = (System.Drawing.Bitmap)Get<ImageList>(form, "imageList1").Images[1];
+            Assert.Equal(editImage.GetPixel(8, 8), shown.GetPixel(8, 8));
+        }
+    }
+
+    [Fact]
+    public void Welcome_HomeAsksBeforeDroppingChanges()
+    {
+        using (MainForm form = new MainForm(null, Project("home.multiconf", DemoProject), false, false))
+        {
+            TreeView tree = Get<TreeView>(form, "treeView");
+            Assert.NotEqual(IntPtr.Zero, tree.Handle);
+            Get<ToolStripMenuItem>(form, "miEdit").Checked = true;
+            tree.SelectedNode = Node(tree, "General");
+            Get<RadioButton>(Get<Panel>(form, "pControl").Controls.OfType<FieldCheckBoxControl>().Single(), "Off").Checked = true;
+            // Cancel in the save prompt keeps the project and its changes
+            CancelBoxes(form, () => Call(form, "ToolStripBtnHomeClick", form, EventArgs.Empty));
+            ProjectFile project = Get<ProjectFile>(form, "projectFile");
+            Assert.NotNull(project);
+            Assert.True(project.IsUpdated);
+        }
+    }
+
+    [Fact]
+    public void Welcome_CancelledNewProjectShowsTheWelcomeAgain()
+    {
+        string path = Project("welcome.multiconf", DemoProject);
+        using (MainForm form = new MainForm(Conf("multiconf-products.xml"), null, false, false))
+        {
+            // new project, product picker cancelled, then a recent project in the next welcome screen
+            int welcomes = 0;
+            System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 300 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form f in Application.OpenForms.Cast<Form>().Where(f => f != form && f.DialogResult == DialogResult.None).ToList())
+                    if (f is WelcomeForm && welcomes++ < 2)
+                    {
+                        ((WelcomeForm)f).Filename = welcomes == 1 ? ":new" : path;
+                        f.DialogResult = DialogResult.OK;
+                    }
+                    else
+                        f.Close();
+            };
+            timer.Start();
+            Call(form, "WelcomeScreen");
+            timer.Stop();
+            Assert.Equal(2, welcomes);
+            Assert.Equal(path, Get<ProjectFile>(form, "projectFile").FileName);
+        }
+    }
+
+    [Fact]
+    public void Open_TreeRedrawsAfterAProjectThatFailedToShow()
+    {
+        // a product with a reader mode this program does not know
+        string products = Path.Combine(Dir, "products-next.xml");
+        File.WriteAllText(products, File.ReadAllText(Conf("multiconf-products.xml")).Replace("<product id=\"demo-reader-old\"",
+            "<product id=\"demo-reader-next\" title=\"Demo reader (next)\"><mode value=\"rdr-next\"/></product>\n  <product id=\"demo-reader-old\""));
+        using (MainForm form = new MainForm(products, null, false, false))
+        {
+            TreeView tree = Get<TreeView>(form, "treeView");
+            Assert.NotEqual(IntPtr.Zero, tree.Handle);
+            CancelBoxes(form, () => Assert.False((bool)Call(form, "OpenProjectFile", Project("next.multiconf", "[general]\nproduct=demo-reader-next\n"))));
+            Assert.True((bool)Call(form, "OpenProjectFile", Project("shown.multiconf", DemoProject)));
+            // the rows of the second project are laid out one under the other
+            Assert.True(Node(tree, "General").Bounds.Y > Node(tree, "Settings").Bounds.Y, string.Join(",", Flatten(tree.Nodes).Select(n => n.Text + n.Bounds)));
+        }
+    }
+
+    [Fact]
+    public void Preferences_LanguageIsAppliedToAMenuWithABox()
+    {
+        using (MainForm form = new MainForm(null, null, false, false))
+        {
+            ToolStripComboBox box = new ToolStripComboBox();
+            Get<MenuStrip>(form, "menuStrip1").Items.Add(box);
+            RuntimeLocalizer.ChangeCulture(form, "en");
+            Assert.Equal("&Welcome screen", Get<ToolStripMenuItem>(form, "welcomeToolStripMenuItem").Text);
+        }
+    }
+
+    [Fact]
+    public void SelectReader_NetworkWithNoAddressHasNoDevice()
+    {
+        VeldaNix.LibCs.Windows.AppConfig.WriteSettingString("TelnetAddr", "");
+        using (SelectReaderForm select = new SelectReaderForm())
+        {
+            select.SupportedModes = new System.Collections.Generic.List<ProjectFile.Mode> { ProjectFile.Mode.RdrSerial, ProjectFile.Mode.RdrTelnet };
+            select.deviceName = "COM3";
+            Get<RadioButton>(select, "rbRDR_Serial").Checked = true;
+            Get<RadioButton>(select, "rbRDR_Telnet").Checked = true;
+            Assert.Null(select.deviceName);
+            Assert.False(Get<Button>(select, "btnOK").Enabled);
+        }
+    }
 }

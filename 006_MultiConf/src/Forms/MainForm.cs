@@ -253,8 +253,9 @@ namespace MultiConf.Forms
 				if (Filename == ":new")
 				{
 					Logger.Trace("Welcome:Create new project file");
-					CreateNewProject();
-					break;
+					if (CreateNewProject())
+						break;
+					continue;
 				}
 				else if (Filename == ":open")
 				{
@@ -284,7 +285,8 @@ namespace MultiConf.Forms
 		void goToWelcome()
 		{
 			ValidateFormContent();
-			WelcomeScreen();
+			if (CloseProjectFile(false))
+				WelcomeScreen();
 		}
 
 		void WelcomeToolStripMenuItemClick(object sender, EventArgs e)
@@ -798,7 +800,7 @@ namespace MultiConf.Forms
 				{
 					MessageBox.Show(this, T._("You must either save or discard the changes before exiting Edit mode") + ".", T._("There are unsaved changes"),
 						MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
-					miEdit.Checked = false;
+					miEdit.Checked = true;
 					return;
 				}
 				else
@@ -874,7 +876,10 @@ namespace MultiConf.Forms
 		/// </summary>
 		void ClearControls()
 		{
-			foreach (Control control in pControl.Controls)
+			// Disposing a control removes it from pControl.Controls, so the loop runs on a copy
+			Control[] controls = new Control[pControl.Controls.Count];
+			pControl.Controls.CopyTo(controls, 0);
+			foreach (Control control in controls)
 			{
 				if (control is Iwm2ControlAbstract)
 					(control as Iwm2ControlAbstract).SaveValue();
@@ -904,7 +909,10 @@ namespace MultiConf.Forms
 
 			treeView.Nodes.Clear();
 			if (!this.projectFile.CreateConfigurationTree(this.treeView, out ErrorMsg))
+			{
+				treeView.EndUpdate();
 				return false;
+			}
 			
 			treeView.ExpandAll();
 			treeView.EndUpdate();
@@ -962,11 +970,11 @@ namespace MultiConf.Forms
 				miEdit.Checked = projectFile.IsWritable;
 				if (miEdit.Checked)
 				{
-					toolStripBtnEditMode.Image = imageList1.Images[0];
+					toolStripBtnEditMode.Image = imageList1.Images[1];
 				}
 				else
 				{
-					toolStripBtnEditMode.Image = imageList1.Images[1];
+					toolStripBtnEditMode.Image = imageList1.Images[0];
 				}
 				miEdit.Enabled = true;
 				toolStripBtnEditMode.Enabled = true;
