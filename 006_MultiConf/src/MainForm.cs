@@ -68,7 +68,7 @@ namespace MultiConf
             // The update check runs on its own thread. It gets the program version, the loaded
             // configuration version and a callback that reports back through
             // CanShowUpdateConfigurationScreen.
-            prgUpdate = new Classes.ProgramUpdate(@"http://files.readervendor.example/versions/multiconf.xml", fileVersionInfo.ProductVersion, configurationVersion, canShowUpdateScreenDelegate);
+            prgUpdate = new Classes.ProgramUpdate(@"https://files.readervendor.example/versions/multiconf.xml", fileVersionInfo.ProductVersion, configurationVersion, canShowUpdateScreenDelegate);
             ThreadUpdate = new Thread(new ParameterizedThreadStart(prgUpdate.getUpdateInformation));
             // The toolbar is handed to the thread as its start argument.
             ThreadUpdate.Start(toolStrip1);
@@ -161,9 +161,12 @@ namespace MultiConf
                 if (ChosenProjectFileName == ":new")
                 {
                     Logger.Trace("Welcome:Create new project file");
-                    CreateNewProject();
-                    // The loop ends here even when project creation is cancelled.
-                    break;
+                    // The loop ends here only when the project is created.
+                    if (CreateNewProject())
+                    {
+                        break;
+                    }
+                    continue;
                 }
                 else if (ChosenProjectFileName == ":open")
                 {
@@ -194,7 +197,10 @@ namespace MultiConf
         private void goToWelcome()
         {
             this.ValidateFormContent();
-            this.WelcomeScreen();
+            if (CloseProjectFile(false))
+            {
+                this.WelcomeScreen();
+            }
         }
         private void WelcomeToolStripMenuItemClick(object sender, EventArgs e)
         {
@@ -643,7 +649,7 @@ namespace MultiConf
                     if (projectFile.IsUpdated)
                     {
                         MessageBox.Show(this, Translations.UnsavedChanges, Translations.CantLeave, MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        miEdit.Checked = false;
+                        miEdit.Checked = true;
                         return;
                     }
 
@@ -738,7 +744,10 @@ namespace MultiConf
         /// </summary>
         private void ClearControls()
         {
-            foreach (Control ctrl in pControl.Controls)
+            // Disposing a control removes it from pControl.Controls, so the loop runs on a copy
+            Control[] controls = new Control[pControl.Controls.Count];
+            pControl.Controls.CopyTo(controls, 0);
+            foreach (Control ctrl in controls)
             {
                 if(ctrl is RfidScannerConfig.Iwm2ControlAbstract)
                 {
@@ -769,6 +778,7 @@ namespace MultiConf
             this.treeView.Nodes.Clear();
             if (!projectFile.CreateConfigurationTree(treeView, out ErrorMsg))
             {
+                this.treeView.EndUpdate();
                 return false;
             }
 
@@ -803,6 +813,8 @@ namespace MultiConf
                 miEraseNortaVex.Enabled = false;
                 miReadReader.Enabled = false;
                 miWriteReader.Enabled = false;
+                testTemplatesToolStripMenuItem.Enabled = false;
+                toolStripBtnTestTemplates.Enabled = false;
 
                 return;
             }
@@ -829,15 +841,17 @@ namespace MultiConf
 
             if(miEdit.Checked)
             {
-                toolStripBtnEditMode.Image = imageList1.Images[0];
+                toolStripBtnEditMode.Image = imageList1.Images[1];
             }
             else
             {
-                toolStripBtnEditMode.Image = imageList1.Images[1];
+                toolStripBtnEditMode.Image = imageList1.Images[0];
             }
 
             miEdit.Enabled = true;
             toolStripBtnEditMode.Enabled = true;
+            testTemplatesToolStripMenuItem.Enabled = true;
+            toolStripBtnTestTemplates.Enabled = true;
 
             // The card commands are enabled when either nortavex version is supported, and
             // erase follows write.
