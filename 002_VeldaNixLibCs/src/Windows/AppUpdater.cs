@@ -7,7 +7,7 @@ namespace VeldaNix.LibCs.Windows
     /// <summary>
     /// Looks for newer published versions of a program and of its configuration package. On a
     /// thread of its own it reads the versions file from the address in the setting "UpdateUrl"
-    /// (default http://files.readervendor.example/versions/&lt;appName&gt;.xml):
+    /// (default https://files.readervendor.example/versions/&lt;appName&gt;.xml):
     ///   &lt;any&gt;&lt;versions&gt;&lt;appversion version="1.2"/&gt;&lt;confversion version="1.0.1"/&gt;&lt;/versions&gt;&lt;/any&gt;
     /// (element names in any case), then calls onReady from that thread. When the file can't be
     /// read onReady is never called.
@@ -30,7 +30,7 @@ namespace VeldaNix.LibCs.Windows
         /// </summary>
         public static string VersionsUrl(string appName)
         {
-            return AppConfig.ReadSettingString("UpdateUrl", "http://files.readervendor.example/versions/" + appName + ".xml");
+            return AppConfig.ReadSettingString("UpdateUrl", "https://files.readervendor.example/versions/" + appName + ".xml");
         }
 
         void Check()
