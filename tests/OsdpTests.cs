@@ -90,7 +90,7 @@ print(p.communicate()[0])
 
         // The simulator answers discovery, POLL and one test, then stays silent.
         [Fact]
-        public async Task TestWithoutReplyTimesOutAndFails()
+        public void TestWithoutReplyTimesOutAndFails()
         {
             using (var udp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 1030)))
             {
@@ -106,8 +106,8 @@ print(p.communicate()[0])
                     Assert.True(cp.GetPeripheralDeviceAt(0).TestUplink(4));
                     Assert.True(simulator.Join(10000));
                     var again = Task.Run(() => cp.GetPeripheralDeviceAt(0).TestUplink(4));
-                    Assert.Same(again, await Task.WhenAny(again, Task.Delay(5000)));
-                    Assert.False(await again);
+                    Assert.True(again.Wait(5000));
+                    Assert.False(again.Result);
                 }
                 finally
                 {
