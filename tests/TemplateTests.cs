@@ -17,9 +17,9 @@ public class TemplateTests
     static string TemplatesFile()
     {
         string dir = AppDomain.CurrentDomain.BaseDirectory;
-        while (dir != null && !Directory.Exists(Path.Combine(dir, "006_MultiConf")))
+        while (dir != null && !Directory.Exists(Path.Combine(dir, "MultiConf")))
             dir = Path.GetDirectoryName(dir.TrimEnd('/', '\\'));
-        return Path.Combine(dir, "006_MultiConf", "conf", "iwm2-templates.defines");
+        return Path.Combine(dir, "MultiConf", "conf", "iwm2-templates.defines");
     }
 
     static Registers NewRegisters()

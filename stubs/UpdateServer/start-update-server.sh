@@ -1,7 +1,7 @@
 #!/usr/bin/env bash
 # Stand-in for the update server that MultiConf's AppUpdater and UpdateConfigurationForm reach:
 # serves DIR on 127.0.0.1:PORT with a versions file (multiconf.xml) and a configuration package
-# (confMultiConf-CONFVERSION.zip: 006_MultiConf/conf, with PRODUCTS.xml as its products file if
+# (confMultiConf-CONFVERSION.zip: MultiConf/conf, with PRODUCTS.xml as its products file if
 # given, at version CONFVERSION).
 # Usage: bash stubs/UpdateServer/start-update-server.sh DIR PORT APPVERSION CONFVERSION [PRODUCTS.xml]
 # then point MultiConf at it: UpdateUrl=http://127.0.0.1:PORT/multiconf.xml in [settings] of
@@ -19,7 +19,7 @@ cat > "$dir/multiconf.xml" <<XML
   </versions>
 </multiconf>
 XML
-cp "$here/../../006_MultiConf/conf/"* "$dir/package/"
+cp "$here/../../MultiConf/conf/"* "$dir/package/"
 if [ -n "$products" ]; then cp "$products" "$dir/package/multiconf-products.xml"; fi
 # the package's products file carries the configuration version
 sed -i '/<sprincard-multiconf-products/s/ version="[^"]*"/ version="'"$conf"'"/' "$dir/package/multiconf-products.xml"
