@@ -43,7 +43,7 @@ namespace VeldaNix.SmartReader.Mk2Link
             private UdpSender udpSender;
             private IPEndPoint ipTarget = null;
 
-            public Sender(ushort UdpPortOnDevice = 3998)
+            public Sender(ushort UdpPortOnDevice = DefaultDevicePort)
             {
                 // Binding to port 0 lets the OS choose an ephemeral source port.
                 udpSender = new UdpSender(
@@ -57,7 +57,7 @@ namespace VeldaNix.SmartReader.Mk2Link
                 );
             }
 
-            public Sender(IPAddress DeviceAddress, ushort UdpPortOnDevice = 3998)
+            public Sender(IPAddress DeviceAddress, ushort UdpPortOnDevice = DefaultDevicePort)
             {
                 udpSender = new UdpSender(
                     new IPEndPoint(IPAddress.Any, 0)
@@ -72,10 +72,10 @@ namespace VeldaNix.SmartReader.Mk2Link
             public bool Send(byte[] Frame)
             {
                 Logger.Debug("<{0}", BinConvert.ToHex(Frame));
-                int l = udpSender.Send(Frame, Frame.Length, ipTarget);
-                if (l != Frame.Length)
+                int sent = udpSender.Send(Frame, Frame.Length, ipTarget);
+                if (sent != Frame.Length)
                 {
-                    Logger.Debug("<Failed {0}", l);
+                    Logger.Debug("<Failed {0}", sent);
                     return false;
                 }
                 return true;
@@ -106,7 +106,7 @@ namespace VeldaNix.SmartReader.Mk2Link
 
             #region Construction destruction
 
-            public Listener(ushort LocalUdpPort = 3997)
+            public Listener(ushort LocalUdpPort = DefaultHostPort)
             {
                 this.udpPort = LocalUdpPort;
             }

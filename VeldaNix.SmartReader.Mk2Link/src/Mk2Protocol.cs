@@ -170,10 +170,10 @@ namespace VeldaNix.SmartReader.Mk2Link
             /// </summary>
             public void SetValue(HostToDeviceTag T, byte Index, byte[] V)
             {
-                ushort S = ((ushort)T);
-                S &= 0xFF00;
-                S |= Index;
-                DataPieces[S] = V;
+                ushort tag = ((ushort)T);
+                tag &= 0xFF00;
+                tag |= Index;
+                DataPieces[tag] = V;
                 UpdateData();
             }
 
@@ -434,15 +434,15 @@ namespace VeldaNix.SmartReader.Mk2Link
                 int i = 0;
                 while (i < Payload.Length)
                 {
-                    ushort S = Payload[i++];
+                    ushort tag = Payload[i++];
                     // A tag byte must always be followed by a length byte, so a tag in the last
                     // position ends the parse.
                     if (i >= Payload.Length) return;
 
-                    if ((S & 0x80) != 0)
+                    if ((tag & 0x80) != 0)
                     {
-                        S <<= 8;
-                        S |= Payload[i++];
+                        tag <<= 8;
+                        tag |= Payload[i++];
                         if (i >= Payload.Length) return;
                     }
 
@@ -455,11 +455,11 @@ namespace VeldaNix.SmartReader.Mk2Link
                     if (L > 0) Array.Copy(Payload, i, V, 0, L);
                     i += L;
 
-                    DataPieces[S] = V;
+                    DataPieces[tag] = V;
 
                     if (first)
                     {
-                        FirstTag = S;
+                        FirstTag = tag;
                         first = false;
                     }
 
@@ -617,12 +617,11 @@ namespace VeldaNix.SmartReader.Mk2Link
         internal static uint ComputeCrc32(byte[] buffer, uint size, ref byte[] crc)
         {
             uint pdwCrc32 = 0xFFFFFFFF;
-            byte[] ptr = buffer;
             int offset = 0;
 
             do
             {
-                UpdateDesfireCrc32(ptr[offset++], ref pdwCrc32);
+                UpdateDesfireCrc32(buffer[offset++], ref pdwCrc32);
             } while (--size != 0);
 
             if (crc != null)
@@ -662,8 +661,8 @@ namespace VeldaNix.SmartReader.Mk2Link
             aesAlg.Padding = PaddingMode.Zeros;
             aesAlg.Mode = CipherMode.CBC;
 
-            var encryptor = aesAlg.CreateDecryptor(key, iv);
-            var decrypted = encryptor.TransformFinalBlock(CypherText, 0, CypherText.Length);
+            var decryptor = aesAlg.CreateDecryptor(key, iv);
+            var decrypted = decryptor.TransformFinalBlock(CypherText, 0, CypherText.Length);
 
             return decrypted;
         }
@@ -717,8 +716,8 @@ namespace VeldaNix.SmartReader.Mk2Link
             header[1] = (byte)((seq >> 16) & 0xFF);
             header[2] = (byte)((seq >> 8) & 0xFF);
             header[3] = (byte)(seq & 0xFF);
-            header[4] = (byte)type;
-            header[5] = (byte)len;
+            header[4] = type;
+            header[5] = len;
             // Each of the type and length bytes is followed by its one's complement, e.g. type
             // 0x20 gives 0xDF.
             header[6] = (byte)(0xFF ^ type);
@@ -746,20 +745,20 @@ namespace VeldaNix.SmartReader.Mk2Link
 
             byte[] ciphertext = AESCipher(local, key, iv);
 
-            byte[] input = new byte[16];
+            byte[] lastBlock = new byte[16];
 
             for (int i = 0; i < 16; i++)
-                input[i] = ciphertext[ciphertext.Length - 16 + i];
+                lastBlock[i] = ciphertext[ciphertext.Length - 16 + i];
 
             byte[] output = new byte[8];
-            output[0] = input[0];
-            output[1] = input[2];
-            output[2] = input[4];
-            output[3] = input[6];
-            output[4] = input[8];
-            output[5] = input[10];
-            output[6] = input[12];
-            output[7] = input[14];
+            output[0] = lastBlock[0];
+            output[1] = lastBlock[2];
+            output[2] = lastBlock[4];
+            output[3] = lastBlock[6];
+            output[4] = lastBlock[8];
+            output[5] = lastBlock[10];
+            output[6] = lastBlock[12];
+            output[7] = lastBlock[14];
 
             return output;
         }
@@ -829,16 +828,16 @@ namespace VeldaNix.SmartReader.Mk2Link
 
         public static string GetHostToDeviceTagName(ushort T)
         {
-            ushort t;
+            ushort baseTag;
             // Tags above 0x0100 are looked up by their high byte, and the low byte is shown as an
             // index suffix, e.g. 0x9003 becomes "SetOutput#3".
             if (T > 0x0100)
-                t = (ushort)(T & 0xFF00);
+                baseTag = (ushort)(T & 0xFF00);
             else
-                t = T;
+                baseTag = T;
             try
             {
-                string name = ((HostToDeviceTag)t).ToString();
+                string name = ((HostToDeviceTag)baseTag).ToString();
                 int v;
                 // Enum.ToString returns the bare number for an undefined value, so a numeric
                 // result means the tag is unknown.
@@ -855,14 +854,14 @@ namespace VeldaNix.SmartReader.Mk2Link
 
         public static string GetDeviceToHostTagName(ushort T)
         {
-            ushort t;
+            ushort baseTag;
             if (T > 0x0100)
-                t = (ushort)(T & 0xFF00);
+                baseTag = (ushort)(T & 0xFF00);
             else
-                t = T;
+                baseTag = T;
             try
             {
-                string name = ((DeviceToHostTag)t).ToString();
+                string name = ((DeviceToHostTag)baseTag).ToString();
                 int v;
                 if (!int.TryParse(name, out v))
                 {
