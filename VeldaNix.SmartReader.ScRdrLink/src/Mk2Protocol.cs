@@ -77,10 +77,10 @@ namespace VeldaNix.SmartReader.ScRdrLink
         /// Matching ignores case. On no match it returns false and sets T to GetGlobalStatus, so
         /// callers must check the result rather than T. A null strT throws.
         /// </summary>
-        public static bool GetHostToDeviceTagValue(string strT, out Mk2Protocol.HostToDeviceTag T)
+        public static bool GetHostToDeviceTagValue(string strT, out HostToDeviceTag T)
         {
             strT = strT.ToUpper();
-            foreach (Mk2Protocol.HostToDeviceTag t in Enum.GetValues(typeof(Mk2Protocol.HostToDeviceTag)).Cast<Mk2Protocol.HostToDeviceTag>().ToList<Mk2Protocol.HostToDeviceTag>())
+            foreach (HostToDeviceTag t in Enum.GetValues(typeof(HostToDeviceTag)).Cast<HostToDeviceTag>().ToList<HostToDeviceTag>())
             {
                 if (t.ToString().ToUpper() == strT)
                 {
@@ -88,31 +88,31 @@ namespace VeldaNix.SmartReader.ScRdrLink
                     return true;
                 }
             }
-            T = Mk2Protocol.HostToDeviceTag.GetGlobalStatus;
+            T = HostToDeviceTag.GetGlobalStatus;
             return false;
         }
 
         /// <summary>
-        /// Values above 256 keep only the high byte for the lookup and add the low byte as an
-        /// index. For example, 0xD003 gives "SetLeds#3". Exactly 256 is not masked.
+        /// Values above 0x0100 keep only the high byte for the lookup and add the low byte as an
+        /// index. For example, 0xD003 gives "SetLeds#3". Exactly 0x0100 is not masked.
         /// </summary>
         public static string GetHostToDeviceTagName(ushort T)
         {
-            ushort T2;
-            if (T > 256)
-                T2 = (ushort)(T & 65280);
+            ushort baseTag;
+            if (T > 0x0100)
+                baseTag = (ushort)(T & 0xFF00);
             else
-                T2 = T;
+                baseTag = T;
             try
             {
                 // Casting a value the enum does not define does not throw; ToString then returns
                 // digits. The TryParse check turns that case into "Unknown".
-                string str = ((Mk2Protocol.HostToDeviceTag)T2).ToString();
-                if (!int.TryParse(str, out int _))
+                string name = ((HostToDeviceTag)baseTag).ToString();
+                if (!int.TryParse(name, out int _))
                 {
-                    if (T > 256)
-                        return string.Format("{0}#{1}", str, T & 255);
-                    return str;
+                    if (T > 0x0100)
+                        return string.Format("{0}#{1}", name, T & 0xFF);
+                    return name;
                 }
             }
             catch
@@ -127,19 +127,19 @@ namespace VeldaNix.SmartReader.ScRdrLink
         /// </summary>
         public static string GetDeviceToHostTagName(ushort T)
         {
-            ushort T2;
-            if (T > 256)
-                T2 = (ushort)(T & 65280);
+            ushort baseTag;
+            if (T > 0x0100)
+                baseTag = (ushort)(T & 0xFF00);
             else
-                T2 = T;
+                baseTag = T;
             try
             {
-                string str = ((Mk2Protocol.DeviceToHostTag)T2).ToString();
-                if (!int.TryParse(str, out int _))
+                string name = ((DeviceToHostTag)baseTag).ToString();
+                if (!int.TryParse(name, out int _))
                 {
-                    if (T > 256)
-                        return string.Format("{0}#{1}", str, T & 255);
-                    return str;
+                    if (T > 0x0100)
+                        return string.Format("{0}#{1}", name, T & 0xFF);
+                    return name;
                 }
             }
             catch

@@ -10,7 +10,7 @@ namespace VeldaNix.SmartReader.ScRdrLink
     /// </summary>
     public class ScRdrFrame
     {
-        public static TagEvent ToTagEvent(string frame) => new ScRdrFrame.ScRdrTagEvent(frame);
+        public static TagEvent ToTagEvent(string frame) => new ScRdrTagEvent(frame);
 
         private class ScRdrTagEvent : TagEvent
         {
@@ -28,38 +28,38 @@ namespace VeldaNix.SmartReader.ScRdrLink
                     if (!frame.StartsWith("$SCRDR;"))
                         return;
                     // There must be exactly one '*'. The text after it is not read here.
-                    string[] strArray = frame.Split('*');
-                    if (strArray.Length != 2)
+                    string[] parts = frame.Split('*');
+                    if (parts.Length != 2)
                         return;
-                    string[] source = strArray[0].Split(';');
+                    string[] fields = parts[0].Split(';');
                     // Single-byte fields count only when they are exactly two hex digits.
                     // Otherwise they are skipped and their Has flag stays false.
-                    if (source.Length > 1 && source[1].Length == 2)
+                    if (fields.Length > 1 && fields[1].Length == 2)
                     {
-                        this.Interface = BinConvert.HexToByte(source[1]);
+                        this.Interface = BinConvert.HexToByte(fields[1]);
                         this.HasInterface = true;
                     }
-                    if (source.Length > 2 && source[2].Length == 2)
+                    if (fields.Length > 2 && fields[2].Length == 2)
                     {
-                        this.Protocol = BinConvert.HexToByte(source[2]);
+                        this.Protocol = BinConvert.HexToByte(fields[2]);
                         this.HasProtocol = true;
                     }
-                    if (source.Length > 3 && source[3].Length == 2)
+                    if (fields.Length > 3 && fields[3].Length == 2)
                     {
-                        this.Template = BinConvert.HexToByte(source[3]);
+                        this.Template = BinConvert.HexToByte(fields[3]);
                         this.HasTemplate = true;
                     }
-                    if (source.Length > 4 && source[4].Length == 2)
+                    if (fields.Length > 4 && fields[4].Length == 2)
                     {
-                        this.Rssi = BinConvert.HexToByte(source[4]);
+                        this.Rssi = BinConvert.HexToByte(fields[4]);
                         this.HasRssi = true;
                     }
-                    if (source.Length > 5)
-                        this.Uid = BinConvert.HexToBytes(source[5]);
-                    if (source.Length > 6)
+                    if (fields.Length > 5)
+                        this.Uid = BinConvert.HexToBytes(fields[5]);
+                    if (fields.Length > 6)
                     {
                         // Any other marker, including an empty one, sets neither flag.
-                        switch (source[6])
+                        switch (fields[6])
                         {
                             case "I":
                                 this.IsInsert = true;
@@ -73,27 +73,27 @@ namespace VeldaNix.SmartReader.ScRdrLink
                                 break;
                         }
                     }
-                    if (source.Length > 7)
+                    if (fields.Length > 7)
                     {
                         // A field wrapped in double quotes is text and is stored as UTF-8 without
                         // the quotes. Anything else is parsed as hex.
-                        if (source[7].StartsWith("\"") && source[7].EndsWith("\""))
+                        if (fields[7].StartsWith("\"") && fields[7].EndsWith("\""))
                         {
                             this.DataIsText = true;
-                            this.Data = StrUtils.ToBytes_UTF8(source[7].Substring(1, source[7].Length - 2), false);
+                            this.Data = StrUtils.ToBytes_UTF8(fields[7].Substring(1, fields[7].Length - 2), false);
                         }
                         else
-                            this.Data = BinConvert.HexToBytes(source[7]);
+                            this.Data = BinConvert.HexToBytes(fields[7]);
                     }
-                    if (source.Length > 8)
+                    if (fields.Length > 8)
                     {
-                        if (source[8].StartsWith("\"") && source[8].EndsWith("\""))
+                        if (fields[8].StartsWith("\"") && fields[8].EndsWith("\""))
                         {
                             this.DetailsIsText = true;
-                            this.Details = StrUtils.ToBytes_UTF8(source[8].Substring(1, source[8].Length - 2), false);
+                            this.Details = StrUtils.ToBytes_UTF8(fields[8].Substring(1, fields[8].Length - 2), false);
                         }
                         else
-                            this.Details = BinConvert.HexToBytes(source[8]);
+                            this.Details = BinConvert.HexToBytes(fields[8]);
                     }
                     this.Valid = true;
                 }
