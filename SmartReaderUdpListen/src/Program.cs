@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Text;
 using VeldaNix.LibCs;
 using VeldaNix.SmartReader.Mk2Link;
 using static VeldaNix.SmartReader.Mk2Link.Mk2NetworkUdp;
@@ -20,7 +19,7 @@ namespace SmartReaderUdpListen
 
         private const string ProgName = "smartreader-udp-listen";
 
-        private static ushort listenPort = 3997;
+        private static ushort listenPort = DefaultHostPort;
         private static bool showDuplicates = false;
         private static bool showContent = true;
         private static bool showNames = true;
@@ -39,7 +38,7 @@ namespace SmartReaderUdpListen
             Console.WriteLine();
             Console.WriteLine("OPTIONS:");
             Console.WriteLine("  --port=<PORT> (-p)");
-            Console.WriteLine("      Set host UDP port (default is {0})", 3997);
+            Console.WriteLine("      Set host UDP port (default is {0})", DefaultHostPort);
             Console.WriteLine("  --show-duplicates=<yes|no> (-d)");
             Console.WriteLine("      Are duplicated frames shown (default is no)");
             Console.WriteLine("  --show-content=<yes|no> (-c)");
@@ -56,14 +55,14 @@ namespace SmartReaderUdpListen
             int c;
 
             List<LongOpt> LongOptList = new List<LongOpt>();
-            LongOptList.Add(new LongOpt("port", Argument.Required, (StringBuilder)null, 'p'));
-            LongOptList.Add(new LongOpt("show-duplicates", Argument.Required, (StringBuilder)null, 'd'));
-            LongOptList.Add(new LongOpt("show-content", Argument.Required, (StringBuilder)null, 'c'));
-            LongOptList.Add(new LongOpt("show-names", Argument.Required, (StringBuilder)null, 'n'));
-            LongOptList.Add(new LongOpt("version", Argument.No, (StringBuilder)null, 'V'));
-            LongOptList.Add(new LongOpt("verbose", Argument.Maybe, (StringBuilder)null, 'v'));
-            LongOptList.Add(new LongOpt("quiet", Argument.No, (StringBuilder)null, 'q'));
-            LongOptList.Add(new LongOpt("help", Argument.No, (StringBuilder)null, 'h'));
+            LongOptList.Add(new LongOpt("port", Argument.Required, null, 'p'));
+            LongOptList.Add(new LongOpt("show-duplicates", Argument.Required, null, 'd'));
+            LongOptList.Add(new LongOpt("show-content", Argument.Required, null, 'c'));
+            LongOptList.Add(new LongOpt("show-names", Argument.Required, null, 'n'));
+            LongOptList.Add(new LongOpt("version", Argument.No, null, 'V'));
+            LongOptList.Add(new LongOpt("verbose", Argument.Maybe, null, 'v'));
+            LongOptList.Add(new LongOpt("quiet", Argument.No, null, 'q'));
+            LongOptList.Add(new LongOpt("help", Argument.No, null, 'h'));
 
             Getopt g = new Getopt(ProgName, args, "p:d:c:n:Vv::qh", LongOptList.ToArray());
             g.Opterr = true;
@@ -75,14 +74,14 @@ namespace SmartReaderUdpListen
             {
                 // Optarg holds the argument of the option just returned, so it is read once per
                 // pass before the switch uses it.
-                string EarlyOptarg = g.Optarg;
+                string arg = g.Optarg;
 
                 switch (c)
                 {
                     case 'p':
                         // TryParse rejects anything outside 0 to 65535, so a port like 70000 fails
                         // here instead of wrapping around.
-                        if (!UInt16.TryParse(EarlyOptarg, out listenPort))
+                        if (!UInt16.TryParse(arg, out listenPort))
                         {
                             Console.WriteLine("Port is invalid");
                             return false;
@@ -90,15 +89,15 @@ namespace SmartReaderUdpListen
                         break;
 
                     case 'd':
-                        showDuplicates = StrUtils.ReadBoolean(EarlyOptarg);
+                        showDuplicates = StrUtils.ReadBoolean(arg);
                         break;
 
                     case 'c':
-                        showContent = StrUtils.ReadBoolean(EarlyOptarg);
+                        showContent = StrUtils.ReadBoolean(arg);
                         break;
 
                     case 'n':
-                        showNames = StrUtils.ReadBoolean(EarlyOptarg);
+                        showNames = StrUtils.ReadBoolean(arg);
                         break;
 
                     // Version and help return at once, so options after them are never parsed and
@@ -118,8 +117,8 @@ namespace SmartReaderUdpListen
                     case 'v':
                         // The verbose option takes an optional argument: with no value the console
                         // level becomes INFOS, otherwise the given level name is converted.
-                        if (EarlyOptarg != null)
-                            Logger.ConsoleLevel = Logger.StringToLevel(EarlyOptarg);
+                        if (arg != null)
+                            Logger.ConsoleLevel = Logger.StringToLevel(arg);
                         else
                             Logger.ConsoleLevel = Logger.Level.INFOS;
                         break;
@@ -162,16 +161,16 @@ namespace SmartReaderUdpListen
                 return (0);
             }
 
-            Listener l = new Listener(listenPort);
+            Listener listener = new Listener(listenPort);
             // The callback must be set before Start so that no frame arrives without a handler.
-            l.OnBlockReceived = OnBlockReceived;
-            l.ShowDuplicates = showDuplicates;
+            listener.OnBlockReceived = OnBlockReceived;
+            listener.ShowDuplicates = showDuplicates;
 
             // Start and Stop bracket a blocking key read: frames are printed by the callback until
             // any key is pressed.
-            l.Start();
+            listener.Start();
             Console.ReadKey(true);
-            l.Stop();
+            listener.Stop();
 
             Console.WriteLine("Success!");
 
