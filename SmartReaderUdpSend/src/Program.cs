@@ -19,7 +19,7 @@ namespace SmartReaderUdpSend
 		};
 
 		static IPAddress targetAddress = null;
-		static ushort targetPort = 3998;
+		static ushort targetPort = Mk2NetworkUdp.DefaultDevicePort;
 
 		static Mk2Protocol.HostToDeviceTag SendTag;
 		static bool SendChecksum = true;
@@ -58,7 +58,7 @@ namespace SmartReaderUdpSend
 
 			Console.WriteLine("OPTIONS:");
 			Console.WriteLine("  --port=<PORT> (-p)");
-			Console.WriteLine("      Set device UDP port (default is {0})", (ushort)3998);
+			Console.WriteLine("      Set device UDP port (default is {0})", Mk2NetworkUdp.DefaultDevicePort);
 			Console.WriteLine("  --address <xxx.xxx.xxx.xxx> (-a)");
 			Console.WriteLine("      Set device IP address");
 			Console.WriteLine("  --broadcast (-b)");
