@@ -6,7 +6,7 @@ using VeldaNix.SmartReader;
 using VeldaNix.SmartReader.Config;
 using VeldaNix.SmartReader.NortaVexV1;
 using VeldaNix.SmartReader.NortaVexV2;
-using VeldaNix.SmartReader.Osdp;
+using VeldaNix.SmartReader.OSDP;
 using VeldaNix.SmartReader.Simulator;
 using System;
 
