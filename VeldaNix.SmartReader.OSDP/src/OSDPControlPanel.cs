@@ -231,7 +231,7 @@ namespace VeldaNix.SmartReader.OSDP
                     throw new Exception("Failed to send a frame");
 
                 // The 200 ms timeout is applied to every address scanned.
-                byte[] data = commInterface.ReceiveFrame(200);   // must accomodate the slowest PD 
+                byte[] data = commInterface.ReceiveFrame(OSDP.REPLY_DELAY);   // must accomodate the slowest PD 
                 if (data != null)
                 {
                     OSDPFrame response = OSDPFrame.Deserialize(data);
@@ -260,7 +260,7 @@ namespace VeldaNix.SmartReader.OSDP
 
             commInterface.SendFrame(data);
 
-            byte[] response = commInterface.ReceiveFrame(200);   // must accomodate the slowest PD 
+            byte[] response = commInterface.ReceiveFrame(OSDP.REPLY_DELAY);   // must accomodate the slowest PD 
             Logger.Debug("> " + BinConvert.ToHex(response));
 
             // No reply within the timeout: nothing to hand to the device
@@ -372,7 +372,7 @@ namespace VeldaNix.SmartReader.OSDP
         /// </summary>
         /// <param name="timeout_ms">Wait during timeout_ms for the frame</param>
         /// <returns>the received array or null if no datas received</returns>
-        public byte[] ReceiveFrame(int timeout_ms = 200)
+        public byte[] ReceiveFrame(int timeout_ms = OSDP.REPLY_DELAY)
         {
             byte[] data = commInterface.ReceiveFrame(timeout_ms);
             // Only non-null frames are logged, and only while show_frames is set.
@@ -465,7 +465,7 @@ namespace VeldaNix.SmartReader.OSDP
 
             // contrôle de la séquence
             // check the peripheral sent an acknowledge
-            if (data[4] != (byte)(0x04 | TargetPD.Sequence))
+            if (data[4] != (byte)(OSDP.CKSUM_CRC_MASK | TargetPD.Sequence))
             {
                 Logger.Debug("CTRL byte is incorrect");
                 return false;
@@ -621,7 +621,7 @@ namespace VeldaNix.SmartReader.OSDP
             // sequence, so the sequence field is always 0 to 3. For example, sequence 5 is sent as
             // 0x05, the same as sequence 1. AnalyseReceivedFrame expects the reply to carry this
             // same 0x04 | Sequence form.
-            datas[len++] = (byte)(0x04 | (sequence&0x3));  // Control byte, CRC/Checksum and No use of SecureControlBlock
+            datas[len++] = (byte)(OSDP.CKSUM_CRC_MASK | (sequence&OSDP.SQN_MASK));  // Control byte, CRC/Checksum and No use of SecureControlBlock
             Array.ConstrainedCopy(command, 0, datas, len, command.Length);		// Command in length of command
             len += (UInt16)(command.Length);
             // The CRC covers every byte from SOM up to the last command byte and is appended LSB
@@ -876,7 +876,7 @@ namespace VeldaNix.SmartReader.OSDP
                     Logger.Debug(commName + ":Addr." + device.GetAddress() + ": Readers tamper status received ! Status=" + content);
                     break;
 
-                case 0x79:
+                case OSDP.BUSY:
                     break;
 
                 case OSDP.Reply_Raw:                                    //[0x50]
@@ -904,7 +904,7 @@ namespace VeldaNix.SmartReader.OSDP
                     }
                     break;
 
-                case 0x54:                                              // communication configuration report
+                case OSDP.COM:                                          // communication configuration report
                     if (data.Length < 6)
                         return false;
                     // This report is only logged. Neither the device table nor the local port is

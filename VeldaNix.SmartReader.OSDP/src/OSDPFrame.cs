@@ -58,11 +58,11 @@ namespace VeldaNix.SmartReader.OSDP
 			OSDPFrame frame = new OSDPFrame();
 			frame.Address = Address;
 
-			if ((Control & 0x04) != 0)
+			if ((Control & OSDP.CKSUM_CRC_MASK) != 0)
 				frame.use_crc16 = true;
 			else
 				frame.use_crc16 = false;
-			frame.sequence = (byte)(Control & 0x03);
+			frame.sequence = (byte)(Control & OSDP.SQN_MASK);
 
 			frame.Code = Code;
 			frame.Data = Data;
@@ -117,14 +117,14 @@ namespace VeldaNix.SmartReader.OSDP
 		{
 			get
 			{
-				return (byte)(address & 0x7F);
+				return (byte)(address & OSDP.ADDR_MASK);
 			}
 			// Bit 7 marks a reply, but a value without it leaves IsReply unchanged rather than
 			// clearing it.
 			set
 			{
-				address = (byte)(value & 0x7F);
-				if ((value & 0x80) != 0)
+				address = (byte)(value & OSDP.ADDR_MASK);
+				if ((value & OSDP.REPLY_FLAG_ADDR) != 0)
 					is_reply = true;
 			}
 		}
@@ -205,11 +205,11 @@ namespace VeldaNix.SmartReader.OSDP
 		{
 			get
 			{
-				return (byte)(sequence & 0x03);
+				return (byte)(sequence & OSDP.SQN_MASK);
 			}
 			set
 			{
-				sequence = (byte)(value & 0x03);
+				sequence = (byte)(value & OSDP.SQN_MASK);
 			}
 		}
 
@@ -224,10 +224,10 @@ namespace VeldaNix.SmartReader.OSDP
 			{
 				int ctrl = 0;
 				if (use_crc16)
-					ctrl |= 0x04;
+					ctrl |= OSDP.CKSUM_CRC_MASK;
 				if (has_sec_blk)
-					ctrl |= 0x08;
-				ctrl |= sequence & 0x03;
+					ctrl |= OSDP.SCB_MASK;
+				ctrl |= sequence & OSDP.SQN_MASK;
 
 				return (byte)ctrl;
 			}
@@ -309,7 +309,7 @@ namespace VeldaNix.SmartReader.OSDP
 		{
 			get
 			{
-				if (Code != 0x80 && Code != 0x90)
+				if (Code != OSDP.MFG && Code != OSDP.MFGREP)
 					return null;
 
 				if (data == null || data.Length < 3)
@@ -323,7 +323,7 @@ namespace VeldaNix.SmartReader.OSDP
 		{
 			get
 			{
-				if (Code != 0x80 && Code != 0x90)
+				if (Code != OSDP.MFG && Code != OSDP.MFGREP)
 					return 0;
 
 				if (data == null || data.Length < 4)
@@ -337,7 +337,7 @@ namespace VeldaNix.SmartReader.OSDP
 		{
 			get
 			{
-				if (Code != 0x80 && Code != 0x90)
+				if (Code != OSDP.MFG && Code != OSDP.MFGREP)
 					return null;
 
 				if (data == null || data.Length < 4)
@@ -412,9 +412,9 @@ namespace VeldaNix.SmartReader.OSDP
 			/* allocate enough storage for the full frame, then serialize */
 			byte[] frame = new byte[length];
 
-			frame[p++] = 0x53;
+			frame[p++] = OSDP.SOM;
 
-			frame[p++] = (byte)(((int)address) + (is_reply ? 0x80 : 0));
+			frame[p++] = (byte)(((int)address) + (is_reply ? OSDP.REPLY_FLAG_ADDR : 0));
 
 			// Length is stored low byte first.
 			frame[p++] = (byte)(length % 256);
@@ -596,7 +596,7 @@ namespace VeldaNix.SmartReader.OSDP
 				throw new System.Exception("OSDP frame must nbe at least 4-byte long");
 			}
 
-			if (buffer[0] != 0x53)
+			if (buffer[0] != OSDP.SOM)
 			{
 				if (Debug) Logger.Debug("1st byte is not SOM");
 				throw new System.Exception("OSDP frame must start by OSDP.SOM");
@@ -624,19 +624,19 @@ namespace VeldaNix.SmartReader.OSDP
 
 			if (Debug) Logger.Debug("Constructing frame object...");
 
-			frame.address = (byte)(buffer[1] & 0x7F);
-			frame.is_reply = ((buffer[1] & 0x80) != 0);
+			frame.address = (byte)(buffer[1] & OSDP.ADDR_MASK);
+			frame.is_reply = ((buffer[1] & OSDP.REPLY_FLAG_ADDR) != 0);
 
 			byte ctrl = buffer[4];
-			if ((ctrl & 0x04) != 0)
+			if ((ctrl & OSDP.CKSUM_CRC_MASK) != 0)
 				frame.use_crc16 = true;
 			else
 				frame.use_crc16 = false;
-			frame.sequence = (byte)(ctrl & 0x03);
+			frame.sequence = (byte)(ctrl & OSDP.SQN_MASK);
 
 			int p = 5;
 			int dataLen;
-			if ((ctrl & 0x08) != 0)
+			if ((ctrl & OSDP.SCB_MASK) != 0)
 			{
 				frame.has_sec_blk = true;
 

@@ -109,7 +109,7 @@ namespace VeldaNix.SmartReader.OSDP
                 return false;
             }
 
-            if (lastReceivedFrame.MfgCode != 0x0E)
+            if (lastReceivedFrame.MfgCode != OSDP.MFG_TEST)
             {
                 VeldaNix.LibCs.Logger.Debug("Response is not MFGREP.TEST");
                 return false;
@@ -133,7 +133,7 @@ namespace VeldaNix.SmartReader.OSDP
             cmdData[0] = (byte)uplinkLength;
             cmdData[1] = (byte)(uplinkLength >> 8);
 
-            PrepareSendMfg(0x0E, cmdData);
+            PrepareSendMfg(OSDP.MFG_TEST, cmdData);
             // SingleStep is expected to run one exchange with this device, so the reply checked
             // next belongs to the frame just queued.
             ControlPanel.SingleStep(Address);
@@ -154,7 +154,7 @@ namespace VeldaNix.SmartReader.OSDP
             for (int i = 0; i < downlinkLength; i++)
                 cmdData[2 + i] = (byte)(0x41 + (i % 26));
 
-            PrepareSendMfg(0x0E, cmdData);
+            PrepareSendMfg(OSDP.MFG_TEST, cmdData);
             ControlPanel.SingleStep(Address);
 
             return CheckTestResponse(0);
@@ -174,7 +174,7 @@ namespace VeldaNix.SmartReader.OSDP
             for (int i = 0; i < downlinkLength; i++)
                 cmdData[2 + i] = (byte)(0x41 + (i % 26));
 
-            PrepareSendMfg(0x0E, cmdData);
+            PrepareSendMfg(OSDP.MFG_TEST, cmdData);
             ControlPanel.SingleStep(Address);
 
             return CheckTestResponse(uplinkLength);
@@ -421,7 +421,7 @@ namespace VeldaNix.SmartReader.OSDP
 
                 VeldaNix.LibCs.Logger.Trace("PD{0:X02}: now present", Address);
 
-                if (uplinkFrame.Code == 0x40)
+                if (uplinkFrame.Code == OSDP.ACK)
                 {
                     // First reply of a returning device: skip this frame
                     // and retry later with POLL

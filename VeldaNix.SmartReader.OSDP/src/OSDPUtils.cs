@@ -30,7 +30,7 @@ namespace VeldaNix.SmartReader.OSDP
             OSDPFrame frame = new OSDPFrame();
             frame.Address = 0;
             frame.Sequence = 1;
-            frame.Code = 0x76;
+            frame.Code = OSDP.CHLNG;
             frame.HasSecureBlock = true;
             frame.SecBlockType = 0x11;
             frame.SecBlockData = new byte[1];
@@ -50,7 +50,7 @@ namespace VeldaNix.SmartReader.OSDP
             frame = new OSDPFrame();
             frame.Address = 128;
             frame.Sequence = 1;
-            frame.Code = 0x76;
+            frame.Code = OSDP.CCRYPT;
             frame.HasSecureBlock = true;
             frame.SecBlockType = 0x12;
             frame.SecBlockData = new byte[1];
@@ -73,7 +73,7 @@ namespace VeldaNix.SmartReader.OSDP
             frame = new OSDPFrame();
             frame.Address = 0;
             frame.Sequence = 2;
-            frame.Code = 0x77;
+            frame.Code = OSDP.SCRYPT;
             frame.HasSecureBlock = true;
             frame.SecBlockType = 0x13;
             frame.SecBlockData = new byte[1];
@@ -95,7 +95,7 @@ namespace VeldaNix.SmartReader.OSDP
             frame = new OSDPFrame();
             frame.Address = 128;
             frame.Sequence = 2;
-            frame.Code = 0x78;
+            frame.Code = OSDP.RMAC_I;
             frame.HasSecureBlock = true;
             frame.SecBlockType = 0x14;
             frame.SecBlockData = new byte[] { 0x01 };

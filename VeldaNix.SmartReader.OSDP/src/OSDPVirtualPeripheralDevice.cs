@@ -41,17 +41,17 @@ namespace VeldaNix.SmartReader.OSDP
             {
                 // Empty, response = NAK
                 default:
-                    uplinkFrame.Code = 0x41;
+                    uplinkFrame.Code = OSDP.NACK;
                     break;
 
-                case 0x60:
+                case OSDP.POLL:
                     if (secureSessionActive && (testCounter < 128))
                     {
-                        uplinkFrame.Code = 0x51;
+                        uplinkFrame.Code = OSDP.FMT;
                         uplinkFrame.Data = new byte[testCounter];
                         testCounter++;
                     } else {
-                        uplinkFrame.Code = 0x40;
+                        uplinkFrame.Code = OSDP.ACK;
                     }
                     break;
             }
@@ -81,14 +81,14 @@ namespace VeldaNix.SmartReader.OSDP
 
             switch (downlinkFrame.Code)
             {
-                case 0x76:
+                case OSDP.CHLNG:
                     {
                         secureSessionActive = false;
                         secureChannel = new OSDPSecureChannel(OSDPSecureChannel.SecureChannelRole.Device);
 
                         secureChannel.HandleCHLNG(downlinkFrame.Data);
 
-                        uplinkFrame.Code = 0x76;
+                        uplinkFrame.Code = OSDP.CCRYPT;
                         uplinkFrame.HasSecureBlock = true;
                         uplinkFrame.SecBlockType = 0x12;
                         uplinkFrame.SecBlockData = new byte[1];
@@ -98,14 +98,14 @@ namespace VeldaNix.SmartReader.OSDP
                     }
                     break;
 
-                case 0x77:
+                case OSDP.SCRYPT:
                     {
                         if (!secureChannel.HandleSCRYPT(downlinkFrame.Data))
                             throw new Exception("HandleSCRYPT returned false");
 
                         secureSessionActive = true;
 
-                        uplinkFrame.Code = 0x78;
+                        uplinkFrame.Code = OSDP.RMAC_I;
                         uplinkFrame.HasSecureBlock = true;
                         uplinkFrame.SecBlockType = 0x14;
                         uplinkFrame.SecBlockData = new byte[] { 0x01 };
