@@ -434,7 +434,7 @@ namespace VeldaNix.SmartReader.OSDP
                 return false;      // Préambule incorrect
             }
 
-            byte address = data[1]; ;     // D8 = 1 when answer from PD, must be masqued
+            byte address = data[1];       // D8 = 1 when answer from PD, must be masqued
             address &= OSDP.AddressMask;
             if (address != expected_address)
             {
@@ -802,7 +802,7 @@ namespace VeldaNix.SmartReader.OSDP
 
                         // The serial number is little endian in bytes 6 to 9. For example, 0x78
                         // 0x56 0x34 0x12 gives 0x12345678.
-                        UInt32 SerialNo = (UInt32)data[9];
+                        UInt32 SerialNo = data[9];
                         SerialNo *= 256;
                         SerialNo += data[8];
                         SerialNo *= 256;

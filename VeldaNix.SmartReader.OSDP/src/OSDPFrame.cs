@@ -414,13 +414,13 @@ namespace VeldaNix.SmartReader.OSDP
 
 			frame[p++] = OSDP.SOM;
 
-			frame[p++] = (byte)(((int)address) + (is_reply ? OSDP.REPLY_FLAG_ADDR : 0));
+			frame[p++] = (byte)(address + (is_reply ? OSDP.REPLY_FLAG_ADDR : 0));
 
 			// Length is stored low byte first.
 			frame[p++] = (byte)(length % 256);
 			frame[p++] = (byte)(length / 256);
 
-			frame[p++] = (byte)Control;
+			frame[p++] = Control;
 
 			if (HasSecureBlock)
 			{
@@ -438,7 +438,7 @@ namespace VeldaNix.SmartReader.OSDP
 				}
 			}
 
-			frame[p++] = (byte)code;
+			frame[p++] = code;
 
 			if (data != null)
 			{

@@ -94,7 +94,7 @@ namespace VeldaNix.SmartReader.OSDP
                         uplinkFrame.SecBlockData = new byte[1];
                         uplinkFrame.IsCiphered = false;
                         uplinkFrame.HasCmac = false;
-                        uplinkFrame.Data = secureChannel.GetCCRYPT(clientID, keys[(byte)downlinkFrame.SecBlockData[0]]);
+                        uplinkFrame.Data = secureChannel.GetCCRYPT(clientID, keys[downlinkFrame.SecBlockData[0]]);
                     }
                     break;
 
