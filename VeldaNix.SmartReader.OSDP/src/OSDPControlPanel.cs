@@ -50,12 +50,12 @@ namespace VeldaNix.SmartReader.OSDP
         /// <param name="Diversify">If true, Value if the master key, which will be diversified for each session. If false, Value is the session key.</param>
         public void SetKey(byte Index, byte[] Value, bool Diversify)
         {
-            var K = new SecKey();
-            K.Value = Value;
-            K.Diversify = Diversify;
+            var key = new SecKey();
+            key.Value = Value;
+            key.Diversify = Diversify;
             // Reusing an index overwrites the previous key. The array is stored by reference, not
             // copied, so later changes by the caller also change the stored key.
-            secKeys[Index] = K;
+            secKeys[Index] = key;
         }
 
         /// <summary>
@@ -307,10 +307,10 @@ namespace VeldaNix.SmartReader.OSDP
         {
             // Returns a new list, so adding to or removing from it does not change the registered
             // devices. The device objects themselves are shared.
-            List<OSDPPeripheralDevice> l = new List<OSDPPeripheralDevice>();
+            List<OSDPPeripheralDevice> devices = new List<OSDPPeripheralDevice>();
             foreach (var P in peripheralDevices)
-                l.Add(P.Value);
-            return l;
+                devices.Add(P.Value);
+            return devices;
         }
 
         // --------------------------------------------------------------
@@ -614,9 +614,9 @@ namespace VeldaNix.SmartReader.OSDP
             // The total length counts SOM, address, the two length bytes, the control byte and the
             // two CRC bytes, which is 7 plus the command. A one-byte poll therefore gives an
             // 8-byte frame whose length field is 0x08 0x00.
-            UInt16 tmp_len = (UInt16)(7 + command.Length);	        // Total len
-            datas[len++] = (byte)(tmp_len & 0xFF);                  // LSB
-            datas[len++] = (byte)((tmp_len >> 8) & 0xFF);			// MSB
+            UInt16 total_len = (UInt16)(7 + command.Length);	        // Total len
+            datas[len++] = (byte)(total_len & 0xFF);                // LSB
+            datas[len++] = (byte)((total_len >> 8) & 0xFF);			// MSB
             // The control byte sets 0x04 (the CRC flag) and keeps only the two low bits of the
             // sequence, so the sequence field is always 0 to 3. For example, sequence 5 is sent as
             // 0x05, the same as sequence 1. AnalyseReceivedFrame expects the reply to carry this

@@ -728,11 +728,11 @@ namespace VeldaNix.SmartReader.OSDP
 			}
 			else
 			{
-				byte cs = 0, x = 0;
+				byte cs = 0, expected = 0;
 				for (int i = 0; i < p; i++)
 					cs = (byte)(cs + buffer[i]);
-				x = (byte)(256 - cs);
-				if (buffer[p++] != x)
+				expected = (byte)(256 - cs);
+				if (buffer[p++] != expected)
 				{
 					if (Debug) Logger.Debug("Wrong Checksum");
 					return null;

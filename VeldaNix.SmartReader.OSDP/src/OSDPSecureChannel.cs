@@ -197,11 +197,11 @@ namespace VeldaNix.SmartReader.OSDP
                 throw new Exception("Invalid payload for RMAC");
 
             byte[] server_crypto = ComputeServerCrytogram();
-            byte[] car = ComputeRMACI(server_crypto);
-            if (!BinUtils.Equals(payload, car))
+            byte[] rmaci = ComputeRMACI(server_crypto);
+            if (!BinUtils.Equals(payload, rmaci))
                 return false;
 
-            last_cmac_received = car;
+            last_cmac_received = rmaci;
 
             return true;
         }
@@ -411,8 +411,8 @@ namespace VeldaNix.SmartReader.OSDP
                 throw new Exception("OSDPSecure self test failed (server cryptogram)");
 
             // Test RMAC generation
-            byte[] car = test.ComputeRMACI(server_crytogram);
-            if (BinConvert.ToHex(car).ToUpper() != "B2A30057EB98BA2229EC1F875662B524")
+            byte[] rmaci = test.ComputeRMACI(server_crytogram);
+            if (BinConvert.ToHex(rmaci).ToUpper() != "B2A30057EB98BA2229EC1F875662B524")
                 throw new Exception("OSDPSecure self test failed (RMAC)");
 
             Logger.Info("OSDPSecure self test is OK");
