@@ -124,15 +124,15 @@ namespace OsdpTool
             opts.Add(new LongOpt("help", LongOpt.Argument.No, null, 'h'));
             const string options = "0123v::qh";
 
-            var h = new Getopt(ProgName, args, options, opts.ToArray());
-            h.Opterr = opterr;
+            var getopt = new Getopt(ProgName, args, options, opts.ToArray());
+            getopt.Opterr = opterr;
 
             // getopt returns -1 once every argument has been consumed.
-            while ((option = h.getopt()) != -1)
+            while ((option = getopt.getopt()) != -1)
             {
                 // Optarg is null when --verbose is given without a LEVEL, which selects the
                 // fallback branch below.
-                String arg = h.Optarg;
+                String arg = getopt.Optarg;
 
                 // Checked before the switch so that any second ACTION is refused, even a repeat of
                 // the same one. --test-length, --verbose, --version and --help are not counted as
@@ -192,7 +192,7 @@ namespace OsdpTool
                         else
                         {
                             // Console log level used when --verbose has no LEVEL argument.
-                            Logger.ConsoleLevel = (Logger.Level)4;
+                            Logger.ConsoleLevel = Logger.Level.Info;
                         }
                         break;
 
