@@ -283,7 +283,7 @@ namespace VeldaNix.SmartReader.OSDP
 
 
         //
-        // new async version
+        // Queues a command for the device; GetNextDownlinkFrame sends it
         //
         public void SendTo(byte address, byte code, byte[] data = null)
         {

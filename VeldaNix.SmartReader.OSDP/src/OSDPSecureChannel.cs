@@ -220,7 +220,7 @@ namespace VeldaNix.SmartReader.OSDP
             Array.Copy(inData, 0, in_data, 0, inData.Length);
             in_data[inData.Length] = 0x80;
 
-            // Not a fix IV any more
+            // The IV is the last CMAC received, inverted
             byte[] iv = new byte[16];
             for (int i = 0; i < 16; i++)
                 iv[i] = (byte)~last_cmac_received[i];
@@ -234,7 +234,7 @@ namespace VeldaNix.SmartReader.OSDP
 
         public byte[] DecipherReceive(byte[] inData)
         {
-            // Not a fix IV any more
+            // The IV is the last CMAC sent, inverted
             byte[] iv = new byte[16];
 
             for (int i = 0; i < 16; i++)
