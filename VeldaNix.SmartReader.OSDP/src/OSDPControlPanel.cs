@@ -50,12 +50,12 @@ namespace VeldaNix.SmartReader.OSDP
         /// <param name="Diversify">If true, Value if the master key, which will be diversified for each session. If false, Value is the session key.</param>
         public void SetKey(byte Index, byte[] Value, bool Diversify)
         {
-            var K = new SecKey();
-            K.Value = Value;
-            K.Diversify = Diversify;
+            var key = new SecKey();
+            key.Value = Value;
+            key.Diversify = Diversify;
             // Reusing an index overwrites the previous key. The array is stored by reference, not
             // copied, so later changes by the caller also change the stored key.
-            secKeys[Index] = K;
+            secKeys[Index] = key;
         }
 
         /// <summary>
@@ -231,7 +231,7 @@ namespace VeldaNix.SmartReader.OSDP
                     throw new Exception("Failed to send a frame");
 
                 // The 200 ms timeout is applied to every address scanned.
-                byte[] data = commInterface.ReceiveFrame(200);   // must accomodate the slowest PD 
+                byte[] data = commInterface.ReceiveFrame(OSDP.REPLY_DELAY);   // must accomodate the slowest PD 
                 if (data != null)
                 {
                     OSDPFrame response = OSDPFrame.Deserialize(data);
@@ -260,7 +260,7 @@ namespace VeldaNix.SmartReader.OSDP
 
             commInterface.SendFrame(data);
 
-            byte[] response = commInterface.ReceiveFrame(200);   // must accomodate the slowest PD 
+            byte[] response = commInterface.ReceiveFrame(OSDP.REPLY_DELAY);   // must accomodate the slowest PD 
             Logger.Debug("> " + BinConvert.ToHex(response));
 
             // No reply within the timeout: nothing to hand to the device
@@ -283,7 +283,7 @@ namespace VeldaNix.SmartReader.OSDP
 
 
         //
-        // new async version
+        // Queues a command for the device; GetNextDownlinkFrame sends it
         //
         public void SendTo(byte address, byte code, byte[] data = null)
         {
@@ -307,10 +307,10 @@ namespace VeldaNix.SmartReader.OSDP
         {
             // Returns a new list, so adding to or removing from it does not change the registered
             // devices. The device objects themselves are shared.
-            List<OSDPPeripheralDevice> l = new List<OSDPPeripheralDevice>();
+            List<OSDPPeripheralDevice> devices = new List<OSDPPeripheralDevice>();
             foreach (var P in peripheralDevices)
-                l.Add(P.Value);
-            return l;
+                devices.Add(P.Value);
+            return devices;
         }
 
         // --------------------------------------------------------------
@@ -372,7 +372,7 @@ namespace VeldaNix.SmartReader.OSDP
         /// </summary>
         /// <param name="timeout_ms">Wait during timeout_ms for the frame</param>
         /// <returns>the received array or null if no datas received</returns>
-        public byte[] ReceiveFrame(int timeout_ms = 200)
+        public byte[] ReceiveFrame(int timeout_ms = OSDP.REPLY_DELAY)
         {
             byte[] data = commInterface.ReceiveFrame(timeout_ms);
             // Only non-null frames are logged, and only while show_frames is set.
@@ -434,7 +434,7 @@ namespace VeldaNix.SmartReader.OSDP
                 return false;      // Préambule incorrect
             }
 
-            byte address = data[1]; ;     // D8 = 1 when answer from PD, must be masqued
+            byte address = data[1];       // D8 = 1 when answer from PD, must be masqued
             address &= OSDP.AddressMask;
             if (address != expected_address)
             {
@@ -465,7 +465,7 @@ namespace VeldaNix.SmartReader.OSDP
 
             // contrôle de la séquence
             // check the peripheral sent an acknowledge
-            if (data[4] != (byte)(0x04 | TargetPD.Sequence))
+            if (data[4] != (byte)(OSDP.CKSUM_CRC_MASK | TargetPD.Sequence))
             {
                 Logger.Debug("CTRL byte is incorrect");
                 return false;
@@ -614,14 +614,14 @@ namespace VeldaNix.SmartReader.OSDP
             // The total length counts SOM, address, the two length bytes, the control byte and the
             // two CRC bytes, which is 7 plus the command. A one-byte poll therefore gives an
             // 8-byte frame whose length field is 0x08 0x00.
-            UInt16 tmp_len = (UInt16)(7 + command.Length);	        // Total len
-            datas[len++] = (byte)(tmp_len & 0xFF);                  // LSB
-            datas[len++] = (byte)((tmp_len >> 8) & 0xFF);			// MSB
+            UInt16 total_len = (UInt16)(7 + command.Length);	        // Total len
+            datas[len++] = (byte)(total_len & 0xFF);                // LSB
+            datas[len++] = (byte)((total_len >> 8) & 0xFF);			// MSB
             // The control byte sets 0x04 (the CRC flag) and keeps only the two low bits of the
             // sequence, so the sequence field is always 0 to 3. For example, sequence 5 is sent as
             // 0x05, the same as sequence 1. AnalyseReceivedFrame expects the reply to carry this
             // same 0x04 | Sequence form.
-            datas[len++] = (byte)(0x04 | (sequence&0x3));  // Control byte, CRC/Checksum and No use of SecureControlBlock
+            datas[len++] = (byte)(OSDP.CKSUM_CRC_MASK | (sequence&OSDP.SQN_MASK));  // Control byte, CRC/Checksum and No use of SecureControlBlock
             Array.ConstrainedCopy(command, 0, datas, len, command.Length);		// Command in length of command
             len += (UInt16)(command.Length);
             // The CRC covers every byte from SOM up to the last command byte and is appended LSB
@@ -802,7 +802,7 @@ namespace VeldaNix.SmartReader.OSDP
 
                         // The serial number is little endian in bytes 6 to 9. For example, 0x78
                         // 0x56 0x34 0x12 gives 0x12345678.
-                        UInt32 SerialNo = (UInt32)data[9];
+                        UInt32 SerialNo = data[9];
                         SerialNo *= 256;
                         SerialNo += data[8];
                         SerialNo *= 256;
@@ -876,7 +876,7 @@ namespace VeldaNix.SmartReader.OSDP
                     Logger.Debug(commName + ":Addr." + device.GetAddress() + ": Readers tamper status received ! Status=" + content);
                     break;
 
-                case 0x79:
+                case OSDP.BUSY:
                     break;
 
                 case OSDP.Reply_Raw:                                    //[0x50]
@@ -904,7 +904,7 @@ namespace VeldaNix.SmartReader.OSDP
                     }
                     break;
 
-                case 0x54:                                              // communication configuration report
+                case OSDP.COM:                                          // communication configuration report
                     if (data.Length < 6)
                         return false;
                     // This report is only logged. Neither the device table nor the local port is
