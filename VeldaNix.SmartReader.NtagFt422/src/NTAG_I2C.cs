@@ -25,31 +25,31 @@ namespace VeldaNix.SmartReader.NtagFt422
         // Bit 3-2 : FD_ON
         // Bit 1 : SRAM_MIRROR_ON
         // Bit 0 : 1 = transfer direction NFC to I2C
-        public const byte NC_REG_ADDR = (byte)0x00;
-        public const byte NC_REG_NFCS_I2C_RST_ON = (byte)0x80;
-        public const byte NC_REG_PASSTHROUGH_ON = (byte)0x40;
-        public const byte NC_REG_FD_OFF_MASK = (byte)0x30;
-        public const byte NC_REG_FD_OFF_FIELD_OFF = (byte)0x00;
-        public const byte NC_REG_FD_OFF_FIELD_OFF_OR_HALT = (byte)0x10;
-        public const byte NC_REG_FD_OFF_FIELD_OFF_OR_END_READ = (byte)0x20;
-        public const byte NC_REG_FD_OFF_FIELD_OFF_OR_PASSTHROUGH = (byte)0x30;
-        public const byte NC_REG_FD_ON_MASK = (byte)0x0C;
-        public const byte NC_REG_FD_ON_FIELD_ON = (byte)0x00;
-        public const byte NC_REG_FD_ON_START = (byte)0x04;
-        public const byte NC_REG_FD_ON_SELECT = (byte)0x08;
-        public const byte NC_REG_FD_ON_PASSTHROUGH = (byte)0x0C;
-        public const byte NC_REG_SRAM_MIRROR_ON = (byte)0x02;
-        public const byte NC_REG_TRANSFER_DIR_NFC_TO_I2C = (byte)0x01;
+        public const byte NC_REG_ADDR = 0x00;
+        public const byte NC_REG_NFCS_I2C_RST_ON = 0x80;
+        public const byte NC_REG_PASSTHROUGH_ON = 0x40;
+        public const byte NC_REG_FD_OFF_MASK = 0x30;
+        public const byte NC_REG_FD_OFF_FIELD_OFF = 0x00;
+        public const byte NC_REG_FD_OFF_FIELD_OFF_OR_HALT = 0x10;
+        public const byte NC_REG_FD_OFF_FIELD_OFF_OR_END_READ = 0x20;
+        public const byte NC_REG_FD_OFF_FIELD_OFF_OR_PASSTHROUGH = 0x30;
+        public const byte NC_REG_FD_ON_MASK = 0x0C;
+        public const byte NC_REG_FD_ON_FIELD_ON = 0x00;
+        public const byte NC_REG_FD_ON_START = 0x04;
+        public const byte NC_REG_FD_ON_SELECT = 0x08;
+        public const byte NC_REG_FD_ON_PASSTHROUGH = 0x0C;
+        public const byte NC_REG_SRAM_MIRROR_ON = 0x02;
+        public const byte NC_REG_TRANSFER_DIR_NFC_TO_I2C = 0x01;
 
-        public const byte NS_REG_ADDR = (byte)0x06;
-        public const byte NS_REG_NDEF_DATA_READ = (byte)0x80;
-        public const byte NS_REG_I2C_LOCKED = (byte)0x40;
-        public const byte NS_REG_RF_LOCKED = (byte)0x20;
-        public const byte NS_REG_SRAM_I2C_READY = (byte)0x10;
-        public const byte NS_REG_SRAM_RF_READY = (byte)0x08;
-        public const byte NS_REG_EEPROM_WR_ERROR = (byte)0x04;
-        public const byte NS_REG_EEPROM_WR_BUSY = (byte)0x02;
-        public const byte NS_REG_FIELD_PRESENT = (byte)0x01;
+        public const byte NS_REG_ADDR = 0x06;
+        public const byte NS_REG_NDEF_DATA_READ = 0x80;
+        public const byte NS_REG_I2C_LOCKED = 0x40;
+        public const byte NS_REG_RF_LOCKED = 0x20;
+        public const byte NS_REG_SRAM_I2C_READY = 0x10;
+        public const byte NS_REG_SRAM_RF_READY = 0x08;
+        public const byte NS_REG_EEPROM_WR_ERROR = 0x04;
+        public const byte NS_REG_EEPROM_WR_BUSY = 0x02;
+        public const byte NS_REG_FIELD_PRESENT = 0x01;
 
         nint ftHandle;
         FTDI_FT422.FT4222_STATUS status;
@@ -137,7 +137,7 @@ namespace VeldaNix.SmartReader.NtagFt422
             // error bit ends the wait at once with false.
             for (int notReady = 0; notReady < 10; notReady++)
             {
-                if (!ReadSessionRegister(REG_LOCK_ADDR, ref ns_reg))
+                if (!ReadSessionRegister(NS_REG_ADDR, ref ns_reg))
                     return false;
 
                 if ((ns_reg & NS_REG_EEPROM_WR_ERROR) != 0)
@@ -276,7 +276,7 @@ namespace VeldaNix.SmartReader.NtagFt422
             byte value = 0;
             if (!ReadRegister(group, register, ref value))
                 return -1;
-            return (int)value;
+            return value;
         }
 
         public bool ReadSessionRegister(byte register, ref byte value)
@@ -408,9 +408,7 @@ namespace VeldaNix.SmartReader.NtagFt422
             // would not end; failed reads are skipped silently.
             for (UInt16 addr = 0; addr < 256; addr++)
             {
-                byte[] data = null;
-
-                data = Read16((byte)addr);
+                byte[] data = Read16((byte)addr);
                 if (data != null)
                 {
                     Console.Write("{0:X02}: ", addr);
