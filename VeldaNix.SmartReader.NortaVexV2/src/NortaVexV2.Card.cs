@@ -18,8 +18,8 @@ namespace VeldaNix.SmartReader.NortaVexV2
 		const int HeaderSize = 1 + 2 + 8 + 2;
 
 		/// <summary>
-		/// The card nonce that is signed. The only card interface (NTAG I2C over I2C) can't get one from
-		/// the card (UseFakeNonce), so it is a constant.
+		/// The card nonce that is signed. The card interfaces (NTAG I2C over I2C, a Type 2 tag over
+		/// PC/SC) can't get one from the card (UseFakeNonce), so it is a constant.
 		/// </summary>
 		static readonly byte[] FakeNonce = new byte[8];
 
