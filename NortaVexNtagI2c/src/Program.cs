@@ -130,12 +130,12 @@ namespace NortaVexNtagI2c
             int opt;
 
             List<LongOpt> list = new List<LongOpt>();
-            list.Add(new LongOpt("write", Argument.Required, null, (int)'W'));
-            list.Add(new LongOpt("write-buffer", Argument.Required, null, (int)'B'));
-            list.Add(new LongOpt("response", Argument.No, null, (int)'R'));
-            list.Add(new LongOpt("wait-response", Argument.No, null, (int)'w'));
-            list.Add(new LongOpt("dump", Argument.No, null, (int)'D'));
-            list.Add(new LongOpt("release", Argument.No, null, (int)'Z'));
+            list.Add(new LongOpt("write", Argument.Required, null, 'W'));
+            list.Add(new LongOpt("write-buffer", Argument.Required, null, 'B'));
+            list.Add(new LongOpt("response", Argument.No, null, 'R'));
+            list.Add(new LongOpt("wait-response", Argument.No, null, 'w'));
+            list.Add(new LongOpt("dump", Argument.No, null, 'D'));
+            list.Add(new LongOpt("release", Argument.No, null, 'Z'));
 
             list.Add(new LongOpt("private", Argument.Required, null, 1));
             list.Add(new LongOpt("public", Argument.Required, null, 2));
@@ -417,14 +417,14 @@ namespace NortaVexNtagI2c
         /// </summary>
         public static bool WriteCard()
         {
-            Interaction todo = null;
+            Interaction interaction = null;
 
             ConfigData config = null;
             // The file takes precedence over the command-line buffer. If neither is set, config
             // stays null and is passed on as null to the writer.
             if (inputFile != null)
             {
-                config = ConfigData.LoadFromFile(inputFile, ref todo);
+                config = ConfigData.LoadFromFile(inputFile, ref interaction);
                 if (config == null)
                 {
                     Console.WriteLine(string.Format("Failed to load the content from file \"{0}\"", inputFile));
@@ -451,7 +451,7 @@ namespace NortaVexNtagI2c
                 }
             }
 
-            WriterKeys keys = WriterKeys.LoadFromFile(privateKeyFile, ref todo);
+            WriterKeys keys = WriterKeys.LoadFromFile(privateKeyFile, ref interaction);
             if (keys == null)
             {
                 Console.WriteLine(string.Format("Failed to load the private keys from file \"{0}\"", privateKeyFile));
@@ -472,9 +472,9 @@ namespace NortaVexNtagI2c
             uint capacity = 0;
             // Formatting happens only when the tag is not already formatted. An already-formatted
             // tag keeps its layout and is written over directly.
-            if (!card.IsFormatted(ref capacity, ref todo))
+            if (!card.IsFormatted(ref capacity, ref interaction))
             {
-                if (!card.IsFormattable(ref capacity, ref todo))
+                if (!card.IsFormattable(ref capacity, ref interaction))
                 {
                     Console.WriteLine("The NTAG I2C is not formatted, and not formattable");
                     ntagI2cLowLevel.PrintLastError();
@@ -483,7 +483,7 @@ namespace NortaVexNtagI2c
 
                 if (!quiet)
                     Console.WriteLine(string.Format("Formatting the NTAG I2C (total capacity={0}B)", capacity));
-                if (!card.Format(ref todo))
+                if (!card.Format(ref interaction))
                 {
                     Console.WriteLine("Failed to format the NTAG I2C");
                     ntagI2cLowLevel.PrintLastError();
@@ -491,7 +491,7 @@ namespace NortaVexNtagI2c
                 }
             }
 
-            if (!card.IsWritable(ref todo))
+            if (!card.IsWritable(ref interaction))
             {
                 Console.WriteLine("The NTAG I2C can't be written");
                 ntagI2cLowLevel.PrintLastError();
@@ -504,7 +504,7 @@ namespace NortaVexNtagI2c
             if (!quiet)
                 Console.WriteLine("Writing the card...");
 
-            if (!card.Write(ref todo))
+            if (!card.Write(ref interaction))
             {
                 Console.WriteLine("Failed to write the NTAG I2C");
                 ntagI2cLowLevel.PrintLastError();
@@ -537,9 +537,9 @@ namespace NortaVexNtagI2c
         /// </summary>
         private static bool VerifyCard()
         {
-            Interaction todo = null;
+            Interaction interaction = null;
 
-            ReaderKeys keys = ReaderKeys.LoadFromFile(publicKeyFile, ref todo);
+            ReaderKeys keys = ReaderKeys.LoadFromFile(publicKeyFile, ref interaction);
             if (keys == null)
             {
                 Console.WriteLine(string.Format("Failed to load the public keys from file \"{0}\"", publicKeyFile));
@@ -557,7 +557,7 @@ namespace NortaVexNtagI2c
                 Console.WriteLine("Card Type: " + card.GetDescription());
 
             uint capacity = 0;
-            if (!card.IsFormatted(ref capacity, ref todo))
+            if (!card.IsFormatted(ref capacity, ref interaction))
             {
                 Console.WriteLine("The card is not formatted");
                 return false;
@@ -566,7 +566,7 @@ namespace NortaVexNtagI2c
             if (!quiet)
                 Console.WriteLine(string.Format("The card is formatted, total capacity={0}B", capacity));
 
-            if (!card.Read(ref todo))
+            if (!card.Read(ref interaction))
             {
                 Console.WriteLine("The application failed to read the card");
                 return false;
@@ -852,14 +852,14 @@ namespace NortaVexNtagI2c
         public static int EnumerateFtdiDevices()
         {
             ftdiDevices = null;
-            uint num = 0;
-            FTDI_FT422.FT_CreateDeviceInfoList(ref num);
+            uint deviceCount = 0;
+            FTDI_FT422.FT_CreateDeviceInfoList(ref deviceCount);
 
-            if (num > 0)
+            if (deviceCount > 0)
             {
-                ftdiDevices = new FTDI.FT_DEVICE_INFO_NODE[num];
+                ftdiDevices = new FTDI.FT_DEVICE_INFO_NODE[deviceCount];
 
-                for (uint i = 0; i < num; i++)
+                for (uint i = 0; i < deviceCount; i++)
                 {
                     FTDI.FT_DEVICE_INFO_NODE node = new FTDI.FT_DEVICE_INFO_NODE();
                     byte[] serialNumber = new byte[16];
@@ -879,7 +879,7 @@ namespace NortaVexNtagI2c
                 }
             }
 
-            return (int)num;
+            return (int)deviceCount;
         }
 
         private static void ListInterfaces()
@@ -904,20 +904,20 @@ namespace NortaVexNtagI2c
             FTDI.FT_STATUS ft_status;
             uint locationId = 0;
             IntPtr ftdiHandle;
-            int parsedInteger;
+            int interfaceIndex;
             uint i2cBaud;
             FTDI_FT422.FT4222_STATUS ft4222_status;
 
             if (interfaceIndexOrLocation != null)
             {
-                parsedInteger = 0;
+                interfaceIndex = 0;
                 // A decimal number is taken as an index into the enumerated adapters. Anything
                 // else is parsed as a hexadecimal location ID. For example, "1" selects the second
                 // adapter, while "0x1011" or "1A" is a location.
-                if (int.TryParse(interfaceIndexOrLocation, out parsedInteger))
+                if (int.TryParse(interfaceIndexOrLocation, out interfaceIndex))
                 {
-                    Console.WriteLine("Interface Index set to " + parsedInteger);
-                    locationId = ftdiDevices[parsedInteger].LocId;
+                    Console.WriteLine("Interface Index set to " + interfaceIndex);
+                    locationId = ftdiDevices[interfaceIndex].LocId;
                 }
                 else
                 {
@@ -937,7 +937,7 @@ namespace NortaVexNtagI2c
             // is resolved to a location first.
             ft_status = FTDI_FT422.FT_OpenEx(locationId, FtOpenByLocation, ref ftdiHandle);
 
-            if (ft_status != 0)
+            if (ft_status != FTDI.FT_STATUS.FT_OK)
             {
                 Console.WriteLine("Failed to open the FTDI interface ({0})", ft_status);
                 return false;
@@ -952,7 +952,7 @@ namespace NortaVexNtagI2c
 
             ft4222_status = FTDI_FT422.FT4222_I2CMaster_Init(ftdiHandle, i2cBaud);
 
-            if (ft4222_status != 0)
+            if (ft4222_status != FTDI_FT422.FT4222_STATUS.FT4222_OK)
             {
                 Console.WriteLine("Failed to configure the FTDI interface as I2C master ({0})", ft4222_status);
                 return false;
