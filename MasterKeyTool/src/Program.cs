@@ -195,7 +195,7 @@ namespace MasterKeyTool
 
         public static int Main(string[] args)
         {
-            Interaction i;
+            Interaction interaction;
 
             if (!ParseArgs(args))
             {
@@ -242,19 +242,19 @@ namespace MasterKeyTool
                     // other length in generate mode.
                     var keys = NortaVexV2.GenerateNewKeys(brandId);
                     // The title goes into the exported JSON together with the generated keys.
-                    JSONObject j = keys.ExportJSON(title);
+                    JSONObject json = keys.ExportJSON(title);
                     if (outputFile != null)
                     {
                         // The Interaction results from creating and saving the file are not
                         // checked, so the exit code is 0 even when they report a problem.
-                        JSONConfig c = JSONConfig.Create(j, null, out i);
-                        c.SaveToFile(outputFile, ref i);
+                        JSONConfig config = JSONConfig.Create(json, null, out interaction);
+                        config.SaveToFile(outputFile, ref interaction);
                     }
                     else
                     {
                         // Without an output file the key pair is written to standard output as
                         // JSON.
-                        Console.WriteLine(j.ToString());
+                        Console.WriteLine(json.ToString());
                     }
                     break;
 
