@@ -77,13 +77,13 @@ namespace CalroDor
 
             // The short-option string must match the LongOpt table. "::" marks an optional
             // argument (p, v), ":" a required one, and a bare letter takes no argument.
-            var opt = new Getopt(ProgName, args, "i:e:p::u:o:Vv::qh", options.ToArray());
+            var getopt = new Getopt(ProgName, args, "i:e:p::u:o:Vv::qh", options.ToArray());
 
-            opt.Opterr = true;
+            getopt.Opterr = true;
 
-            while ((c = opt.getopt()) != -1)
+            while ((c = getopt.getopt()) != -1)
             {
-                string optarg = opt.Optarg;
+                string optarg = getopt.Optarg;
 
                 switch (c)
                 {
@@ -218,13 +218,13 @@ namespace CalroDor
             // through and still print "Success!" without doing any work.
             if ((mode == Mode.Protect) || (mode == Mode.Unprotect))
             {
-                // CreateFromFile may fill interaction even when it returns a job, so its messages
+                // CreateFromFile may fill interaction even when it returns a config, so its messages
                 // are printed before the null check.
-                var job = JSONConfig.CreateFromFile(inputFile, ref interaction);
+                var config = JSONConfig.CreateFromFile(inputFile, ref interaction);
                 if (interaction != null)
                     interaction.WriteToConsole();
 
-                if (job == null)
+                if (config == null)
                     return -1;
 
                 // Toggle PROTECT flag if needed
@@ -232,13 +232,13 @@ namespace CalroDor
                 {
                     // Protecting an already protected file, or unprotecting a plain one, is
                     // treated as an error, so nothing is written in either case.
-                    if (job.Protected)
+                    if (config.Protected)
                     {
                         Console.WriteLine("The input file is already protected");
                         return -1;
                     }
 
-                    if (!job.SetProtect(true, ref interaction))
+                    if (!config.SetProtect(true, ref interaction))
                     {
                         Console.WriteLine("Failed to enable the protection");
                         return -1;
@@ -246,13 +246,13 @@ namespace CalroDor
                 }
                 else if (mode == Mode.Unprotect)
                 {
-                    if (!job.Protected)
+                    if (!config.Protected)
                     {
                         Console.WriteLine("The input file is not protected");
                         return -1;
                     }
 
-                    if (!job.SetProtect(false, ref interaction))
+                    if (!config.SetProtect(false, ref interaction))
                     {
                         Console.WriteLine("Failed to disable the protection");
                         return -1;
@@ -260,7 +260,7 @@ namespace CalroDor
                 }
 
                 // Write output file
-                if (!job.SaveToFile(outputFile, ref interaction))
+                if (!config.SaveToFile(outputFile, ref interaction))
                 {
                     Console.WriteLine("Failed to write the output file");
                     return -1;
