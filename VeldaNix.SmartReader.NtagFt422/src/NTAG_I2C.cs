@@ -169,13 +169,13 @@ namespace VeldaNix.SmartReader.NtagFt422
             byte[] block = new byte[16];
             // Unlike session writes this replaces the whole configuration block, so every byte
             // including REG_LOCK is written.
-            block[0] = (NC_REG_NFCS_I2C_RST_ON | NC_REG_PASSTHROUGH_ON | NC_REG_TRANSFER_DIR_NFC_TO_I2C);
-            block[1] = 0x00; // LAST_NDEF_BLOCK
-            block[2] = 0xF0; // SRAM_MIRROR_BLOCK
-            block[3] = 0x48; // WDT_LS
-            block[4] = 0x08; // WDT_MS
-            block[5] = 0x01; // I2C_CLOCK_STR
-            block[6] = 0x00; // REG_LOCK
+            block[NC_REG_ADDR] = (NC_REG_NFCS_I2C_RST_ON | NC_REG_PASSTHROUGH_ON | NC_REG_TRANSFER_DIR_NFC_TO_I2C);
+            block[LAST_NDEF_BLOCK_ADDR] = 0x00;
+            block[SRAM_MIRROR_BLOCK_ADDR] = 0xF0;
+            block[WDT_LS_ADDR] = 0x48;
+            block[WDT_MS_ADDR] = 0x08;
+            block[I2C_CLOCK_STR_ADDR] = 0x01;
+            block[REG_LOCK_ADDR] = 0x00;
             return Write16(CONFIGURATION_REGISTERS_ADDR, block);
         }
 
