@@ -31,7 +31,7 @@ namespace MultiConf
             this.FormTitle = currentFileVersionInfo.CompanyName + " " + currentFileVersionInfo.FileDescription + " " + currentFileVersionInfo.FileVersion;
             this.Text = FormTitle;
 
-            appMRU = new AppMRU(miRecent, System.Windows.Forms.Application.ProductName, myOwnRecentFileGotClicked_handler, OnClearRecentFilesClick);
+            appMRU = new AppMRU(miRecent, System.Windows.Forms.Application.ProductName, OnRecentFileClick, OnClearRecentFilesClick);
 
             mainConfiguration = new MainConfiguration();
             configurationVersion = mainConfiguration.ConfigurationVersion;
@@ -450,7 +450,7 @@ namespace MultiConf
         {
             OpenProjectFromMenu();
         }
-        private void myOwnRecentFileGotClicked_handler(Object obj, EventArgs evt)
+        private void OnRecentFileClick(Object obj, EventArgs evt)
         {
             if (CloseProjectFile(false))
             {
@@ -692,7 +692,7 @@ namespace MultiConf
             showRegistersForm.Show();
             ProjectWatcher();
         }
-        private void AboutToolStripMenuItem1Click(object sender, EventArgs e)
+        private void AboutToolStripMenuItemClick(object sender, EventArgs e)
         {
             ShadowForm.Shade(this);
             AboutForm dlg = new AboutForm();
@@ -948,7 +948,7 @@ namespace MultiConf
             ValidateFormContent();
         }
 
-        private void DocumentationDuLecteurToolStripMenuItemClick(object sender, EventArgs e)
+        private void ReaderDocumentationToolStripMenuItemClick(object sender, EventArgs e)
         {
             try
             {

@@ -462,7 +462,7 @@ namespace MultiConf.Forms
 			// 
 			resources.ApplyResources(this.ReaderDocumentationToolStripMenuItem, "ReaderDocumentationToolStripMenuItem");
 			this.ReaderDocumentationToolStripMenuItem.Name = "ReaderDocumentationToolStripMenuItem";
-			this.ReaderDocumentationToolStripMenuItem.Click += new System.EventHandler(this.DocumentationDuLecteurToolStripMenuItemClick);
+			this.ReaderDocumentationToolStripMenuItem.Click += new System.EventHandler(this.ReaderDocumentationToolStripMenuItemClick);
 			// 
 			// templatesDocumentationToolStripMenuItem
 			// 
@@ -485,7 +485,7 @@ namespace MultiConf.Forms
 			// 
 			resources.ApplyResources(this.aboutToolStripMenuItem, "aboutToolStripMenuItem");
 			this.aboutToolStripMenuItem.Name = "aboutToolStripMenuItem";
-			this.aboutToolStripMenuItem.Click += new System.EventHandler(this.AboutToolStripMenuItem1Click);
+			this.aboutToolStripMenuItem.Click += new System.EventHandler(this.AboutToolStripMenuItemClick);
 			// 
 			// pTop
 			// 

@@ -94,7 +94,7 @@ namespace MultiConf.Forms
 
 			// AppMRU fills miRecent and calls back when an entry is clicked or the list is
 			// cleared.
-			appMRU = new AppMRU(this.miRecent, Application.ProductName, new Action<Object, EventArgs>(this.myOwnRecentFileGotClicked_handler), new Action<Object, EventArgs>(this.OnClearRecentFilesClick));
+			appMRU = new AppMRU(this.miRecent, Application.ProductName, new Action<Object, EventArgs>(this.OnRecentFileClick), new Action<Object, EventArgs>(this.OnClearRecentFilesClick));
 
 			mainConfiguration = new MainConfiguration(productsFilename);
 			mainConfigurationVersion = mainConfiguration.Version;
@@ -119,8 +119,6 @@ namespace MultiConf.Forms
 				SplashForm.DoShowDialog(this);
 				ShadowForm.Unshade();
 			}
-
-			FileVersionInfo myFileVersionInfo = FileVersionInfo.GetVersionInfo(Assembly.GetExecutingAssembly().Location);
 
 			if (ShowRegisters)
 			{
@@ -552,12 +550,12 @@ namespace MultiConf.Forms
 			OpenProjectFromMenu();
 		}
 
-		private void myOwnRecentFileGotClicked_handler(Object obj, EventArgs evt)
+		private void OnRecentFileClick(Object sender, EventArgs e)
 		{
 			if (CloseProjectFile(false))
 			{
 				// The text of the recent-file entry is used as the file path.
-				String filename = (obj as ToolStripItem).Text;
+				String filename = (sender as ToolStripItem).Text;
 				if ((!OpenProjectFile(filename)) && UseWelcome)
 					WelcomeScreen();
 			}
@@ -692,13 +690,13 @@ namespace MultiConf.Forms
 
 			// Get the last uses reader (the reader used for this project, if any, else the current reader)
 
-			String s = AppConfig.ReadSectionSettingString("Connections", projectFile.FileName, "");
+			String connection = AppConfig.ReadSectionSettingString("Connections", projectFile.FileName, "");
 
-			if (!String.IsNullOrEmpty(s))
+			if (!String.IsNullOrEmpty(connection))
 			{
 				// The stored value is "mode" or "mode|device". For example "X|COM3" gives mode "X"
 				// and device "COM3", while a value with no '|' only presets the mode.
-				string[] parts = s.Split(new char[] { '|' });
+				string[] parts = connection.Split(new char[] { '|' });
 
 				if (parts.Length >= 1)
 					select_dlg.Mode = ProjectFile.ModeFromText(parts[0]);
@@ -718,11 +716,6 @@ namespace MultiConf.Forms
 				return;
 			}
 
-			String readerIdentification = "";
-
-			ProjectFile.ModeToText(select_dlg.Mode);
-			readerIdentification = select_dlg.deviceName;
-
 			// Create the connector towards the selected reader
 
 			Reader reader = Reader.Create(select_dlg.Mode, select_dlg.deviceName);
@@ -741,15 +734,15 @@ namespace MultiConf.Forms
 
 			// Saved per project file name, in the same "mode|device" form that is parsed above.
 			// The device part is left out when it is empty.
-			s = ProjectFile.ModeToText(select_dlg.Mode);
+			connection = ProjectFile.ModeToText(select_dlg.Mode);
 			if (!String.IsNullOrEmpty(select_dlg.deviceName))
-				s += "|" + select_dlg.deviceName;
-			AppConfig.WriteSectionSettingString("Connections", projectFile.FileName, s);
+				connection += "|" + select_dlg.deviceName;
+			AppConfig.WriteSectionSettingString("Connections", projectFile.FileName, connection);
 
 			// Write the product configuration into the reader
 
 			WriteToReaderForm dlg = new WriteToReaderForm();
-			dlg.Prepare(projectFile, select_dlg.Mode, reader, readerIdentification, userPinOrPassword);
+			dlg.Prepare(projectFile, select_dlg.Mode, reader, select_dlg.deviceName, userPinOrPassword);
 
 			if (dlg.ShowDialog(this) != DialogResult.OK)
 				return;
@@ -855,7 +848,7 @@ namespace MultiConf.Forms
 			ProjectWatcher();
 		}
 
-		void AboutToolStripMenuItem1Click(object sender, EventArgs e)
+		void AboutToolStripMenuItemClick(object sender, EventArgs e)
 		{
             ShadowForm.Shade(this);
             AboutForm dlg = new AboutForm();
@@ -1078,7 +1071,7 @@ namespace MultiConf.Forms
 			this.ValidateFormContent();
 		}
 
-		private void DocumentationDuLecteurToolStripMenuItemClick(object sender, EventArgs e)
+		private void ReaderDocumentationToolStripMenuItemClick(object sender, EventArgs e)
 		{
 			try
 			{
