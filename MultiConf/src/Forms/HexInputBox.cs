@@ -17,21 +17,20 @@ namespace MultiConf.Forms
         private IContainer components;
         private HexBox hexBox1;
         private Label Description;
-        private Panel pabelLabel;
+        private Panel panelLabel;
         private Button btnOK;
         private Button btnCancel;
         private Panel panelControl;
         private Panel panelContent;
 
-        public HexInputBox(string label, string title, byte[] defautlValue, string okText = "Ok", string cancelText = "Cancel")
+        public HexInputBox(string label, string title, byte[] defaultValue, string okText = "Ok", string cancelText = "Cancel")
         {
             InitializeComponent();
             Description.Text = label;
             Text = title;
             btnOK.Text = okText;
             btnCancel.Text = cancelText;
-            DynamicByteProvider dynamicFileByteProvider = new DynamicByteProvider(defautlValue);
-            hexBox1.ByteProvider = dynamicFileByteProvider;
+            hexBox1.ByteProvider = new DynamicByteProvider(defaultValue);
         }
 
         /// <summary>
@@ -47,10 +46,10 @@ namespace MultiConf.Forms
             }
 
             var hexBoxLength = 0;
-            var DynamicProvider = (hexBox1.ByteProvider as DynamicByteProvider);
-            if ((DynamicProvider != null) && (DynamicProvider.Length > hexBoxLength))
+            var dynamicProvider = (hexBox1.ByteProvider as DynamicByteProvider);
+            if ((dynamicProvider != null) && (dynamicProvider.Length > hexBoxLength))
             {
-                hexBoxLength = (int)DynamicProvider.Length;
+                hexBoxLength = (int)dynamicProvider.Length;
             }
 
             // A 5-byte provider gives a 5-element array; each call replaces the array rather than
@@ -59,9 +58,9 @@ namespace MultiConf.Forms
 
             for (var i = 0; i < hexBoxLength; i++)
             {
-                if ((DynamicProvider != null) && (i < DynamicProvider.Length))
+                if ((dynamicProvider != null) && (i < dynamicProvider.Length))
                 {
-                    ReturnValue[i] = DynamicProvider.Bytes[i];
+                    ReturnValue[i] = dynamicProvider.Bytes[i];
                 }
             }
         }
@@ -119,11 +118,11 @@ namespace MultiConf.Forms
             panelControl = new System.Windows.Forms.Panel();
             btnCancel = new System.Windows.Forms.Button();
             btnOK = new System.Windows.Forms.Button();
-            pabelLabel = new System.Windows.Forms.Panel();
+            panelLabel = new System.Windows.Forms.Panel();
             Description = new System.Windows.Forms.Label();
             panelContent.SuspendLayout();
             panelControl.SuspendLayout();
-            pabelLabel.SuspendLayout();
+            panelLabel.SuspendLayout();
             SuspendLayout();
             // 
             // panelContent
@@ -165,11 +164,11 @@ namespace MultiConf.Forms
             btnOK.UseVisualStyleBackColor = true;
             btnOK.Click += new EventHandler(BtnOKClick);
             // 
-            // pabelLabel
+            // panelLabel
             // 
-            pabelLabel.Controls.Add(Description);
-            resources.ApplyResources(pabelLabel, "pabelLabel");
-            pabelLabel.Name = "pabelLabel";
+            panelLabel.Controls.Add(Description);
+            resources.ApplyResources(panelLabel, "panelLabel");
+            panelLabel.Name = "panelLabel";
             // 
             // Description
             // 
@@ -183,7 +182,7 @@ namespace MultiConf.Forms
             AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             CancelButton = btnCancel;
             ControlBox = false;
-            Controls.Add(pabelLabel);
+            Controls.Add(panelLabel);
             Controls.Add(panelControl);
             Controls.Add(panelContent);
             FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedSingle;
@@ -194,7 +193,7 @@ namespace MultiConf.Forms
             Leave += new EventHandler(HexInputBoxLeave);
             panelContent.ResumeLayout(false);
             panelControl.ResumeLayout(false);
-            pabelLabel.ResumeLayout(false);
+            panelLabel.ResumeLayout(false);
             ResumeLayout(false);
 
         }
