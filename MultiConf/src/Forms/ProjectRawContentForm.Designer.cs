@@ -20,17 +20,17 @@ namespace MultiConf.Forms
 		{
 			ComponentResourceManager resources = new ComponentResourceManager(typeof(ProjectRawContentForm));
 			this.lvRegisters = new System.Windows.Forms.ListView();
-			this.columnHeader1 = new System.Windows.Forms.ColumnHeader();
-			this.columnHeader2 = new System.Windows.Forms.ColumnHeader();
-			this.columnHeader3 = new System.Windows.Forms.ColumnHeader();
-			this.columnHeader4 = new System.Windows.Forms.ColumnHeader();
-			this.columnHeader5 = new System.Windows.Forms.ColumnHeader();
+			this.columnAddress = new System.Windows.Forms.ColumnHeader();
+			this.columnValue = new System.Windows.Forms.ColumnHeader();
+			this.columnDefault = new System.Windows.Forms.ColumnHeader();
+			this.columnState = new System.Windows.Forms.ColumnHeader();
+			this.columnUpdated = new System.Windows.Forms.ColumnHeader();
 			this.tabControl1 = new System.Windows.Forms.TabControl();
 			this.tabPageRegisters = new System.Windows.Forms.TabPage();
 			this.tabPageSE = new System.Windows.Forms.TabPage();
 			this.lvSecureElement = new System.Windows.Forms.ListView();
-			this.columnHeader6 = new System.Windows.Forms.ColumnHeader();
-			this.columnHeader7 = new System.Windows.Forms.ColumnHeader();
+			this.columnEntry = new System.Windows.Forms.ColumnHeader();
+			this.columnEntryValue = new System.Windows.Forms.ColumnHeader();
 			this.tabControl1.SuspendLayout();
 			this.tabPageRegisters.SuspendLayout();
 			this.tabPageSE.SuspendLayout();
@@ -39,11 +39,11 @@ namespace MultiConf.Forms
 			// lvRegisters
 			// 
 			this.lvRegisters.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
-									this.columnHeader1,
-									this.columnHeader2,
-									this.columnHeader3,
-									this.columnHeader4,
-									this.columnHeader5});
+									this.columnAddress,
+									this.columnValue,
+									this.columnDefault,
+									this.columnState,
+									this.columnUpdated});
 			resources.ApplyResources(this.lvRegisters, "lvRegisters");
 			this.lvRegisters.FullRowSelect = true;
 			this.lvRegisters.HideSelection = false;
@@ -51,28 +51,28 @@ namespace MultiConf.Forms
 			this.lvRegisters.Name = "lvRegisters";
 			this.lvRegisters.UseCompatibleStateImageBehavior = false;
 			this.lvRegisters.View = System.Windows.Forms.View.Details;
-			this.lvRegisters.DoubleClick += new System.EventHandler(this.ListView1DoubleClick);
-			this.lvRegisters.KeyDown += new System.Windows.Forms.KeyEventHandler(this.ListView1KeyDown);
+			this.lvRegisters.DoubleClick += new System.EventHandler(this.LvRegistersDoubleClick);
+			this.lvRegisters.KeyDown += new System.Windows.Forms.KeyEventHandler(this.LvRegistersKeyDown);
 			// 
-			// columnHeader1
+			// columnAddress
 			// 
-			resources.ApplyResources(this.columnHeader1, "columnHeader1");
+			resources.ApplyResources(this.columnAddress, "columnAddress");
 			// 
-			// columnHeader2
+			// columnValue
 			// 
-			resources.ApplyResources(this.columnHeader2, "columnHeader2");
+			resources.ApplyResources(this.columnValue, "columnValue");
 			// 
-			// columnHeader3
+			// columnDefault
 			// 
-			resources.ApplyResources(this.columnHeader3, "columnHeader3");
+			resources.ApplyResources(this.columnDefault, "columnDefault");
 			// 
-			// columnHeader4
+			// columnState
 			// 
-			resources.ApplyResources(this.columnHeader4, "columnHeader4");
+			resources.ApplyResources(this.columnState, "columnState");
 			// 
-			// columnHeader5
+			// columnUpdated
 			// 
-			resources.ApplyResources(this.columnHeader5, "columnHeader5");
+			resources.ApplyResources(this.columnUpdated, "columnUpdated");
 			// 
 			// tabControl1
 			// 
@@ -99,8 +99,8 @@ namespace MultiConf.Forms
 			// lvSecureElement
 			// 
 			this.lvSecureElement.Columns.AddRange(new System.Windows.Forms.ColumnHeader[] {
-									this.columnHeader6,
-									this.columnHeader7});
+									this.columnEntry,
+									this.columnEntryValue});
 			resources.ApplyResources(this.lvSecureElement, "lvSecureElement");
 			this.lvSecureElement.FullRowSelect = true;
 			this.lvSecureElement.HideSelection = false;
@@ -109,13 +109,13 @@ namespace MultiConf.Forms
 			this.lvSecureElement.UseCompatibleStateImageBehavior = false;
 			this.lvSecureElement.View = System.Windows.Forms.View.Details;
 			// 
-			// columnHeader6
+			// columnEntry
 			// 
-			resources.ApplyResources(this.columnHeader6, "columnHeader6");
+			resources.ApplyResources(this.columnEntry, "columnEntry");
 			// 
-			// columnHeader7
+			// columnEntryValue
 			// 
-			resources.ApplyResources(this.columnHeader7, "columnHeader7");
+			resources.ApplyResources(this.columnEntryValue, "columnEntryValue");
 			// 
 			// $this
 			// 
@@ -125,24 +125,24 @@ namespace MultiConf.Forms
 			this.FormBorderStyle = System.Windows.Forms.FormBorderStyle.SizableToolWindow;
 			this.Name = "ProjectRawContentForm";
 			this.TopMost = true;
-			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.ShowRegistersFormFormClosing);
+			this.FormClosing += new System.Windows.Forms.FormClosingEventHandler(this.ProjectRawContentFormFormClosing);
 			this.tabControl1.ResumeLayout(false);
 			this.tabPageRegisters.ResumeLayout(false);
 			this.tabPageSE.ResumeLayout(false);
 			this.ResumeLayout(false);
 		}
-		private System.Windows.Forms.ColumnHeader columnHeader4;
-		private System.Windows.Forms.ColumnHeader columnHeader3;
-		private System.Windows.Forms.ColumnHeader columnHeader2;
-		private System.Windows.Forms.ColumnHeader columnHeader1;
+		private System.Windows.Forms.ColumnHeader columnState;
+		private System.Windows.Forms.ColumnHeader columnDefault;
+		private System.Windows.Forms.ColumnHeader columnValue;
+		private System.Windows.Forms.ColumnHeader columnAddress;
 		private System.Windows.Forms.ListView lvRegisters;
 		private System.ComponentModel.IContainer components;
-		private System.Windows.Forms.ColumnHeader columnHeader5;
+		private System.Windows.Forms.ColumnHeader columnUpdated;
 		private System.Windows.Forms.TabControl tabControl1;
 		private System.Windows.Forms.TabPage tabPageRegisters;
 		private System.Windows.Forms.TabPage tabPageSE;
 		private System.Windows.Forms.ListView lvSecureElement;
-		private System.Windows.Forms.ColumnHeader columnHeader6;
-		private System.Windows.Forms.ColumnHeader columnHeader7;
+		private System.Windows.Forms.ColumnHeader columnEntry;
+		private System.Windows.Forms.ColumnHeader columnEntryValue;
 	}
 }

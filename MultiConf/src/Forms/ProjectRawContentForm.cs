@@ -117,7 +117,7 @@ namespace MultiConf.Forms
 		    lvSecureElement.EndUpdate();
 		}
 		
-		void ListView1KeyDown(object sender, KeyEventArgs e)
+		void LvRegistersKeyDown(object sender, KeyEventArgs e)
 		{
 			if (e.KeyCode == Keys.Escape)
 			{
@@ -130,7 +130,7 @@ namespace MultiConf.Forms
 		/// </summary>
 		public static bool cheatMode = false;
 		
-		void ListView1DoubleClick(object sender, EventArgs e)
+		void LvRegistersDoubleClick(object sender, EventArgs e)
 		{														
             // Ctrl+double-click only turns cheat mode on and redraws; the editor does not open on
             // that click.
@@ -186,7 +186,7 @@ namespace MultiConf.Forms
 			
 		}
 		
-		void ShowRegistersFormFormClosing(object sender, FormClosingEventArgs e)
+		void ProjectRawContentFormFormClosing(object sender, FormClosingEventArgs e)
 		{
 			AppConfig.SaveFormAspect(this);
 			
