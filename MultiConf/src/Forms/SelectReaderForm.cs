@@ -24,34 +24,34 @@ namespace MultiConf.Forms
 		List<Serial.CommPortInfo> serialPorts;
 
 		private IContainer components = null;
-		private Label label6;
+		private Label lbRdrSerial;
 		private ListBox lvRdrSerial;
 		private Panel pRdrSerial;
-		private Label label4;
+		private Label lbRdrTelnetAddress;
 		private TextBox eRdrTelnetAddress;
 		private Panel pRdrTelnet;
-		private Label label3;
+		private Label lbHIDReaders;
 		private ListBox lvHIDReaders;
 		private Panel pHID;
 		private ListBox lvPCSCReaders;
 		private Button btnRefresh;
 		private Panel pPCSC;
 		private RadioButton rbPCSC;
-		private Label label1;
+		private Label lbInstructions;
 		private RadioButton rbHID;
 		private RadioButton rbRDR_Serial;
 		private RadioButton rbRDR_Telnet;
 		private RadioButton rbSpringProx;
 		private Button btnOK;
 		private Button btnCancel;
-		private Label label2;
+		private Label lbPCSCReaders;
 		private Panel pMain;
 		private Panel pBottom;
 		private Panel pTop;
 		private RadioButton rbBluetoothLE;
 		private Panel pBluetoothLE;
 		private ListBox lvBluetoothLEDevices;
-		private Label label5;
+		private Label lbBluetoothLEDevices;
 		private RadioButton rbOSDP_Serial;
 
 		/// <summary>
@@ -584,7 +584,7 @@ namespace MultiConf.Forms
         {
             ComponentResourceManager resources = new ComponentResourceManager(typeof(SelectReaderForm));
             this.pTop = new Panel();
-            this.label1 = new Label();
+            this.lbInstructions = new Label();
             this.pBottom = new Panel();
             this.btnRefresh = new Button();
             this.btnCancel = new Button();
@@ -599,19 +599,19 @@ namespace MultiConf.Forms
             this.rbPCSC = new RadioButton();
             this.pPCSC = new Panel();
             this.lvPCSCReaders = new ListBox();
-            this.label2 = new Label();
+            this.lbPCSCReaders = new Label();
             this.pHID = new Panel();
             this.lvHIDReaders = new ListBox();
-            this.label3 = new Label();
+            this.lbHIDReaders = new Label();
             this.pRdrTelnet = new Panel();
             this.eRdrTelnetAddress = new TextBox();
-            this.label4 = new Label();
+            this.lbRdrTelnetAddress = new Label();
             this.pRdrSerial = new Panel();
             this.lvRdrSerial = new ListBox();
-            this.label6 = new Label();
+            this.lbRdrSerial = new Label();
             this.pBluetoothLE = new Panel();
             this.lvBluetoothLEDevices = new ListBox();
-            this.label5 = new Label();
+            this.lbBluetoothLEDevices = new Label();
             this.pTop.SuspendLayout();
             this.pBottom.SuspendLayout();
             this.pMain.SuspendLayout();
@@ -625,15 +625,15 @@ namespace MultiConf.Forms
             // pTop
             // 
             this.pTop.BackColor = Color.White;
-            this.pTop.Controls.Add(this.label1);
+            this.pTop.Controls.Add(this.lbInstructions);
             resources.ApplyResources(this.pTop, "pTop");
             this.pTop.ForeColor = Color.Black;
             this.pTop.Name = "pTop";
             // 
-            // label1
+            // lbInstructions
             // 
-            resources.ApplyResources(this.label1, "label1");
-            this.label1.Name = "label1";
+            resources.ApplyResources(this.lbInstructions, "lbInstructions");
+            this.lbInstructions.Name = "lbInstructions";
             // 
             // pBottom
             // 
@@ -739,7 +739,7 @@ namespace MultiConf.Forms
             // 
             this.pPCSC.BackColor = Color.FromArgb(240, 240, 240);
             this.pPCSC.Controls.Add(this.lvPCSCReaders);
-            this.pPCSC.Controls.Add(this.label2);
+            this.pPCSC.Controls.Add(this.lbPCSCReaders);
             resources.ApplyResources(this.pPCSC, "pPCSC");
             this.pPCSC.Name = "pPCSC";
             // 
@@ -752,17 +752,17 @@ namespace MultiConf.Forms
             this.lvPCSCReaders.SelectedIndexChanged += new EventHandler(this.LvPCSCReadersSelectedIndexChanged);
             this.lvPCSCReaders.DoubleClick += new EventHandler(this.LvPCSCReadersDoubleClick);
             // 
-            // label2
+            // lbPCSCReaders
             // 
-            this.label2.ForeColor = Color.Black;
-            resources.ApplyResources(this.label2, "label2");
-            this.label2.Name = "label2";
+            this.lbPCSCReaders.ForeColor = Color.Black;
+            resources.ApplyResources(this.lbPCSCReaders, "lbPCSCReaders");
+            this.lbPCSCReaders.Name = "lbPCSCReaders";
             // 
             // pHID
             // 
             this.pHID.BackColor = Color.FromArgb(240, 240, 240);
             this.pHID.Controls.Add(this.lvHIDReaders);
-            this.pHID.Controls.Add(this.label3);
+            this.pHID.Controls.Add(this.lbHIDReaders);
             resources.ApplyResources(this.pHID, "pHID");
             this.pHID.Name = "pHID";
             // 
@@ -775,17 +775,17 @@ namespace MultiConf.Forms
             this.lvHIDReaders.SelectedIndexChanged += new EventHandler(this.LvHIDReadersSelectedIndexChanged);
             this.lvHIDReaders.DoubleClick += new EventHandler(this.LvHIDReadersDoubleClick);
             // 
-            // label3
+            // lbHIDReaders
             // 
-            this.label3.ForeColor = Color.Black;
-            resources.ApplyResources(this.label3, "label3");
-            this.label3.Name = "label3";
+            this.lbHIDReaders.ForeColor = Color.Black;
+            resources.ApplyResources(this.lbHIDReaders, "lbHIDReaders");
+            this.lbHIDReaders.Name = "lbHIDReaders";
             // 
             // pRdrTelnet
             // 
             this.pRdrTelnet.BackColor = Color.FromArgb(240, 240, 240);
             this.pRdrTelnet.Controls.Add(this.eRdrTelnetAddress);
-            this.pRdrTelnet.Controls.Add(this.label4);
+            this.pRdrTelnet.Controls.Add(this.lbRdrTelnetAddress);
             resources.ApplyResources(this.pRdrTelnet, "pRdrTelnet");
             this.pRdrTelnet.Name = "pRdrTelnet";
             // 
@@ -796,17 +796,17 @@ namespace MultiConf.Forms
             this.eRdrTelnetAddress.Name = "eRdrTelnetAddress";
             this.eRdrTelnetAddress.TextChanged += new EventHandler(this.ETelnetReaderTextChanged);
             // 
-            // label4
+            // lbRdrTelnetAddress
             // 
-            this.label4.ForeColor = Color.Black;
-            resources.ApplyResources(this.label4, "label4");
-            this.label4.Name = "label4";
+            this.lbRdrTelnetAddress.ForeColor = Color.Black;
+            resources.ApplyResources(this.lbRdrTelnetAddress, "lbRdrTelnetAddress");
+            this.lbRdrTelnetAddress.Name = "lbRdrTelnetAddress";
             // 
             // pRdrSerial
             // 
             this.pRdrSerial.BackColor = Color.FromArgb(240, 240, 240);
             this.pRdrSerial.Controls.Add(this.lvRdrSerial);
-            this.pRdrSerial.Controls.Add(this.label6);
+            this.pRdrSerial.Controls.Add(this.lbRdrSerial);
             resources.ApplyResources(this.pRdrSerial, "pRdrSerial");
             this.pRdrSerial.Name = "pRdrSerial";
             // 
@@ -819,17 +819,17 @@ namespace MultiConf.Forms
             this.lvRdrSerial.SelectedIndexChanged += new EventHandler(this.LvRdrSerialSelectedIndexChanged);
             this.lvRdrSerial.DoubleClick += new EventHandler(this.LvRdrSerialDoubleClick);
             // 
-            // label6
+            // lbRdrSerial
             // 
-            this.label6.ForeColor = Color.Black;
-            resources.ApplyResources(this.label6, "label6");
-            this.label6.Name = "label6";
+            this.lbRdrSerial.ForeColor = Color.Black;
+            resources.ApplyResources(this.lbRdrSerial, "lbRdrSerial");
+            this.lbRdrSerial.Name = "lbRdrSerial";
             // 
             // pBluetoothLE
             // 
             this.pBluetoothLE.BackColor = Color.FromArgb(240, 240, 240);
             this.pBluetoothLE.Controls.Add(this.lvBluetoothLEDevices);
-            this.pBluetoothLE.Controls.Add(this.label5);
+            this.pBluetoothLE.Controls.Add(this.lbBluetoothLEDevices);
             resources.ApplyResources(this.pBluetoothLE, "pBluetoothLE");
             this.pBluetoothLE.Name = "pBluetoothLE";
             // 
@@ -842,11 +842,11 @@ namespace MultiConf.Forms
             this.lvBluetoothLEDevices.SelectedIndexChanged += new EventHandler(this.LvBluetoothLEDevicesSelectedIndexChanged);
             this.lvBluetoothLEDevices.DoubleClick += new EventHandler(this.LvBluetoothLEDevicesDoubleClick);
             // 
-            // label5
+            // lbBluetoothLEDevices
             // 
-            this.label5.ForeColor = Color.Black;
-            resources.ApplyResources(this.label5, "label5");
-            this.label5.Name = "label5";
+            this.lbBluetoothLEDevices.ForeColor = Color.Black;
+            resources.ApplyResources(this.lbBluetoothLEDevices, "lbBluetoothLEDevices");
+            this.lbBluetoothLEDevices.Name = "lbBluetoothLEDevices";
             // 
             // SelectReaderForm
             // 
