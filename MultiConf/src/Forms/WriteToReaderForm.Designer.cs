@@ -23,8 +23,8 @@ namespace MultiConf.Forms
 			this.lbReaderName = new System.Windows.Forms.Label();
 			this.lbInfo = new System.Windows.Forms.Label();
 			this.lbReaderChannel = new System.Windows.Forms.Label();
-			this.label2 = new System.Windows.Forms.Label();
-			this.label1 = new System.Windows.Forms.Label();
+			this.lbReaderNameCaption = new System.Windows.Forms.Label();
+			this.lbReaderChannelCaption = new System.Windows.Forms.Label();
 			this.pBottom = new System.Windows.Forms.Panel();
 			this.btnCancel = new System.Windows.Forms.Button();
 			this.pTop.SuspendLayout();
@@ -39,8 +39,8 @@ namespace MultiConf.Forms
 			this.pTop.Controls.Add(this.lbReaderName);
 			this.pTop.Controls.Add(this.lbInfo);
 			this.pTop.Controls.Add(this.lbReaderChannel);
-			this.pTop.Controls.Add(this.label2);
-			this.pTop.Controls.Add(this.label1);
+			this.pTop.Controls.Add(this.lbReaderNameCaption);
+			this.pTop.Controls.Add(this.lbReaderChannelCaption);
 			this.pTop.Name = "pTop";
 			// 
 			// progressBar
@@ -68,17 +68,17 @@ namespace MultiConf.Forms
 			this.lbReaderChannel.ForeColor = System.Drawing.Color.Black;
 			this.lbReaderChannel.Name = "lbReaderChannel";
 			// 
-			// label2
+			// lbReaderNameCaption
 			// 
-			resources.ApplyResources(this.label2, "label2");
-			this.label2.ForeColor = System.Drawing.Color.Black;
-			this.label2.Name = "label2";
+			resources.ApplyResources(this.lbReaderNameCaption, "lbReaderNameCaption");
+			this.lbReaderNameCaption.ForeColor = System.Drawing.Color.Black;
+			this.lbReaderNameCaption.Name = "lbReaderNameCaption";
 			// 
-			// label1
+			// lbReaderChannelCaption
 			// 
-			resources.ApplyResources(this.label1, "label1");
-			this.label1.ForeColor = System.Drawing.Color.Black;
-			this.label1.Name = "label1";
+			resources.ApplyResources(this.lbReaderChannelCaption, "lbReaderChannelCaption");
+			this.lbReaderChannelCaption.ForeColor = System.Drawing.Color.Black;
+			this.lbReaderChannelCaption.Name = "lbReaderChannelCaption";
 			// 
 			// pBottom
 			// 
@@ -124,8 +124,8 @@ namespace MultiConf.Forms
 		private System.Windows.Forms.ProgressBar progressBar;
 		private System.Windows.Forms.Label lbInfo;
 		private System.Windows.Forms.Panel pBottom;
-		private System.Windows.Forms.Label label1;
-		private System.Windows.Forms.Label label2;
+		private System.Windows.Forms.Label lbReaderChannelCaption;
+		private System.Windows.Forms.Label lbReaderNameCaption;
 		private System.Windows.Forms.Label lbReaderName;
 		private System.Windows.Forms.Label lbReaderChannel;
 		private System.Windows.Forms.Panel pTop;
