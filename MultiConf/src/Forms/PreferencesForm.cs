@@ -19,14 +19,14 @@ namespace MultiConf.Forms
         public bool needToRestart;
         public bool needToChangeLanguage;
         private IContainer components;
-        private Label label1;
+        private Label lbResetPrompt;
         private RadioButton rdUserReset;
         private RadioButton rdApplicationPrompt;
         private RadioButton rdAppStartElevated;
-        private GroupBox groupBox1;
+        private GroupBox groupBoxReset;
         private Button btnOk;
         private Button btnCancel;
-        private GroupBox groupBox2;
+        private GroupBox groupBoxLanguage;
         private RadioButton rbLangAutomatic;
         private RadioButton rbLangFrench;
         private RadioButton rbLangEnglish;
@@ -158,7 +158,7 @@ namespace MultiConf.Forms
             // mode is still loaded, and saved again on OK.
             if (Environment.OSVersion.Version.Major < 6)
             {
-                groupBox1.Visible = false;
+                groupBoxReset.Visible = false;
             }
 
             LoadPreferences();
@@ -178,17 +178,17 @@ namespace MultiConf.Forms
             System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(PreferencesForm));
             btnCancel = new System.Windows.Forms.Button();
             btnOk = new System.Windows.Forms.Button();
-            groupBox1 = new System.Windows.Forms.GroupBox();
+            groupBoxReset = new System.Windows.Forms.GroupBox();
             rdAppStartElevated = new System.Windows.Forms.RadioButton();
             rdApplicationPrompt = new System.Windows.Forms.RadioButton();
             rdUserReset = new System.Windows.Forms.RadioButton();
-            label1 = new System.Windows.Forms.Label();
-            groupBox2 = new System.Windows.Forms.GroupBox();
+            lbResetPrompt = new System.Windows.Forms.Label();
+            groupBoxLanguage = new System.Windows.Forms.GroupBox();
             rbLangFrench = new System.Windows.Forms.RadioButton();
             rbLangEnglish = new System.Windows.Forms.RadioButton();
             rbLangAutomatic = new System.Windows.Forms.RadioButton();
-            groupBox1.SuspendLayout();
-            groupBox2.SuspendLayout();
+            groupBoxReset.SuspendLayout();
+            groupBoxLanguage.SuspendLayout();
             SuspendLayout();
             // 
             // btnCancel
@@ -206,15 +206,15 @@ namespace MultiConf.Forms
             btnOk.UseVisualStyleBackColor = true;
             btnOk.Click += new EventHandler(BtnOkClick);
             // 
-            // groupBox1
+            // groupBoxReset
             // 
-            resources.ApplyResources(groupBox1, "groupBox1");
-            groupBox1.Controls.Add(rdAppStartElevated);
-            groupBox1.Controls.Add(rdApplicationPrompt);
-            groupBox1.Controls.Add(rdUserReset);
-            groupBox1.Controls.Add(label1);
-            groupBox1.Name = "groupBox1";
-            groupBox1.TabStop = false;
+            resources.ApplyResources(groupBoxReset, "groupBoxReset");
+            groupBoxReset.Controls.Add(rdAppStartElevated);
+            groupBoxReset.Controls.Add(rdApplicationPrompt);
+            groupBoxReset.Controls.Add(rdUserReset);
+            groupBoxReset.Controls.Add(lbResetPrompt);
+            groupBoxReset.Name = "groupBoxReset";
+            groupBoxReset.TabStop = false;
             // 
             // rdAppStartElevated
             // 
@@ -237,19 +237,19 @@ namespace MultiConf.Forms
             rdUserReset.TabStop = true;
             rdUserReset.UseVisualStyleBackColor = true;
             // 
-            // label1
+            // lbResetPrompt
             // 
-            resources.ApplyResources(label1, "label1");
-            label1.Name = "label1";
+            resources.ApplyResources(lbResetPrompt, "lbResetPrompt");
+            lbResetPrompt.Name = "lbResetPrompt";
             // 
-            // groupBox2
+            // groupBoxLanguage
             // 
-            resources.ApplyResources(groupBox2, "groupBox2");
-            groupBox2.Controls.Add(rbLangFrench);
-            groupBox2.Controls.Add(rbLangEnglish);
-            groupBox2.Controls.Add(rbLangAutomatic);
-            groupBox2.Name = "groupBox2";
-            groupBox2.TabStop = false;
+            resources.ApplyResources(groupBoxLanguage, "groupBoxLanguage");
+            groupBoxLanguage.Controls.Add(rbLangFrench);
+            groupBoxLanguage.Controls.Add(rbLangEnglish);
+            groupBoxLanguage.Controls.Add(rbLangAutomatic);
+            groupBoxLanguage.Name = "groupBoxLanguage";
+            groupBoxLanguage.TabStop = false;
             // 
             // rbLangFrench
             // 
@@ -278,8 +278,8 @@ namespace MultiConf.Forms
             resources.ApplyResources(this, "$this");
             AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             CancelButton = btnCancel;
-            Controls.Add(groupBox2);
-            Controls.Add(groupBox1);
+            Controls.Add(groupBoxLanguage);
+            Controls.Add(groupBoxReset);
             Controls.Add(btnOk);
             Controls.Add(btnCancel);
             FormBorderStyle = System.Windows.Forms.FormBorderStyle.FixedDialog;
@@ -289,10 +289,10 @@ namespace MultiConf.Forms
             ShowIcon = false;
             ShowInTaskbar = false;
             Load += new EventHandler(PreferencesFormLoad);
-            groupBox1.ResumeLayout(false);
-            groupBox1.PerformLayout();
-            groupBox2.ResumeLayout(false);
-            groupBox2.PerformLayout();
+            groupBoxReset.ResumeLayout(false);
+            groupBoxReset.PerformLayout();
+            groupBoxLanguage.ResumeLayout(false);
+            groupBoxLanguage.PerformLayout();
             ResumeLayout(false);
         }
     }
