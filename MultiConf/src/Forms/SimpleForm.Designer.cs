@@ -3,16 +3,16 @@ namespace MultiConf.Forms
 	partial class SimpleForm
 	{
 		private System.ComponentModel.IContainer components = null;
-		private System.Windows.Forms.Panel panel1;
+		private System.Windows.Forms.Panel pMain;
 		private System.Windows.Forms.TextBox eFilename;
 		private System.Windows.Forms.LinkLabel lkFilename;
 		private System.Windows.Forms.OpenFileDialog openFileDialog1;
 		private System.Windows.Forms.TextBox eDevice;
-		private System.Windows.Forms.Panel panel2;
-		private System.Windows.Forms.Panel panel3;
+		private System.Windows.Forms.Panel pTop;
+		private System.Windows.Forms.Panel pBottom;
 		private System.Windows.Forms.Button btnProgram;
 		private System.Windows.Forms.ComboBox cbDevice;
-		private System.Windows.Forms.Label label1;
+		private System.Windows.Forms.Label lbDevice;
 		private System.Windows.Forms.Panel pLogo;
 		private System.Windows.Forms.PictureBox imgTop;
 		private System.Windows.Forms.RadioButton rbModeNortaVexErase;
@@ -37,7 +37,7 @@ namespace MultiConf.Forms
 		private void InitializeComponent()
 		{
 			System.ComponentModel.ComponentResourceManager resources = new System.ComponentModel.ComponentResourceManager(typeof(SimpleForm));
-			this.panel1 = new System.Windows.Forms.Panel();
+			this.pMain = new System.Windows.Forms.Panel();
 			this.rbModeNortaVexRead = new System.Windows.Forms.RadioButton();
 			this.rbModeNortaVexErase = new System.Windows.Forms.RadioButton();
 			this.rbModeNortaVexWrite = new System.Windows.Forms.RadioButton();
@@ -47,44 +47,44 @@ namespace MultiConf.Forms
 			this.rbModeLegacy = new System.Windows.Forms.RadioButton();
 			this.rbModePCSC = new System.Windows.Forms.RadioButton();
 			this.cbDevice = new System.Windows.Forms.ComboBox();
-			this.label1 = new System.Windows.Forms.Label();
+			this.lbDevice = new System.Windows.Forms.Label();
 			this.eDevice = new System.Windows.Forms.TextBox();
 			this.eFilename = new System.Windows.Forms.TextBox();
 			this.lkFilename = new System.Windows.Forms.LinkLabel();
 			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
-			this.panel2 = new System.Windows.Forms.Panel();
+			this.pTop = new System.Windows.Forms.Panel();
 			this.pLogo = new System.Windows.Forms.Panel();
 			this.imgTop = new System.Windows.Forms.PictureBox();
-			this.panel3 = new System.Windows.Forms.Panel();
+			this.pBottom = new System.Windows.Forms.Panel();
 			this.btnProgram = new System.Windows.Forms.Button();
 			this.rbModeOsdpSerial = new System.Windows.Forms.RadioButton();
-			this.panel1.SuspendLayout();
-			this.panel2.SuspendLayout();
+			this.pMain.SuspendLayout();
+			this.pTop.SuspendLayout();
 			this.pLogo.SuspendLayout();
 			((System.ComponentModel.ISupportInitialize)(this.imgTop)).BeginInit();
-			this.panel3.SuspendLayout();
+			this.pBottom.SuspendLayout();
 			this.SuspendLayout();
 			// 
-			// panel1
+			// pMain
 			// 
-			this.panel1.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(240)))), ((int)(((byte)(240)))), ((int)(((byte)(240)))));
-			this.panel1.Controls.Add(this.rbModeOsdpSerial);
-			this.panel1.Controls.Add(this.rbModeNortaVexRead);
-			this.panel1.Controls.Add(this.rbModeNortaVexErase);
-			this.panel1.Controls.Add(this.rbModeNortaVexWrite);
-			this.panel1.Controls.Add(this.rbModeRdrTelnet);
-			this.panel1.Controls.Add(this.rbModeRdrSerial);
-			this.panel1.Controls.Add(this.rbModeRdrHID);
-			this.panel1.Controls.Add(this.rbModeLegacy);
-			this.panel1.Controls.Add(this.rbModePCSC);
-			this.panel1.Controls.Add(this.cbDevice);
-			this.panel1.Controls.Add(this.label1);
-			this.panel1.Controls.Add(this.eDevice);
-			this.panel1.Controls.Add(this.eFilename);
-			this.panel1.Controls.Add(this.lkFilename);
-			resources.ApplyResources(this.panel1, "panel1");
-			this.panel1.ForeColor = System.Drawing.Color.Black;
-			this.panel1.Name = "panel1";
+			this.pMain.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(240)))), ((int)(((byte)(240)))), ((int)(((byte)(240)))));
+			this.pMain.Controls.Add(this.rbModeOsdpSerial);
+			this.pMain.Controls.Add(this.rbModeNortaVexRead);
+			this.pMain.Controls.Add(this.rbModeNortaVexErase);
+			this.pMain.Controls.Add(this.rbModeNortaVexWrite);
+			this.pMain.Controls.Add(this.rbModeRdrTelnet);
+			this.pMain.Controls.Add(this.rbModeRdrSerial);
+			this.pMain.Controls.Add(this.rbModeRdrHID);
+			this.pMain.Controls.Add(this.rbModeLegacy);
+			this.pMain.Controls.Add(this.rbModePCSC);
+			this.pMain.Controls.Add(this.cbDevice);
+			this.pMain.Controls.Add(this.lbDevice);
+			this.pMain.Controls.Add(this.eDevice);
+			this.pMain.Controls.Add(this.eFilename);
+			this.pMain.Controls.Add(this.lkFilename);
+			resources.ApplyResources(this.pMain, "pMain");
+			this.pMain.ForeColor = System.Drawing.Color.Black;
+			this.pMain.Name = "pMain";
 			// 
 			// rbModeNortaVexRead
 			// 
@@ -157,10 +157,10 @@ namespace MultiConf.Forms
 			this.cbDevice.Name = "cbDevice";
 			this.cbDevice.SelectedIndexChanged += new System.EventHandler(this.CbDeviceSelectedIndexChanged);
 			// 
-			// label1
+			// lbDevice
 			// 
-			resources.ApplyResources(this.label1, "label1");
-			this.label1.Name = "label1";
+			resources.ApplyResources(this.lbDevice, "lbDevice");
+			this.lbDevice.Name = "lbDevice";
 			// 
 			// eDevice
 			// 
@@ -187,13 +187,13 @@ namespace MultiConf.Forms
 			resources.ApplyResources(this.openFileDialog1, "openFileDialog1");
 			this.openFileDialog1.ShowReadOnly = true;
 			// 
-			// panel2
+			// pTop
 			// 
-			this.panel2.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(216)))), ((int)(((byte)(10)))), ((int)(((byte)(29)))));
-			this.panel2.Controls.Add(this.pLogo);
-			resources.ApplyResources(this.panel2, "panel2");
-			this.panel2.ForeColor = System.Drawing.Color.White;
-			this.panel2.Name = "panel2";
+			this.pTop.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(216)))), ((int)(((byte)(10)))), ((int)(((byte)(29)))));
+			this.pTop.Controls.Add(this.pLogo);
+			resources.ApplyResources(this.pTop, "pTop");
+			this.pTop.ForeColor = System.Drawing.Color.White;
+			this.pTop.Name = "pTop";
 			// 
 			// pLogo
 			// 
@@ -207,13 +207,13 @@ namespace MultiConf.Forms
 			this.imgTop.Name = "imgTop";
 			this.imgTop.TabStop = false;
 			// 
-			// panel3
+			// pBottom
 			// 
-			this.panel3.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(224)))), ((int)(((byte)(224)))), ((int)(((byte)(224)))));
-			this.panel3.Controls.Add(this.btnProgram);
-			resources.ApplyResources(this.panel3, "panel3");
-			this.panel3.ForeColor = System.Drawing.Color.Black;
-			this.panel3.Name = "panel3";
+			this.pBottom.BackColor = System.Drawing.Color.FromArgb(((int)(((byte)(224)))), ((int)(((byte)(224)))), ((int)(((byte)(224)))));
+			this.pBottom.Controls.Add(this.btnProgram);
+			resources.ApplyResources(this.pBottom, "pBottom");
+			this.pBottom.ForeColor = System.Drawing.Color.Black;
+			this.pBottom.Name = "pBottom";
 			// 
 			// btnProgram
 			// 
@@ -234,19 +234,19 @@ namespace MultiConf.Forms
 			// 
 			resources.ApplyResources(this, "$this");
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
-			this.Controls.Add(this.panel3);
-			this.Controls.Add(this.panel1);
-			this.Controls.Add(this.panel2);
+			this.Controls.Add(this.pBottom);
+			this.Controls.Add(this.pMain);
+			this.Controls.Add(this.pTop);
 			this.MaximizeBox = false;
 			this.MinimizeBox = false;
 			this.Name = "SimpleForm";
 			this.Shown += new System.EventHandler(this.SimpleFormShown);
-			this.panel1.ResumeLayout(false);
-			this.panel1.PerformLayout();
-			this.panel2.ResumeLayout(false);
+			this.pMain.ResumeLayout(false);
+			this.pMain.PerformLayout();
+			this.pTop.ResumeLayout(false);
 			this.pLogo.ResumeLayout(false);
 			((System.ComponentModel.ISupportInitialize)(this.imgTop)).EndInit();
-			this.panel3.ResumeLayout(false);
+			this.pBottom.ResumeLayout(false);
 			this.ResumeLayout(false);
 		}
 	}
