@@ -14,7 +14,7 @@ namespace MultiConf.Forms
 		private System.Windows.Forms.ImageList imageForTreeView;
 		private System.Windows.Forms.ToolStripMenuItem welcomeToolStripMenuItem;
 		private System.Windows.Forms.ToolStripMenuItem aboutToolStripMenuItem;
-		private System.Windows.Forms.ToolStripMenuItem toolStripMenuItem5;
+		private System.Windows.Forms.ToolStripMenuItem helpToolStripMenuItem;
 		private System.Windows.Forms.ToolStripMenuItem miEraseNortaVex;
 		private System.Windows.Forms.PictureBox pictureProduct;
 		private System.Windows.Forms.ToolStripMenuItem miReadCard;
@@ -64,7 +64,7 @@ namespace MultiConf.Forms
 		private System.Windows.Forms.ToolStripButton toolStripBtnTestTemplates;
 		private System.Windows.Forms.ToolStripSeparator toolStripSeparator2;
 		private System.Windows.Forms.ToolStripMenuItem testTemplatesToolStripMenuItem;
-		private System.Windows.Forms.ToolStripButton toolStripButton1;
+		private System.Windows.Forms.ToolStripButton toolStripBtnWriteReader;
 		private System.Windows.Forms.ToolStripSeparator toolStripMenuItem6;
 		private System.Windows.Forms.ToolStripMenuItem changelogToolStripMenuItem;
 
@@ -125,7 +125,7 @@ namespace MultiConf.Forms
 			this.miEraseNortaVex = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripSeparator2 = new System.Windows.Forms.ToolStripSeparator();
 			this.testTemplatesToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
-			this.toolStripMenuItem5 = new System.Windows.Forms.ToolStripMenuItem();
+			this.helpToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.ReaderDocumentationToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.templatesDocumentationToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripMenuItem6 = new System.Windows.Forms.ToolStripSeparator();
@@ -140,7 +140,7 @@ namespace MultiConf.Forms
 			this.toolStripBtnSaveAs = new System.Windows.Forms.ToolStripButton();
 			this.toolStripBtnOptions = new System.Windows.Forms.ToolStripButton();
 			this.toolStripBtnEditMode = new System.Windows.Forms.ToolStripButton();
-			this.toolStripButton1 = new System.Windows.Forms.ToolStripButton();
+			this.toolStripBtnWriteReader = new System.Windows.Forms.ToolStripButton();
 			this.toolStripBtnTestTemplates = new System.Windows.Forms.ToolStripButton();
 			this.linkUpdate = new System.Windows.Forms.ToolStripLabel();
 			this.openFileDialog1 = new System.Windows.Forms.OpenFileDialog();
@@ -284,7 +284,7 @@ namespace MultiConf.Forms
 			this.menuStrip1.Items.AddRange(new System.Windows.Forms.ToolStripItem[] {
 									this.fileToolStripMenuItem,
 									this.projectToolStripMenuItem,
-									this.toolStripMenuItem5});
+									this.helpToolStripMenuItem});
 			this.menuStrip1.Name = "menuStrip1";
 			this.toolTip1.SetToolTip(this.menuStrip1, resources.GetString("menuStrip1.ToolTip"));
 			this.menuStrip1.MenuActivate += new System.EventHandler(this.MenuStrip1MenuActivate);
@@ -447,16 +447,16 @@ namespace MultiConf.Forms
 			this.testTemplatesToolStripMenuItem.Name = "testTemplatesToolStripMenuItem";
 			this.testTemplatesToolStripMenuItem.Click += new System.EventHandler(this.TestTemplatesToolStripMenuItemClick);
 			// 
-			// toolStripMenuItem5
+			// helpToolStripMenuItem
 			// 
-			resources.ApplyResources(this.toolStripMenuItem5, "toolStripMenuItem5");
-			this.toolStripMenuItem5.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
+			resources.ApplyResources(this.helpToolStripMenuItem, "helpToolStripMenuItem");
+			this.helpToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
 									this.ReaderDocumentationToolStripMenuItem,
 									this.templatesDocumentationToolStripMenuItem,
 									this.toolStripMenuItem6,
 									this.changelogToolStripMenuItem,
 									this.aboutToolStripMenuItem});
-			this.toolStripMenuItem5.Name = "toolStripMenuItem5";
+			this.helpToolStripMenuItem.Name = "helpToolStripMenuItem";
 			// 
 			// ReaderDocumentationToolStripMenuItem
 			// 
@@ -507,7 +507,7 @@ namespace MultiConf.Forms
 									this.toolStripBtnSaveAs,
 									this.toolStripBtnOptions,
 									this.toolStripBtnEditMode,
-									this.toolStripButton1,
+									this.toolStripBtnWriteReader,
 									this.toolStripBtnTestTemplates,
 									this.linkUpdate});
 			this.toolStrip1.Name = "toolStrip1";
@@ -562,12 +562,12 @@ namespace MultiConf.Forms
 			this.toolStripBtnEditMode.Name = "toolStripBtnEditMode";
 			this.toolStripBtnEditMode.Click += new System.EventHandler(this.ToolStripBtnEditModeClick);
 			// 
-			// toolStripButton1
+			// toolStripBtnWriteReader
 			// 
-			resources.ApplyResources(this.toolStripButton1, "toolStripButton1");
-			this.toolStripButton1.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
-			this.toolStripButton1.Name = "toolStripButton1";
-			this.toolStripButton1.Click += new System.EventHandler(this.MiWriteReaderClick);
+			resources.ApplyResources(this.toolStripBtnWriteReader, "toolStripBtnWriteReader");
+			this.toolStripBtnWriteReader.DisplayStyle = System.Windows.Forms.ToolStripItemDisplayStyle.Image;
+			this.toolStripBtnWriteReader.Name = "toolStripBtnWriteReader";
+			this.toolStripBtnWriteReader.Click += new System.EventHandler(this.MiWriteReaderClick);
 			// 
 			// toolStripBtnTestTemplates
 			// 
