@@ -28,7 +28,7 @@ namespace MultiConf.Forms
 		
 		private String deviceName;
 		private String userPinOrPassword;
-		private List<Serial.CommPortInfo> commPortsName;
+		private List<Serial.CommPortInfo> commPorts;
 
 		private MainConfiguration mainConfiguration;
 		private ProjectFile projectFile;
@@ -96,7 +96,7 @@ namespace MultiConf.Forms
 			}
 			else if (this.cbDevice.SelectedIndex >= 0 && (this.actionMode == ProjectFile.Mode.RdrSerial || this.actionMode == ProjectFile.Mode.OSDPSerial))
 			{
-				this.deviceName = commPortsName[cbDevice.SelectedIndex].PortName;
+				this.deviceName = commPorts[cbDevice.SelectedIndex].PortName;
 			}
 			else if (this.cbDevice.SelectedIndex >= 0)
 			{
@@ -345,17 +345,17 @@ namespace MultiConf.Forms
 
 		private void RefreshRdrSerial()
 		{
-			commPortsName = Serial.EnumCommPorts();
+			commPorts = Serial.EnumCommPorts();
 			
 			this.cbDevice.Items.Clear();
-			if (commPortsName != null)
+			if (commPorts != null)
 			{
-				for (int i = 0; i < commPortsName.Count; i++)
+				for (int i = 0; i < commPorts.Count; i++)
 				{
 					// The list shows Name but matches on PortName. Index i matches the item index
 					// because the list was cleared and items are added in order.
-					this.cbDevice.Items.Add(commPortsName[i].Name);
-					if (!String.IsNullOrEmpty(this.deviceName) && commPortsName[i].PortName == this.deviceName)
+					this.cbDevice.Items.Add(commPorts[i].Name);
+					if (!String.IsNullOrEmpty(this.deviceName) && commPorts[i].PortName == this.deviceName)
 						this.cbDevice.SelectedIndex = i;
 				}
 			}

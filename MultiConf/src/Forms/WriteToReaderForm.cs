@@ -369,7 +369,7 @@ namespace MultiConf.Forms
 				else if (reader.HasRegister1())
 				{
 				    // 
-				    // .. a register written with a version 1 procotol
+				    // .. a register written with a version 1 protocol
 				    // 
 				    if (register.Address >= 0xFF)
 				    {
@@ -404,7 +404,7 @@ namespace MultiConf.Forms
 				else if (reader.HasRegister2())
 				{
 				    // 
-				    // .. a register written with a version 2 procotol
+				    // .. a register written with a version 2 protocol
 				    // 
 				    if (register.Address > 0xFFFF)
 				    {
