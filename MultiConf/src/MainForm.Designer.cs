@@ -56,7 +56,7 @@ namespace MultiConf
 			this.miExit = new System.Windows.Forms.ToolStripMenuItem();
 			this.projectToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.miEdit = new System.Windows.Forms.ToolStripMenuItem();
-			this.changerproductToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
+			this.changeProductToolStripMenuItem = new System.Windows.Forms.ToolStripMenuItem();
 			this.toolStripMenuItem1 = new System.Windows.Forms.ToolStripSeparator();
 			this.miWriteReader = new System.Windows.Forms.ToolStripMenuItem();
 			this.miReadReader = new System.Windows.Forms.ToolStripMenuItem();
@@ -314,7 +314,7 @@ namespace MultiConf
 			resources.ApplyResources(this.projectToolStripMenuItem, "projectToolStripMenuItem");
 			this.projectToolStripMenuItem.DropDownItems.AddRange(new System.Windows.Forms.ToolStripItem[] {
             this.miEdit,
-            this.changerproductToolStripMenuItem,
+            this.changeProductToolStripMenuItem,
             this.toolStripMenuItem1,
             this.miWriteReader,
             this.miReadReader,
@@ -333,10 +333,10 @@ namespace MultiConf
 			this.miEdit.Name = "miEdit";
 			this.miEdit.CheckedChanged += new System.EventHandler(this.MiEditCheckedChanged);
 			// 
-			// changerproductToolStripMenuItem
+			// changeProductToolStripMenuItem
 			// 
-			resources.ApplyResources(this.changerproductToolStripMenuItem, "changerproductToolStripMenuItem");
-			this.changerproductToolStripMenuItem.Name = "changerproductToolStripMenuItem";
+			resources.ApplyResources(this.changeProductToolStripMenuItem, "changeProductToolStripMenuItem");
+			this.changeProductToolStripMenuItem.Name = "changeProductToolStripMenuItem";
 			// 
 			// toolStripMenuItem1
 			// 
@@ -601,7 +601,7 @@ namespace MultiConf
         private System.Windows.Forms.TreeView treeView;
         private System.Windows.Forms.SplitContainer splitContainerLevel1;
         private System.Windows.Forms.Panel pTop;
-        private System.Windows.Forms.ToolStripMenuItem changerproductToolStripMenuItem;
+        private System.Windows.Forms.ToolStripMenuItem changeProductToolStripMenuItem;
         private System.Windows.Forms.ToolStripMenuItem miExit;
         private System.Windows.Forms.ToolStripSeparator toolStripMenuItem4;
         private System.Windows.Forms.ToolStripMenuItem miSaveAs;
