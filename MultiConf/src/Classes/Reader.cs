@@ -4,10 +4,8 @@ using VeldaNix.LibCs.Windows;
 using VeldaNix.PCSC;
 using VeldaNix.SmartReader;
 using VeldaNix.SmartReader.Config;
-using VeldaNix.SmartReader.NortaVexV1;
 using VeldaNix.SmartReader.NortaVexV2;
 using VeldaNix.SmartReader.Osdp;
-using VeldaNix.SmartReader.Simulator;
 using System;
 
 namespace MultiConf.Classes

@@ -5,7 +5,6 @@ using System.Text;
 using VeldaNix.LibCs;
 using VeldaNix.PCSC;
 using VeldaNix.SmartReader.Config;
-using VeldaNix.SmartReader.NortaVexV1;
 using VeldaNix.SmartReader.NortaVexV2;
 using MultiConf.Classes;
 
