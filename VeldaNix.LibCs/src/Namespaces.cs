@@ -1,9 +1,4 @@
 // Namespaces that some files import without using anything from them.
-namespace VeldaNix.LibCs.Translations
-{
-    internal static class NamespaceAnchor { }
-}
-
 namespace VeldaNix.LibCs.NamedRegisters
 {
     internal static class NamespaceAnchor { }

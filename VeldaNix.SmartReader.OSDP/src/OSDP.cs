@@ -221,9 +221,3 @@ namespace VeldaNix.SmartReader.OSDP {
 
 
 }
-
-namespace VeldaNix.SmartReader.Osdp
-{
-    // Imported by MultiConf's Reader.cs, which uses nothing from it.
-    internal static class NamespaceAnchor { }
-}

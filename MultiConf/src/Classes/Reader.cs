@@ -1,11 +1,9 @@
 using VeldaNix.LibCs;
-using VeldaNix.LibCs.Translations;
 using VeldaNix.LibCs.Windows;
 using VeldaNix.PCSC;
 using VeldaNix.SmartReader;
 using VeldaNix.SmartReader.Config;
 using VeldaNix.SmartReader.NortaVexV2;
-using VeldaNix.SmartReader.Osdp;
 using System;
 
 namespace MultiConf.Classes

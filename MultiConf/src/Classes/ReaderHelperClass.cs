@@ -1,5 +1,4 @@
 using VeldaNix.LibCs;
-using VeldaNix.LibCs.Translations;
 using VeldaNix.LibCs.Windows;
 using VeldaNix.PCSC;
 using VeldaNix.SmartReader;
