@@ -179,19 +179,19 @@ namespace MultiConf.Classes
                 }
             }
 
-            // Image priority: all erased (3), else all kept (2), else 1; nothing relevant gives 5.
-            // Example: one Keep plus one WriteValue clears both is_erased and is_kept, so the node
-            // shows 1.
+            // Image priority: all erased (GroupDefault), else all kept (GroupPreserved), else
+            // GroupUser; nothing relevant gives 5. Example: one Keep plus one WriteValue clears both
+            // is_erased and is_kept, so the node shows GroupUser.
             if (is_valid)
             {
                 if (is_erased)
-                    treeNode.ImageIndex = treeNode.SelectedImageIndex = 3;
+                    treeNode.ImageIndex = treeNode.SelectedImageIndex = (int)ProjectFile.TreeImages.GroupDefault;
                 else if (is_kept)
-                    treeNode.ImageIndex = treeNode.SelectedImageIndex = 2;
+                    treeNode.ImageIndex = treeNode.SelectedImageIndex = (int)ProjectFile.TreeImages.GroupPreserved;
                 else if (is_protected)
-                    treeNode.ImageIndex = treeNode.SelectedImageIndex = 1;
+                    treeNode.ImageIndex = treeNode.SelectedImageIndex = (int)ProjectFile.TreeImages.GroupUser;
                 else
-                    treeNode.ImageIndex = treeNode.SelectedImageIndex = 1;
+                    treeNode.ImageIndex = treeNode.SelectedImageIndex = (int)ProjectFile.TreeImages.GroupUser;
             }
             else
             {
