@@ -57,12 +57,12 @@ namespace MultiConf.Classes
 
             String attributeName = "";
             String attributeValue = "";
-            foreach (string s in lines) {
+            foreach (string line in lines) {
                 // Lines without '=' are ignored; the split is at the first '=', so a value may
                 // contain further '=' signs.
-                if (s.IndexOf('=') != -1) {
-                    attributeName = s.Substring(0, s.IndexOf('=')).Trim().ToLower();
-                    attributeValue = s.Substring(s.IndexOf('=') + 1).Trim();
+                if (line.IndexOf('=') != -1) {
+                    attributeName = line.Substring(0, line.IndexOf('=')).Trim().ToLower();
+                    attributeValue = line.Substring(line.IndexOf('=') + 1).Trim();
                     // On duplicate ids the first occurrence wins; values are never overwritten,
                     // including across repeated loads on the same instance.
                     if (!(defaultValues.ContainsKey(attributeName)))
@@ -283,22 +283,20 @@ namespace MultiConf.Classes
 
                         TreeNode tnNode = new TreeNode(strNodeTitle);
 
-                        string s=null;
+                        string ifRegister=null;
                         try
                         {
-                            s = xmlNode.Attributes["if-register"].Value;
+                            ifRegister = xmlNode.Attributes["if-register"].Value;
                         }
                         catch {}
 
-                        if (s != null)
+                        if (ifRegister != null)
                         {
                             this.projectFile.observers.AddObserverFromNode(xmlNode);
                         }
 
-                        ProjectFile.Node n = new ProjectFile.Node(this, xmlNode);
-
                         // store XmlNode in the tag of the TreeNode (coupling between xml file and tree view)
-                        tnNode.Tag = n;
+                        tnNode.Tag = new ProjectFile.Node(this, xmlNode);
 
                         // Node-level flags are copied so they reach this node's children only,
                         // not the nodes that follow it at the same level.
@@ -394,7 +392,7 @@ namespace MultiConf.Classes
                                 registers[id].SetDefaultValue(BinConvert.ParseHex(defaultValues[idStr]));
                             }
 
-                            // Only a register still in None gets an initial state, so a state
+                            // Only a register still in DontCare gets an initial state, so a state
                             // already set is kept; a later forceWrite can still upgrade
                             // EraseDefault to WriteDefault.
                             if (registers[id].WriteState == Register.RegisterWriteState.DontCare)
@@ -458,12 +456,12 @@ namespace MultiConf.Classes
                 // the separator and then the action bar end up at the bottom.
                 sepCtrl.SendToBack();
 
-                Controls.GroupActionControl gaCtrl = new Controls.GroupActionControl();
-                gaCtrl.Dock = DockStyle.Top;
-                panel.Controls.Add(gaCtrl);
-                gaCtrl.SendToBack();
+                Controls.GroupActionControl groupActionCtrl = new Controls.GroupActionControl();
+                groupActionCtrl.Dock = DockStyle.Top;
+                panel.Controls.Add(groupActionCtrl);
+                groupActionCtrl.SendToBack();
 
-                gaCtrl.Prepare(treeNode, panel, registers.Writable);
+                groupActionCtrl.Prepare(treeNode, panel, registers.Writable);
             }
         }
 
@@ -502,13 +500,13 @@ namespace MultiConf.Classes
                                 String strFieldTitle = xmlNode.Attributes["title"].Value;
                                 if(!string.IsNullOrWhiteSpace(strFieldTitle))
                                 {
-                                    Controls.FieldTitleControl titCtrl = new Controls.FieldTitleControl(strFieldTitle);
-                                    titCtrl.Dock = DockStyle.Top;
-                                    panel.Controls.Add(titCtrl);
+                                    Controls.FieldTitleControl titleCtrl = new Controls.FieldTitleControl(strFieldTitle);
+                                    titleCtrl.Dock = DockStyle.Top;
+                                    panel.Controls.Add(titleCtrl);
                                     // BringToFront with Top docking places each new control below
                                     // the previous ones, so fields appear in order as title,
                                     // control, help.
-                                    titCtrl.BringToFront();
+                                    titleCtrl.BringToFront();
                                 }
                             }
                             catch (Exception)
