@@ -140,11 +140,10 @@ namespace MultiConf.Classes
 		{
 			Logger.Trace("Search for some observers and call them for register 0x" + BinConvert.ToHex((byte)registerIndex));
 
-			Observers previouslyObserved = observers;
-			if (!previouslyObserved.HasObserverForRegister(registerIndex))
+			if (!observers.HasObserverForRegister(registerIndex))
 				return;
 
-			IList<Observer> observersToCheck = previouslyObserved.GetObserversListFromRegister(registerIndex);
+			IList<Observer> observersToCheck = observers.GetObserversListFromRegister(registerIndex);
 
 			foreach (Observer observer in observersToCheck)
 			{
@@ -154,26 +153,26 @@ namespace MultiConf.Classes
 				{
 					// Example: a 2-byte value with a 1-byte mask compares only the first byte.
 					int size = (registerValue.Length > mask.Length) ? mask.Length : registerValue.Length;
-					byte[] maskedRegiterValue = new byte[size];
+					byte[] maskedRegisterValue = new byte[size];
 					byte[] compareValue;
-					bool alltheSame;
+					bool allTheSame;
 
 					for (int i = size - 1; i >= 0; i--)
-						maskedRegiterValue[i] = (byte)(registerValue[i] & mask[i]);
+						maskedRegisterValue[i] = (byte)(registerValue[i] & mask[i]);
 
 					compareValue = BinConvert.ParseHex(observer.ValueToCompareWith);
 
 					// Only the bytes both arrays hold are compared, so an empty compare value
 					// counts as a match.
-					int tempSize = (compareValue.Length > maskedRegiterValue.Length) ? maskedRegiterValue.Length : compareValue.Length;
-					alltheSame = true;
-					for (int i = tempSize - 1; i >= 0; i--)
+					int compareSize = (compareValue.Length > maskedRegisterValue.Length) ? maskedRegisterValue.Length : compareValue.Length;
+					allTheSame = true;
+					for (int i = compareSize - 1; i >= 0; i--)
 					{
-						if (maskedRegiterValue[i] != compareValue[i])
-							alltheSame = false;
+						if (maskedRegisterValue[i] != compareValue[i])
+							allTheSame = false;
 					}
 
-					if (alltheSame)
+					if (allTheSame)
 					{
 						if (hiddenNodes.HasNode(observer.NodeTitle))
 						{
@@ -188,7 +187,6 @@ namespace MultiConf.Classes
 						{
 							Logger.Trace("-- We are going to hide a visible node");
 							// Search TreeNodeCollection for the node to hide
-							HiddenNode node = hiddenNodes.getNodeFromTitle(observer.NodeTitle);
 							hiddenNodes.HideNode(observer.NodeTitle, this.treeView, this.treeView.Nodes);
 							
 						}
@@ -577,28 +575,28 @@ namespace MultiConf.Classes
         //
         bool ParseValueBin(ref byte[] data, string string_data)
 		{
-			char[] tmp = string_data.ToCharArray();
+			char[] chars = string_data.ToCharArray();
 			int length = 0;
 			int i;
 
-			for (i=0; i<tmp.Length; i++)
+			for (i=0; i<chars.Length; i++)
 			{
-				if (tmp[i] == '0') length++;
-				else if (tmp[i] == '1') length++;
+				if (chars[i] == '0') length++;
+				else if (chars[i] == '1') length++;
 				else
 				    return false;
 			}
 
 			byte[] new_data = new byte[(length + 7)/8];
 
-			for (i = 0; i < tmp.Length; i++)
+			for (i = 0; i < chars.Length; i++)
 			{
 				if ((i % 8)==0)
 					new_data[i/8] = 0;
 
 				new_data[i/8] <<= 1;
 
-				if (tmp[i] == '1')
+				if (chars[i] == '1')
 					new_data[i/8] |= 0x01;
 			}
 
@@ -612,11 +610,11 @@ namespace MultiConf.Classes
         //
         bool ParseValueStr(ref byte[] data, string string_data)
 		{
-			char[] tmp = string_data.ToCharArray();
-			byte[] new_data = new byte[tmp.Length];
+			char[] chars = string_data.ToCharArray();
+			byte[] new_data = new byte[chars.Length];
 
-			for (int i = 0; i < tmp.Length; i++)
-                new_data[i] = (byte)((int)tmp[i]);
+			for (int i = 0; i < chars.Length; i++)
+                new_data[i] = (byte)chars[i];
 			
 			data = new_data;
 
@@ -628,34 +626,34 @@ namespace MultiConf.Classes
 		//
 		bool ParseValue(out byte[] data, string string_data)
 		{
-			string[] tmp = string_data.Split('|');
+			string[] parts = string_data.Split('|');
 			data = null;
 
 			// Split never returns an empty array, so this early return is never reached.
-			if (tmp.Length == 0)
+			if (parts.Length == 0)
 				return true;
 
 			string encoding;
 
-			if (tmp.Length < 2)
+			if (parts.Length < 2)
                 encoding = "h";
             else
-                encoding = tmp[1];
+                encoding = parts[1];
 
 			if (encoding.Equals("h") || encoding.Equals("H")) {
-				return ParseValueHex(ref data, tmp[0]);
+				return ParseValueHex(ref data, parts[0]);
 			}
 
 			if (encoding.Equals("d") || encoding.Equals("D")) {
-				return ParseValueDec(ref data, tmp[0]);
+				return ParseValueDec(ref data, parts[0]);
 			}
 
 			if (encoding.Equals("b") || encoding.Equals("B")) {
-				return ParseValueBin(ref data, tmp[0]);
+				return ParseValueBin(ref data, parts[0]);
 			}
 
 			if (encoding.Equals("s") || encoding.Equals("S")) {
-				return ParseValueStr(ref data, tmp[0]);
+				return ParseValueStr(ref data, parts[0]);
 			}
 
 			return false;
@@ -769,42 +767,42 @@ namespace MultiConf.Classes
                         switch (child_type)
                         {
                             case "registers":
-                                ConfigurationRegisters r = new ConfigurationRegisters();
+                                ConfigurationRegisters registersConfiguration = new ConfigurationRegisters();
 
-                                if (!r.LoadFromFile(child_file, productID, out ErrorMsg))
+                                if (!registersConfiguration.LoadFromFile(child_file, productID, out ErrorMsg))
                                 {
                                     ErrorMsg = T._("There's an error in file {0}, 'registers' block: {1}", child_file, ErrorMsg);
                                     return false;
                                 }
 
                                 if (treeView != null)
-                                    r.PopulateConfigurationTree(childNode, registers, this);
+                                    registersConfiguration.PopulateConfigurationTree(childNode, registers, this);
                                 break;
 
                             case "templates":
-                                ConfigurationTemplates t = new ConfigurationTemplates();
+                                ConfigurationTemplates templatesConfiguration = new ConfigurationTemplates();
 
-                                if (!t.LoadFromFile(child_file, out ErrorMsg))
+                                if (!templatesConfiguration.LoadFromFile(child_file, out ErrorMsg))
                                 {
                                     ErrorMsg = T._("There's an error in file {0}, 'templates' block: {1}", child_file, ErrorMsg);
                                     return false;
                                 }
 
                                 if (treeView != null)
-                                    t.PopulateConfigurationTree(childNode, registers);
+                                    templatesConfiguration.PopulateConfigurationTree(childNode, registers);
                                 break;
 
                             case "rfidscanner-security":
-                                ConfigurationHidSecurity h = new ConfigurationHidSecurity();
+                                ConfigurationHidSecurity hidSecurityConfiguration = new ConfigurationHidSecurity();
                                 if (treeView != null)
-                                    h.PopulateConfigurationTree(childNode, registers);
+                                    hidSecurityConfiguration.PopulateConfigurationTree(childNode, registers);
                                 break;
 
                             case "nortavex-keys":
-                                ConfigurationMasterKeys m = new ConfigurationMasterKeys();
-                                m.Project = this;
+                                ConfigurationMasterKeys masterKeysConfiguration = new ConfigurationMasterKeys();
+                                masterKeysConfiguration.Project = this;
                                 if (treeView != null)
-                                    m.PopulateConfigurationTree(childNode, registers);
+                                    masterKeysConfiguration.PopulateConfigurationTree(childNode, registers);
                                 break;
 
                             // This type adds no node and switches the project into erase-all.
@@ -824,34 +822,34 @@ namespace MultiConf.Classes
                     }
                     else if (child.Name == "mode")
                     {
-                        string x = "";
+                        string modeText = "";
 
                         if (child.Attributes["value"] != null)
-                            x = child.Attributes["value"].Value;
+                            modeText = child.Attributes["value"].Value;
 
-                        Mode m = ModeFromText(x);
-                        if (m == Mode.None)
+                        Mode mode = ModeFromText(modeText);
+                        if (mode == Mode.None)
                         {
-                            ErrorMsg = string.Format(T._("Reader mode {0} is not supported"), x);
+                            ErrorMsg = string.Format(T._("Reader mode {0} is not supported"), modeText);
 							return false;
                         }
 
-                        supportedModes.Add(m);
+                        supportedModes.Add(mode);
                     }
                     else if (child.Name == "option")
                     {
-                        string x = "";
-						string y = "";
+                        string id = "";
+						string value = "";
 
 						if (child.Attributes["id"] != null)
-							x = child.Attributes["id"].Value;
+							id = child.Attributes["id"].Value;
 
 						if (child.Attributes["value"] != null)
-							y = child.Attributes["value"].Value;
+							value = child.Attributes["value"].Value;
 
 						// A repeated option id keeps the last value; a missing id is stored under
 						// an empty key.
-						options[x] = y;                            
+						options[id] = value;                            
                     }
                 }
             }
@@ -1122,16 +1120,16 @@ namespace MultiConf.Classes
                     }
                     else if (line.IndexOf('=') >= 0)
                     {
-                        string[] tmp = line.Split('=');
+                        string[] parts = line.Split('=');
                         // A value holding '=' is rejected because the split gives more than two
                         // parts.
-                        if (tmp.Length != 2)
+                        if (parts.Length != 2)
                         {
                             Logger.Trace("ProjectFile:LoadFromFile(" + fileName + "): invalid format on line " + ln);
                             ErrorMsg = String.Format(T._("Syntax error in file {0}, line {1}: expected a 'field=value' pattern"), fileName, ln);
 							return false;
                         }
-                        if (!DecodeConfigurationEntry(section, tmp[0], tmp[1], out ErrorMsg))
+                        if (!DecodeConfigurationEntry(section, parts[0], parts[1], out ErrorMsg))
                         {
                             Logger.Trace("ProjectFile:LoadFromFile(" + fileName + "): invalid data on line " + ln);
                             ErrorMsg = String.Format(T._("Syntax error in file {0}, line {1}: {2}"), fileName, ln, ErrorMsg);
