@@ -48,13 +48,13 @@ namespace MultiConf.Classes
                 // The top bit flags a secure element entry and is left out of the text. The width
                 // grows with the address: 0x12 gives "12", 0x1234 gives "1234", and 0x80000012
                 // gives "12" again.
-                uint a = (Address & 0x7FFFFFFF);
+                uint address = (Address & 0x7FFFFFFF);
 
-                if (a < 0x100) { fmt = "{0:X02}"; }
-                else if (a < 0x10000) { fmt = "{0:X04}"; }
+                if (address < 0x100) { fmt = "{0:X02}"; }
+                else if (address < 0x10000) { fmt = "{0:X04}"; }
                 else { fmt = "{0:X08}"; }
 
-                return String.Format(fmt, a);
+                return String.Format(fmt, address);
             }
         }
 
@@ -318,7 +318,7 @@ namespace MultiConf.Classes
         {
             // Arg is supposedly an UInt32 == 4 bytes, however it's better to use a local variable to avoid modifying the original
             byte[] localArg = BinUtils.UInt32ToBytes(value);
-            byte[] tmp = this.Value;
+            byte[] current = this.Value;
 
             // Determine the length of the loop range
             if (MinSize == 0) { MinSize = 1; }
@@ -332,7 +332,7 @@ namespace MultiConf.Classes
             int bitPos = 0;
 
             // Ajust current register content length
-            tmp = BinUtils.EnsureSize(this.Value, MinSize, MaxSize);
+            current = BinUtils.EnsureSize(this.Value, MinSize, MaxSize);
 
             // Unlike the byte[] overload, an empty non-null bitmap still goes through the bitmap
             // helpers here.
@@ -343,15 +343,15 @@ namespace MultiConf.Classes
             }
 
             // Replace the bits in the range [bitPos .. bitPos + bitLength - 1] by the relevant bits of parameter "val"
-            tmp = BinUtils.ReplaceFromRight(tmp, localArg, bitPos, bitLength);
+            current = BinUtils.ReplaceFromRight(current, localArg, bitPos, bitLength);
 
             //Write modified register
-            DoWriteValue(tmp);
+            DoWriteValue(current);
         }
 
         public void DoWriteValueBit(byte[] bitmap, int offset, bool value)
         {
-            byte[] tmp = this.Value;
+            byte[] current = this.Value;
 
             // Determine the length of the loop range
             if (this.MinSize == 0) { this.MinSize = 1; }
@@ -362,7 +362,7 @@ namespace MultiConf.Classes
             int bitPos = 0;
 
             // Ajust current register content length
-            tmp = BinUtils.EnsureSize(this.Value, this.MinSize, this.MaxSize);
+            current = BinUtils.EnsureSize(this.Value, this.MinSize, this.MaxSize);
 
             string defaultHex = BinConvert.ToHex(DefaultValue);
             string currentHex = BinConvert.ToHex(this.Value);
@@ -397,12 +397,12 @@ namespace MultiConf.Classes
             }
 
             // Replace the bit with the value (1 if true, 0 if false)
-            tmp = BinUtils.ReplaceFromRight(tmp, val, bitPos, 1);
+            current = BinUtils.ReplaceFromRight(current, val, bitPos, 1);
 
-            Logger.Trace("SetBit() : v=" + BinConvert.ToHex(tmp));
+            Logger.Trace("SetBit() : v=" + BinConvert.ToHex(current));
 
             //Write modified register
-            DoWriteValue(tmp);
+            DoWriteValue(current);
         }
 
         public uint GetUInt32(byte[] bitmap)
