@@ -123,15 +123,15 @@ namespace MultiConf.Classes
 
             Logger.Trace("SoftReset...");
 
-            CardBuffer r = null;
+            CardBuffer answer = null;
 
             switch (deviceFamily)
             {
                 case Family.SpringProx:
-                    r = channel.Control(new CardBuffer("9FDEADDEAD"));
+                    answer = channel.Control(new CardBuffer("9FDEADDEAD"));
                     break;
                 case Family.SpringCore:
-                    r = channel.Control(new CardBuffer("8E"));
+                    answer = channel.Control(new CardBuffer("8E"));
                     break;
             }
 
@@ -141,10 +141,10 @@ namespace MultiConf.Classes
 
             // A null answer counts as success, since the reader may reset before replying; Unknown
             // and SpringProxMaybe also land here and report success.
-            if (r == null)
+            if (answer == null)
                 return true;
 
-            if (r != null && r.Length >= 1 && r[0] == 0)
+            if (answer != null && answer.Length >= 1 && answer[0] == 0)
                 return true;
 
             return false;
@@ -156,13 +156,13 @@ namespace MultiConf.Classes
             // except "vid"/"pid" on the success path, where Substring throws if fewer than 8
             // characters came back.
             deviceInfo = new Dictionary<string, string>();
-            CardBuffer r;
+            CardBuffer answer;
 
-            r = channel.Control(new CardBuffer("582004"));
+            answer = channel.Control(new CardBuffer("582004"));
 
-            if (r != null && r.Length >= 1 && r.GetByte(0) == 0)
+            if (answer != null && answer.Length >= 1 && answer.GetByte(0) == 0)
             {
-                string vidpid = new string(r.GetChars(1));
+                string vidpid = new string(answer.GetChars(1));
                 Logger.Info("Device VID+PID={0}", vidpid);
                 deviceInfo.Add("vid", vidpid.Substring(0, 4));
                 deviceInfo.Add("pid", vidpid.Substring(4, 4));
@@ -194,11 +194,11 @@ namespace MultiConf.Classes
                 deviceInfo.Add("pid", "");
             }
 
-            r = channel.Control(new CardBuffer("582005"));
+            answer = channel.Control(new CardBuffer("582005"));
 
-            if (r != null && r.Length >= 1 && r.GetByte(0) == 0)
+            if (answer != null && answer.Length >= 1 && answer.GetByte(0) == 0)
             {
-                string version = new string(r.GetChars(1));
+                string version = new string(answer.GetChars(1));
                 deviceInfo.Add("version", version);
                 // Any reader that answers the version query but matched no known VID/PID is
                 // assumed to be SpringProx-like.
@@ -215,11 +215,11 @@ namespace MultiConf.Classes
                 deviceInfo.Add("version", "");
             }
 
-            r = channel.Control(new CardBuffer("582003"));
+            answer = channel.Control(new CardBuffer("582003"));
 
-            if (r != null && r.Length >= 1 && r.GetByte(0) == 0)
+            if (answer != null && answer.Length >= 1 && answer.GetByte(0) == 0)
             {
-                string serno = new string(r.GetChars(1));
+                string serno = new string(answer.GetChars(1));
                 Logger.Info("Device serial number={0}", serno);
                 deviceInfo.Add("serno", serno);
             }
@@ -236,26 +236,26 @@ namespace MultiConf.Classes
         /// </summary>
         public override ushort GetVersion()
         {
-            ushort serv = 0;
+            ushort version = 0;
 
             try
             {
                 // Any failure, such as a missing key before Connect, yields 0.
-                string[] s = deviceInfo["version"].Split('.');
-                if (s.Length >= 2)
+                string[] parts = deviceInfo["version"].Split('.');
+                if (parts.Length >= 2)
                 {
                     int major, minor;
                     // A part that does not parse stays 0, so "x.5" gives 0x0005.
-                    int.TryParse(s[0], out major);
-                    int.TryParse(s[1], out minor);
-                    serv = (ushort)(((major & 0xFF) << 8) | ((minor & 0xFF)));
+                    int.TryParse(parts[0], out major);
+                    int.TryParse(parts[1], out minor);
+                    version = (ushort)(((major & 0xFF) << 8) | ((minor & 0xFF)));
                 }
             }
             catch
             {
             }
 
-            return serv;
+            return version;
         }
 
         public override bool HasRegister1()
@@ -285,9 +285,9 @@ namespace MultiConf.Classes
             // the id, which is how Erase works.
             string cmd = "580D" + BinConvert.ToHex(register) + BinConvert.ToHex(value);
 
-            CardBuffer r = channel.Control(new CardBuffer(cmd));
+            CardBuffer answer = channel.Control(new CardBuffer(cmd));
             // Success needs exactly one status byte of zero; any data after it counts as failure.
-            if (r == null || r.Length != 1 || r[0] != 0)
+            if (answer == null || answer.Length != 1 || answer[0] != 0)
             {
                 return false;
             }
@@ -305,8 +305,8 @@ namespace MultiConf.Classes
 
             string cmd = "5882" + BinConvert.ToHex(register) + BinConvert.ToHex(value);
 
-            CardBuffer r = channel.Control(new CardBuffer(cmd));
-            if (r == null || r.Length != 1 || r[0] != 0)
+            CardBuffer answer = channel.Control(new CardBuffer(cmd));
+            if (answer == null || answer.Length != 1 || answer[0] != 0)
             {
                 return false;
             }
@@ -336,15 +336,15 @@ namespace MultiConf.Classes
 
             string cmd = "580E" + BinConvert.ToHex(register);
 
-            CardBuffer r = channel.Control(new CardBuffer(cmd));
-            if (r == null || r.Length < 1 || r[0] != 0)
+            CardBuffer answer = channel.Control(new CardBuffer(cmd));
+            if (answer == null || answer.Length < 1 || answer[0] != 0)
             {
                 return false;
             }
 
             // Bytes after the status byte are the register content; a one-byte answer gives an
             // empty array, not null.
-            value = r.GetBytes(1, r.Length - 1);
+            value = answer.GetBytes(1, answer.Length - 1);
 
             return true;
         }
@@ -359,15 +359,15 @@ namespace MultiConf.Classes
                     return false;
             }
 
-            string cmd = "5881" + BinConvert.ToHex((UInt16)register);
+            string cmd = "5881" + BinConvert.ToHex(register);
 
-            CardBuffer r = channel.Control(new CardBuffer(cmd));
-            if (r == null || r.Length < 1 || r[0] != 0)
+            CardBuffer answer = channel.Control(new CardBuffer(cmd));
+            if (answer == null || answer.Length < 1 || answer[0] != 0)
             {
                 return false;
             }
 
-            value = r.GetBytes(1, r.Length - 1);
+            value = answer.GetBytes(1, answer.Length - 1);
 
             return true;
         }
