@@ -35,7 +35,7 @@ namespace MultiConf.Classes
 
         public override ushort GetVersion()
         {
-            controlPanel.GetPeripheralDeviceAt(peripheralDeviceAddr).PrepareSend(0x61, null);
+            controlPanel.GetPeripheralDeviceAt(peripheralDeviceAddr).PrepareSend(OSDP.ID, null);
             controlPanel.SingleStep(peripheralDeviceAddr);
 
             // A reply other than a PDID report gives version 0, which ConnectEx treats as failure.
@@ -126,9 +126,7 @@ namespace MultiConf.Classes
             // Erase is a write with an empty value, skipped when all registers were just cleared.
             if (!isConfigEmpty)
             {
-                byte[] tmp = new byte[] { };
-
-                if (!controlPanel.WriteRegister(peripheralDeviceAddr, ident, tmp))
+                if (!controlPanel.WriteRegister(peripheralDeviceAddr, ident, new byte[] { }))
                     return false;
 
                 byte[] response = RecvResponse();
