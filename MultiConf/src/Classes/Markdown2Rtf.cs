@@ -9,8 +9,7 @@ namespace MultiConf.Classes
             var markdown = new MarkdownSharp.Markdown(new MarkdownSharp.MarkdownOptions() { AutoHyperlink = true, AutoNewLines = true, LinkEmails = true });
             // Turns literal backslash-n sequences left in the HTML into line breaks before RTF
             // conversion.
-            var convertedText = MarkupConverter.HtmlToRtfConverter.ConvertHtmlToRtf(markdown.Transform(inputText).Replace("\\n", "<br />"));
-            return convertedText;
+            return MarkupConverter.HtmlToRtfConverter.ConvertHtmlToRtf(markdown.Transform(inputText).Replace("\\n", "<br />"));
         }
     }
 }

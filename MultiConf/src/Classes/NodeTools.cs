@@ -91,11 +91,6 @@ namespace MultiConf.Classes
                 // Matching here is exact and case-sensitive, unlike HasNode.
                 if (node.Text.Equals(nodeTitle)) {
 
-                    HiddenNode hn = new HiddenNode();
-                    hn.Node = node;
-                    hn.Parent = node.Parent;
-                    hn.Index = node.Index;
-
                     Add(node, node.Parent, node.Index, node.Text);
                     node.Remove();
                     return;

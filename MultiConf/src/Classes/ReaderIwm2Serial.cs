@@ -6,8 +6,7 @@ using MultiConf.Properties;
 
 namespace MultiConf.Classes
 {
-    public class
-    ReaderIwm2Serial : ReaderIwm2
+    public class ReaderIwm2Serial : ReaderIwm2
     {
         private string comm_port;
         private SerialPort _port;
