@@ -44,15 +44,15 @@ namespace MultiConf.Classes
         {
             // Tests write access by creating and deleting a file with a fresh GUID name. Any
             // exception means not writable.
-            String tmp1 = Path.Combine(directory, System.Guid.NewGuid().ToString() + ".tmp");
+            String testFile = Path.Combine(directory, System.Guid.NewGuid().ToString() + ".tmp");
 
             // check non existence of temporary file
 
-            if (File.Exists(tmp1))
+            if (File.Exists(testFile))
             {
                 try
                 {
-                    File.Delete(tmp1);
+                    File.Delete(testFile);
                 }
                 catch (Exception)
                 {
@@ -68,13 +68,13 @@ namespace MultiConf.Classes
             //
             try
             {
-                using (FileStream tmp = File.Create(tmp1))
+                using (FileStream stream = File.Create(testFile))
                 {
-                    tmp.Write(testContent, 0, testContent.Length);
+                    stream.Write(testContent, 0, testContent.Length);
                 }
                 // The delete sits inside the same try, so a failed delete also reports the
                 // directory as not writable.
-                File.Delete(tmp1);
+                File.Delete(testFile);
             }
             catch (Exception)
             {

@@ -183,15 +183,15 @@ namespace RfidScannerConfig
         /// </summary>
         public void TemplateClear(Registers registers, byte template, byte param)
         {
-            Register r = registers[Address(template, param)];
-            if (r.WriteState != Register.RegisterWriteState.Protect)
-                r.DoEraseToDefault();
+            Register register = registers[Address(template, param)];
+            if (register.WriteState != Register.RegisterWriteState.Protect)
+                register.DoEraseToDefault();
         }
 
         public byte[] TemplateGetSecureElementKey(Registers registers, byte template)
         {
-            Register r = registers[SecureElementBase + template];
-            return (r.WriteState == Register.RegisterWriteState.WriteValue) ? r.Value : null;
+            Register register = registers[SecureElementBase + template];
+            return (register.WriteState == Register.RegisterWriteState.WriteValue) ? register.Value : null;
         }
 
         public void TemplateSetSecureElementKey(Registers registers, byte template, byte[] key)
@@ -205,9 +205,9 @@ namespace RfidScannerConfig
         /// </summary>
         public void TemplateRemoveSecureElementKey(Registers registers, byte template)
         {
-            Register r = registers[SecureElementBase + template];
-            if (r.WriteState == Register.RegisterWriteState.WriteValue)
-                r.DoEraseToDefault();
+            Register register = registers[SecureElementBase + template];
+            if (register.WriteState == Register.RegisterWriteState.WriteValue)
+                register.DoEraseToDefault();
         }
 
         /// <summary>
