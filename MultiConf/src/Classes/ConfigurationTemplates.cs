@@ -28,13 +28,13 @@ namespace MultiConf.Classes
         {
             for (byte i = 1; i <= 4; i++)
             {
-                TreeNode tn = new TreeNode("Template #" + i.ToString());
-                tn.ImageIndex = tn.SelectedImageIndex = 6;
+                TreeNode templateNode = new TreeNode("Template #" + i.ToString());
+                templateNode.ImageIndex = templateNode.SelectedImageIndex = 6;
 
                 // The byte number is the node data; CreateNodeControls accepts only a Byte.
-                tn.Tag = new ProjectFile.Node(this, i);
+                templateNode.Tag = new ProjectFile.Node(this, i);
 
-                rootNode.Nodes.Add(tn);
+                rootNode.Nodes.Add(templateNode);
             }
         }
 
@@ -53,13 +53,13 @@ namespace MultiConf.Classes
         {
             Logger.Trace("Create page for template " + template.ToString());
 
-            Controls.Iwm2ControlAbstract oCtrl = new Controls.Iwm2ControlTemplateContainer();
-            oCtrl.Dock = DockStyle.Fill;
-            oCtrl.Name = "templateControl" + template.ToString();
-            panel.Controls.Add(oCtrl);
+            Controls.Iwm2ControlAbstract control = new Controls.Iwm2ControlTemplateContainer();
+            control.Dock = DockStyle.Fill;
+            control.Name = "templateControl" + template.ToString();
+            panel.Controls.Add(control);
             // Prepare comes after Add so the control is already on the panel when it is filled.
-            oCtrl.Prepare(defines, template, registers, options);
-            oCtrl.RenderValue();
+            control.Prepare(defines, template, registers, options);
+            control.RenderValue();
         }
     }
 }
