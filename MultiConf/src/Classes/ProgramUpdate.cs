@@ -71,10 +71,10 @@ namespace MultiConf.Classes
             }
             // Looks up the first child element named exactly "versions" under the root element. If
             // it is absent or empty, nothing is shown and searchDone stays false.
-            XmlNode versionVersions = xmlDoc.DocumentElement["versions"];
-            if (versionVersions != null && versionVersions.HasChildNodes)
+            XmlNode versionsNode = xmlDoc.DocumentElement["versions"];
+            if (versionsNode != null && versionsNode.HasChildNodes)
             {
-                foreach (XmlNode childNode in versionVersions.ChildNodes)
+                foreach (XmlNode childNode in versionsNode.ChildNodes)
                 {
                     // Child names are trimmed and lowercased, so "AppVersion" and "appVersion"
                     // both match.

@@ -217,15 +217,15 @@ namespace MultiConf.Wizards
 			if (record == null || record.Length == 0 || (record[0] != V1RecordVersion && record[0] != V2RecordVersion))
 				return null;
 			// V2 has the 2-byte brand after the version
-			int keyId = (record[0] == V2RecordVersion) ? 3 : 1;
-			int end = (record.Length < keyId + 10) ? int.MaxValue : keyId + 10 + ((record[keyId + 8] << 8) | record[keyId + 9]);
+			int keyIdOffset = (record[0] == V2RecordVersion) ? 3 : 1;
+			int end = (record.Length < keyIdOffset + 10) ? int.MaxValue : keyIdOffset + 10 + ((record[keyIdOffset + 8] << 8) | record[keyIdOffset + 9]);
 			if (end > record.Length)
 				return null;
 			string registers = "";
-			for (int i = keyId + 10; i + 1 < end; i += 2 + record[i + 1])
+			for (int i = keyIdOffset + 10; i + 1 < end; i += 2 + record[i + 1])
 				registers += string.Format(" {0:X2}={1}", record[i], BinConvert.ToHex(record, i + 2, record[i + 1]));
-			return T._("version {0:X2}{1}, key id {2}, registers:{3}", record[0], keyId == 3 ? T._(", brand {0}", BinConvert.ToHex(record, 1, 2)) : "",
-				BinConvert.ToHex(record, keyId, 8), registers);
+			return T._("version {0:X2}{1}, key id {2}, registers:{3}", record[0], keyIdOffset == 3 ? T._(", brand {0}", BinConvert.ToHex(record, 1, 2)) : "",
+				BinConvert.ToHex(record, keyIdOffset, 8), registers);
 		}
 
 		static bool LoadV1Keys(ProjectFile projectFile, string keyFile, out byte[] authKey, out byte[] signKey)
