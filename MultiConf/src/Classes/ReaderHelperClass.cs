@@ -74,9 +74,9 @@ namespace MultiConf.Classes
             {
                 for (int i = 0; i < deviceInfos.Count; i++)
                 {
-                    String d = deviceInfos[i].FriendlyName;
-                    items.Add(d);
-                    if (!String.IsNullOrEmpty(current) && (d == current))
+                    String friendlyName = deviceInfos[i].FriendlyName;
+                    items.Add(friendlyName);
+                    if (!String.IsNullOrEmpty(current) && (friendlyName == current))
                     {
                         index = i;
                     }
