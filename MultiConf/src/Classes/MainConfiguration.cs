@@ -218,19 +218,19 @@ namespace MultiConf.Classes
                 if (productNode != null)
                 {
                     String strIconFilename = productNode.Attributes["icon"].Value;
-                    string appPath = Path.Combine(AppUtils.BaseDirectory, "icons", strIconFilename);
-                    if (File.Exists(appPath))
+                    string iconPath = Path.Combine(AppUtils.BaseDirectory, "icons", strIconFilename);
+                    if (File.Exists(iconPath))
                     {
                         // The Bitmap keeps the file open while the image lives.
-                        pictureBox.Image = new System.Drawing.Bitmap(appPath);
+                        pictureBox.Image = new System.Drawing.Bitmap(iconPath);
                         pictureBox.Show();
                     }
                     else
                     {
-                        appPath = Path.Combine(AppUtils.BaseDirectory, "icons", "default.png");
-                        if (File.Exists(appPath))
+                        iconPath = Path.Combine(AppUtils.BaseDirectory, "icons", "default.png");
+                        if (File.Exists(iconPath))
                         {
-                            pictureBox.Image = new System.Drawing.Bitmap(appPath);
+                            pictureBox.Image = new System.Drawing.Bitmap(iconPath);
                             pictureBox.Show();
                         }
                     }
@@ -259,22 +259,22 @@ namespace MultiConf.Classes
             try
             {
                 String strIconFilename = xmlLeaf.Attributes["icon"].Value;
-                string appPath = Path.Combine(AppUtils.BaseDirectory, "icons", strIconFilename);
-                if (File.Exists(appPath))
+                string iconPath = Path.Combine(AppUtils.BaseDirectory, "icons", strIconFilename);
+                if (File.Exists(iconPath))
                 {
                     // The image is stored under the icon filename, so a missing icon still gets
                     // its own key pointing at the default image. The list keeps a copy, and the
                     // image read from the file is released with its file.
-                    using (System.Drawing.Image image = System.Drawing.Image.FromFile(appPath))
+                    using (System.Drawing.Image image = System.Drawing.Image.FromFile(iconPath))
                         listView.LargeImageList.Images.Add(strIconFilename, new System.Drawing.Bitmap(image));
                     lviLeaf.ImageKey = strIconFilename;
                 }
                 else
                 {
-                    appPath = Path.Combine(AppUtils.BaseDirectory, "icons", "default.png");
-                    if (File.Exists(appPath))
+                    iconPath = Path.Combine(AppUtils.BaseDirectory, "icons", "default.png");
+                    if (File.Exists(iconPath))
                     {
-                        using (System.Drawing.Image image = System.Drawing.Image.FromFile(appPath))
+                        using (System.Drawing.Image image = System.Drawing.Image.FromFile(iconPath))
                             listView.LargeImageList.Images.Add(strIconFilename, new System.Drawing.Bitmap(image));
                         lviLeaf.ImageKey = strIconFilename;
                     }

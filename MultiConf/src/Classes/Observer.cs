@@ -58,7 +58,7 @@ namespace MultiConf.Classes
             string mask = node.Attributes["if-mask"] != null ? node.Attributes["if-mask"].Value : "00";
             string value = node.Attributes["if-value"] != null ? node.Attributes["if-value"].Value : "00";
 
-            Observer o = new Observer()
+            Observer observer = new Observer()
             {
                 NodeTitle = title,
                 ObservedRegister = if_register,
@@ -69,7 +69,7 @@ namespace MultiConf.Classes
 
             // The log shows only the low byte of the register number.
             Logger.Trace("Adding a new observer for register: 0x" + BinConvert.ToHex((byte)if_register));
-            ObservingNodes.Add(o);
+            ObservingNodes.Add(observer);
         }
 
         public bool HasObservers()
@@ -87,9 +87,9 @@ namespace MultiConf.Classes
             {
                 return false;
             }
-            foreach (Observer o in ObservingNodes)
+            foreach (Observer observer in ObservingNodes)
             {
-                if (o.ObservedRegister.Equals(register))
+                if (observer.ObservedRegister.Equals(register))
                 {
                     return true;
                 }
@@ -101,11 +101,11 @@ namespace MultiConf.Classes
         {
             List<Observer> _listOfObservers = new List<Observer>();
 
-            foreach (Observer o in ObservingNodes)
+            foreach (Observer observer in ObservingNodes)
             {
-                if (o.ObservedRegister.Equals(register))
+                if (observer.ObservedRegister.Equals(register))
                 {
-                    _listOfObservers.Add(o);
+                    _listOfObservers.Add(observer);
                 }
             }
             return _listOfObservers;

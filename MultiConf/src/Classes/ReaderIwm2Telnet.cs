@@ -127,14 +127,14 @@ namespace MultiConf.Classes
         {
             Logger.Trace("Ping " + address);
 
-            System.Net.NetworkInformation.Ping sender = new System.Net.NetworkInformation.Ping();
+            System.Net.NetworkInformation.Ping ping = new System.Net.NetworkInformation.Ping();
             System.Net.NetworkInformation.PingReply reply = null;
 
             // Up to three pings of 250 ms each are tried before the Telnet connection is
             // attempted.
             for (int i = 0; i < 3; i++)
             {
-                reply = sender.Send(address, 250);
+                reply = ping.Send(address, 250);
                 if (reply.Status == System.Net.NetworkInformation.IPStatus.Success)
                 {
                     Logger.Trace("Ping OK!");
