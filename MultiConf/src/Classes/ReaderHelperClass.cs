@@ -1,12 +1,9 @@
 using VeldaNix.LibCs;
-using VeldaNix.LibCs.Translations;
 using VeldaNix.LibCs.Windows;
 using VeldaNix.PCSC;
 using VeldaNix.SmartReader;
 using VeldaNix.SmartReader.Config;
-using VeldaNix.SmartReader.NortaVexV1;
 using VeldaNix.SmartReader.NortaVexV2;
-using VeldaNix.SmartReader.Simulator;
 using System;
 using System.Collections.Generic;
 
@@ -77,9 +74,9 @@ namespace MultiConf.Classes
             {
                 for (int i = 0; i < deviceInfos.Count; i++)
                 {
-                    String d = deviceInfos[i].FriendlyName;
-                    items.Add(d);
-                    if (!String.IsNullOrEmpty(current) && (d == current))
+                    String friendlyName = deviceInfos[i].FriendlyName;
+                    items.Add(friendlyName);
+                    if (!String.IsNullOrEmpty(current) && (friendlyName == current))
                     {
                         index = i;
                     }
