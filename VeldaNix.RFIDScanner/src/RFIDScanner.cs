@@ -351,8 +351,8 @@ namespace VeldaNix.RFIDScanner
             {
                 string[] devices = new string[128];
                 Guid hidGuid = Guid.Empty;
-                int ijk = 0;
-                bool condition = false;
+                int scannerIndex = 0;
+                bool found = false;
                 HID.HidD_GetHidGuid(ref hidGuid);
 
                 if (DeviceManagement.FindDeviceFromGuid(hidGuid, ref devices))
@@ -398,10 +398,10 @@ namespace VeldaNix.RFIDScanner
 
                             // The index counts only matching scanners, in enumeration order, so
                             // index 0 is the first scanner found, not the first HID device.
-                            if (ijk != index)
+                            if (scannerIndex != index)
                             {
                                 deviceHandle.Close();
-                                ijk++;
+                                scannerIndex++;
                                 continue;
                             }
 
@@ -419,7 +419,7 @@ namespace VeldaNix.RFIDScanner
                             hidHandle = deviceHandle;
                             hidObject = hid;
 
-                            condition = true;
+                            found = true;
                             break;
                         }
                     }
@@ -428,7 +428,7 @@ namespace VeldaNix.RFIDScanner
 
                 // This is false when no scanner exists at the requested index; in that case
                 // hidHandle and hidObject keep their previous values.
-                return condition;
+                return found;
 
             }
             catch (Exception e)
