@@ -451,21 +451,21 @@ namespace VeldaNix.RFIDScanner
         {
             // The buffer is 65 bytes: byte 0 is the feature report number (zero) and bytes 1 to 64
             // carry the 64-byte protocol frame.
-            byte[] myBuf = new byte[65];
+            byte[] report = new byte[65];
             recv_buffer = null;
             try
             {
                 /* first byte: feature report number (zero) */
-                myBuf[0] = 0;
+                report[0] = 0;
 
                 /* copy data */
                 for (int i = 0; i < 64; i++)
-                    myBuf[1 + i] = send_buffer[i];
+                    report[1 + i] = send_buffer[i];
 
-                Logger.Debug("<<< " + BinConvert.ToHex(myBuf));
+                Logger.Debug("<<< " + BinConvert.ToHex(report));
 
                 /* send the first feature report */
-                if (!hidObject.SendFeatureReport(hidHandle, myBuf))
+                if (!hidObject.SendFeatureReport(hidHandle, report))
                 {
                     Logger.Trace("Communication failed (send feature report error)\n");
                     return false;
@@ -480,16 +480,16 @@ namespace VeldaNix.RFIDScanner
                     System.Threading.Thread.Sleep(WaitInGet);
 
                 /* receive first feature report */
-                if (!hidObject.GetFeatureReport(hidHandle, ref myBuf))
+                if (!hidObject.GetFeatureReport(hidHandle, ref report))
                 {
                     Logger.Trace("Communication failed (get feature report error)\n");
                     return false;
                 }
 
-                Logger.Debug(">>> " + BinConvert.ToHex(myBuf));
+                Logger.Debug(">>> " + BinConvert.ToHex(report));
 
                 /* verify */
-                if (myBuf[0] != 0)
+                if (report[0] != 0)
                 {
                     Logger.Trace("Communication failed (bad number for feature report)\n");
                     return false;
@@ -497,7 +497,7 @@ namespace VeldaNix.RFIDScanner
 
                 // GetFeatureReport takes the buffer by ref, so its length is checked here before
                 // the 64 frame bytes are copied out from index 1.
-                if (myBuf.Length != 65)
+                if (report.Length != 65)
                 {
                     Logger.Trace("Communication failed (bad length for feature report)\n");
                     return false;
@@ -506,7 +506,7 @@ namespace VeldaNix.RFIDScanner
                 /* copy data */
                 recv_buffer = new byte[64];
                 for (int i = 0; i < 64; i++)
-                    recv_buffer[i] = myBuf[1 + i];
+                    recv_buffer[i] = report[1 + i];
 
                 if (is_set)
                     System.Threading.Thread.Sleep(WaitAfterSet);
@@ -544,11 +544,11 @@ namespace VeldaNix.RFIDScanner
 
             if (!Get(ACTION_GET_CONST_ASCII, GET_CONST_ITEM_PRODUCT_VERSION, ref data))
                 return false;
-            string str = StrUtils.ToStr(data);
+            string versionText = StrUtils.ToStr(data);
             // The version comes back as four characters, for example "0102", which becomes "01.02"
             // and then "1.02" once the leading zero is dropped. A reply shorter than four
             // characters throws here, since this method catches nothing.
-            _Version = str.Substring(0, 2) + "." + str.Substring(2, 2);
+            _Version = versionText.Substring(0, 2) + "." + versionText.Substring(2, 2);
             if (_Version[0] == '0')
                 _Version = _Version.Substring(1);
 
