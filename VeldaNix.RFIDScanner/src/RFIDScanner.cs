@@ -569,7 +569,7 @@ namespace VeldaNix.RFIDScanner
                 // The PIN state arrives big-endian in two bytes: 0x12 0x34 gives 0x1234. 0xFFFF
                 // means locked, 0 to 0xFFFE means a PIN is required, and -1 (no two-byte reply)
                 // means neither.
-                _PinCode = ((ushort)(data[0] * 256 + data[1]));
+                _PinCode = data[0] * 256 + data[1];
             }
 
             return true;
