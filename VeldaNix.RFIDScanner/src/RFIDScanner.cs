@@ -472,8 +472,8 @@ namespace VeldaNix.RFIDScanner
                 }
 
                 // The reader needs time between receiving a report and having its answer ready;
-                // SET commands get the longer wait. Per the field notes, a wait of 0 is unreliable
-                // on XP.
+                // SET commands get the longer wait. A wait of 0 is unreliable on XP (see WaitInGet
+                // and WaitInSet).
                 if (is_set)
                     System.Threading.Thread.Sleep(WaitInSet);
                 else
