@@ -19,7 +19,7 @@ namespace VeldaNix.LibCs
 				if (theString != null)
 					result = theString;
 			}
-			catch (Exception ex) { }
+			catch (Exception) { }
 			return result;
 		}
 	}
