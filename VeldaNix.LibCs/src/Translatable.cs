@@ -9,7 +9,7 @@ namespace VeldaNix.LibCs
 			string theAssemblyAndResourceName = System.Reflection.Assembly.GetExecutingAssembly().GetName().Name + "." + TranslationFile;
 			string result = TranslationDefaultValue;
 			// Resources are read from the assembly holding this class, not the caller's; the base
-			// name is that assembly's name plus TranslationFile, e.g. "LibCs.Translations".
+			// name is that assembly's name plus TranslationFile, e.g. "VeldaNix.LibCs.Translations".
 			System.Resources.ResourceManager theResourceManager = new System.Resources.ResourceManager(theAssemblyAndResourceName, System.Reflection.Assembly.GetExecutingAssembly());
 			try
 			{
