@@ -17,12 +17,12 @@ namespace VeldaNix.LibCs
 
         public CommSettings(string spec)
         {
-            string[] p = (spec ?? "").Split(':');
-            if (p.Length > 0 && p[0] != "") BitRate = int.Parse(p[0]);
-            if (p.Length > 1 && p[1] != "") DataBits = int.Parse(p[1]);
-            if (p.Length > 2 && p[2] != "")
+            string[] parts = (spec ?? "").Split(':');
+            if (parts.Length > 0 && parts[0] != "") BitRate = int.Parse(parts[0]);
+            if (parts.Length > 1 && parts[1] != "") DataBits = int.Parse(parts[1]);
+            if (parts.Length > 2 && parts[2] != "")
             {
-                switch (char.ToUpper(p[2][0]))
+                switch (char.ToUpper(parts[2][0]))
                 {
                     case 'E': Parity = Parity.Even; break;
                     case 'O': Parity = Parity.Odd; break;
@@ -31,9 +31,9 @@ namespace VeldaNix.LibCs
                     default: Parity = Parity.None; break;
                 }
             }
-            if (p.Length > 3 && p[3] != "")
+            if (parts.Length > 3 && parts[3] != "")
             {
-                switch (p[3])
+                switch (parts[3])
                 {
                     case "1.5": StopBits = StopBits.OnePointFive; break;
                     case "2": StopBits = StopBits.Two; break;
