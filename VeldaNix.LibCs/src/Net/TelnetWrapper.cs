@@ -138,10 +138,10 @@ namespace VeldaNix.LibCs.Net.Telnet
             {
             }
 
-            bool was = connected;
+            bool wasConnected = connected;
             connected = false;
             received.Set();
-            if (was && Disconnected != null)
+            if (wasConnected && Disconnected != null)
                 Disconnected(this, EventArgs.Empty);
         }
 
