@@ -8,8 +8,3 @@ namespace VeldaNix.LibCs.NamedRegisters
 {
     internal static class NamespaceAnchor { }
 }
-
-namespace VeldaNix.LibCs.Net
-{
-    internal static class NamespaceAnchor { }
-}
