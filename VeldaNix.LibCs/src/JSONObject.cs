@@ -11,15 +11,15 @@ namespace VeldaNix.LibCs
     /// </summary>
     public class JSONObject
     {
-        private readonly JObject obj;
+        private readonly JObject jObject;
 
         public JSONObject() : this(new JObject())
         {
         }
 
-        private JSONObject(JObject obj)
+        private JSONObject(JObject jObject)
         {
-            this.obj = obj;
+            this.jObject = jObject;
         }
 
         /// <summary>
@@ -31,8 +31,8 @@ namespace VeldaNix.LibCs
             {
                 using (var reader = new JsonTextReader(new StringReader(text)) { DateParseHandling = DateParseHandling.None, FloatParseHandling = FloatParseHandling.Decimal })
                 {
-                    JObject obj = JToken.ReadFrom(reader) as JObject;
-                    return (obj == null || reader.Read()) ? null : new JSONObject(obj);
+                    JObject jObject = JToken.ReadFrom(reader) as JObject;
+                    return (jObject == null || reader.Read()) ? null : new JSONObject(jObject);
                 }
             }
             catch (JsonException)
@@ -46,13 +46,13 @@ namespace VeldaNix.LibCs
         /// </summary>
         public string GetString(string name)
         {
-            JToken value = obj[name];
+            JToken value = jObject[name];
             return (value != null && value.Type == JTokenType.String) ? (string)value : null;
         }
 
         public void SetString(string name, string value)
         {
-            obj[name] = value;
+            jObject[name] = value;
         }
 
         /// <summary>
@@ -60,18 +60,18 @@ namespace VeldaNix.LibCs
         /// </summary>
         public bool GetBool(string name)
         {
-            JToken value = obj[name];
+            JToken value = jObject[name];
             return value != null && value.Type == JTokenType.Boolean && (bool)value;
         }
 
         public void SetBool(string name, bool value)
         {
-            obj[name] = value;
+            jObject[name] = value;
         }
 
         public string ToString(bool indented)
         {
-            return obj.ToString(indented ? Formatting.Indented : Formatting.None);
+            return jObject.ToString(indented ? Formatting.Indented : Formatting.None);
         }
 
         /// <summary>
