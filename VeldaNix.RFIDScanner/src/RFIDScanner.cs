@@ -351,8 +351,8 @@ namespace VeldaNix.RFIDScanner
             {
                 string[] devices = new string[128];
                 Guid hidGuid = Guid.Empty;
-                int ijk = 0;
-                bool condition = false;
+                int scannerIndex = 0;
+                bool found = false;
                 HID.HidD_GetHidGuid(ref hidGuid);
 
                 if (DeviceManagement.FindDeviceFromGuid(hidGuid, ref devices))
@@ -398,10 +398,10 @@ namespace VeldaNix.RFIDScanner
 
                             // The index counts only matching scanners, in enumeration order, so
                             // index 0 is the first scanner found, not the first HID device.
-                            if (ijk != index)
+                            if (scannerIndex != index)
                             {
                                 deviceHandle.Close();
-                                ijk++;
+                                scannerIndex++;
                                 continue;
                             }
 
@@ -419,7 +419,7 @@ namespace VeldaNix.RFIDScanner
                             hidHandle = deviceHandle;
                             hidObject = hid;
 
-                            condition = true;
+                            found = true;
                             break;
                         }
                     }
@@ -428,7 +428,7 @@ namespace VeldaNix.RFIDScanner
 
                 // This is false when no scanner exists at the requested index; in that case
                 // hidHandle and hidObject keep their previous values.
-                return condition;
+                return found;
 
             }
             catch (Exception e)
@@ -451,45 +451,45 @@ namespace VeldaNix.RFIDScanner
         {
             // The buffer is 65 bytes: byte 0 is the feature report number (zero) and bytes 1 to 64
             // carry the 64-byte protocol frame.
-            byte[] myBuf = new byte[65];
+            byte[] report = new byte[65];
             recv_buffer = null;
             try
             {
                 /* first byte: feature report number (zero) */
-                myBuf[0] = 0;
+                report[0] = 0;
 
                 /* copy data */
                 for (int i = 0; i < 64; i++)
-                    myBuf[1 + i] = send_buffer[i];
+                    report[1 + i] = send_buffer[i];
 
-                Logger.Debug("<<< " + BinConvert.ToHex(myBuf));
+                Logger.Debug("<<< " + BinConvert.ToHex(report));
 
                 /* send the first feature report */
-                if (!hidObject.SendFeatureReport(hidHandle, myBuf))
+                if (!hidObject.SendFeatureReport(hidHandle, report))
                 {
                     Logger.Trace("Communication failed (send feature report error)\n");
                     return false;
                 }
 
                 // The reader needs time between receiving a report and having its answer ready;
-                // SET commands get the longer wait. Per the field notes, a wait of 0 is unreliable
-                // on XP.
+                // SET commands get the longer wait. A wait of 0 is unreliable on XP (see WaitInGet
+                // and WaitInSet).
                 if (is_set)
                     System.Threading.Thread.Sleep(WaitInSet);
                 else
                     System.Threading.Thread.Sleep(WaitInGet);
 
                 /* receive first feature report */
-                if (!hidObject.GetFeatureReport(hidHandle, ref myBuf))
+                if (!hidObject.GetFeatureReport(hidHandle, ref report))
                 {
                     Logger.Trace("Communication failed (get feature report error)\n");
                     return false;
                 }
 
-                Logger.Debug(">>> " + BinConvert.ToHex(myBuf));
+                Logger.Debug(">>> " + BinConvert.ToHex(report));
 
                 /* verify */
-                if (myBuf[0] != 0)
+                if (report[0] != 0)
                 {
                     Logger.Trace("Communication failed (bad number for feature report)\n");
                     return false;
@@ -497,7 +497,7 @@ namespace VeldaNix.RFIDScanner
 
                 // GetFeatureReport takes the buffer by ref, so its length is checked here before
                 // the 64 frame bytes are copied out from index 1.
-                if (myBuf.Length != 65)
+                if (report.Length != 65)
                 {
                     Logger.Trace("Communication failed (bad length for feature report)\n");
                     return false;
@@ -506,7 +506,7 @@ namespace VeldaNix.RFIDScanner
                 /* copy data */
                 recv_buffer = new byte[64];
                 for (int i = 0; i < 64; i++)
-                    recv_buffer[i] = myBuf[1 + i];
+                    recv_buffer[i] = report[1 + i];
 
                 if (is_set)
                     System.Threading.Thread.Sleep(WaitAfterSet);
@@ -544,11 +544,11 @@ namespace VeldaNix.RFIDScanner
 
             if (!Get(ACTION_GET_CONST_ASCII, GET_CONST_ITEM_PRODUCT_VERSION, ref data))
                 return false;
-            string str = StrUtils.ToStr(data);
+            string versionText = StrUtils.ToStr(data);
             // The version comes back as four characters, for example "0102", which becomes "01.02"
             // and then "1.02" once the leading zero is dropped. A reply shorter than four
             // characters throws here, since this method catches nothing.
-            _Version = str.Substring(0, 2) + "." + str.Substring(2, 2);
+            _Version = versionText.Substring(0, 2) + "." + versionText.Substring(2, 2);
             if (_Version[0] == '0')
                 _Version = _Version.Substring(1);
 
@@ -569,7 +569,7 @@ namespace VeldaNix.RFIDScanner
                 // The PIN state arrives big-endian in two bytes: 0x12 0x34 gives 0x1234. 0xFFFF
                 // means locked, 0 to 0xFFFE means a PIN is required, and -1 (no two-byte reply)
                 // means neither.
-                _PinCode = ((ushort)(data[0] * 256 + data[1]));
+                _PinCode = data[0] * 256 + data[1];
             }
 
             return true;
