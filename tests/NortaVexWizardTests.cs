@@ -68,7 +68,7 @@ public class NortaVexWizardTests : IDisposable
         return WizardNortaVex.Execute(project, mode, Nfc, out message);
     }
 
-    /// <summary>The card as 011's reader side sees it, through the same PC/SC reader.</summary>
+    /// <summary>The card as NortaVexV2's reader side sees it, through the same PC/SC reader.</summary>
     static NortaVexV2 ReadV2(out bool read)
     {
         SCardChannel channel = new SCardChannel(Nfc);
