@@ -68,7 +68,7 @@ namespace MultiConf.Controls
             {
             }
 
-            // #146 In case there is a problem with the XML file, stop here
+            // In case there is a problem with the XML file, stop here
             if (MaxSize == 0 || MaxSize < MinSize) {
                 Preparing = false;
                 return;
