@@ -409,7 +409,7 @@ namespace MultiConf.Controls
                 this.LKL = 0x00;
 				
 				for (byte i1 = 1; i1 < 0x10; i1++){
-                    defines.TemplateClear(registers, (byte)template, i1);
+                    defines.TemplateClear(registers, template, i1);
 				}
 
                 // With LKL 0 usually no group matches, which clears the selection and removes the
@@ -443,7 +443,7 @@ namespace MultiConf.Controls
             {
                 cbTemplateGroupCurrentValue = cbTemplateGroup.SelectedIndex;
                 Logger.Trace("Cleaning registers");
-                registers.ReinitTemplateRegisters((byte)template);
+                registers.ReinitTemplateRegisters(template);
             }
         }
 	}

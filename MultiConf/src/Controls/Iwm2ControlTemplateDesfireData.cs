@@ -69,14 +69,14 @@ namespace MultiConf.Controls
 				// The 9-byte template splits into AID in bytes 0-2 (big-endian), FID and file-kind
 				// flag in byte 3, offset or record number in bytes 4-6 (big-endian), length in
 				// byte 7, and alignment plus bit offset in byte 8.
-				TempAID = (UInt32)(((uint)value[0] << 16) | ((uint)value[1] << 8) | (uint)value[2]);
+				TempAID = ((uint)value[0] << 16) | ((uint)value[1] << 8) | (uint)value[2];
 				// Bit 7 of byte 3 marks a record file, so only the low 7 bits are the FID; this
 				// matches eFid's maximum of 127.
 				TempFID = (byte)(value[3] & 0x7F);
 				TempReadingType = (byte)(value[3] & 0x80);
 
 
-				TempOFFSET = (UInt32)(((uint)value[4] << 16) | ((uint)value[5] << 8) | (uint)value[6]);
+				TempOFFSET = ((uint)value[4] << 16) | ((uint)value[5] << 8) | (uint)value[6];
 
 				TempSIZE = value[7];
 				TempBitOFF = (byte)(value[8] & 0x7);

@@ -68,7 +68,7 @@ namespace MultiConf.Controls
 		protected override void ControlRenderValue()
 		{
             // READ BLOCK
-            byte[] rb = defines.TemplateGet(registers, template, (byte)5, type);
+            byte[] rb = defines.TemplateGet(registers, template, 5, type);
             // Template record 5 is 17 bytes: byte 0 holds the authentication and read-mode bits,
             // bytes 1 to 16 hold the AES key. Any other length leaves the screen as it was.
             if ((null != rb) && (17 == rb.Length))
@@ -115,13 +115,13 @@ namespace MultiConf.Controls
             rb[0] = 0x00;
             // Bit 7 set means key B; it stays clear for key A.
             if (rbKeyB.Checked)
-                rb[0] |= (byte)0x80;
+                rb[0] |= 0x80;
             int foo = getReadModeFromUI();
             if (-1 != foo)
             {
                 // The read mode goes into the low bits from bit 0. When the mode is forbidden
                 // those bits stay zero.
-                rb[0] = Classes.BitManipulations.setBitsInByte((byte)rb[0], (byte)foo, 0);
+                rb[0] = Classes.BitManipulations.setBitsInByte(rb[0], (byte)foo, 0);
             }
             
             // Only a 32-character entry is checked or stored. A shorter or longer key saves
@@ -160,7 +160,7 @@ namespace MultiConf.Controls
                     }
                     // Record 5 is written only when the key is valid, so the read mode and key
                     // choice are saved together with it.
-                    defines.TemplateSet(registers, template, (byte)5, rb);
+                    defines.TemplateSet(registers, template, 5, rb);
                 }
             }
             // The location and output-format controls are saved even when record 5 was not

@@ -73,7 +73,7 @@ namespace MultiConf.Controls
         /// </summary>
         private templateType determineTemplateType()
         {
-            byte[] office = defines.TemplateGet(registers, template, (byte)0x05, type);
+            byte[] office = defines.TemplateGet(registers, template, 0x05, type);
 
             if (office != null && office.Length > 0)
             {
@@ -104,7 +104,7 @@ namespace MultiConf.Controls
             // compares against it.
             eByteOffset.Maximum = 10;
 
-            byte[] off_return_value = defines.TemplateGet(registers, template, (byte)0x03, type);
+            byte[] off_return_value = defines.TemplateGet(registers, template, 0x03, type);
 
             if (off_return_value != null)
             {
@@ -120,21 +120,21 @@ namespace MultiConf.Controls
 					// The office mode limits the byte offset to 10, so a larger stored offset is
 					// lowered to 10 in the buffer before display. This avoids the out-of-range
 					// exception NumericUpDown raises on Value.
-					if ((decimal)off_return_value[1] > eByteOffset.Maximum) {
+					if (off_return_value[1] > eByteOffset.Maximum) {
 						off_return_value[1] = (byte) eByteOffset.Maximum;
 					}
-					eByteOffset.Value = (decimal)off_return_value[1];
+					eByteOffset.Value = off_return_value[1];
 				}
 
 				if (off_return_value.Length >= 3) {
-					if ((decimal)off_return_value[2] > eShitBits.Maximum) {
+					if (off_return_value[2] > eShitBits.Maximum) {
 						off_return_value[2] = (byte) eShitBits.Maximum;
 					}
-					eShitBits.Value = (decimal)off_return_value[2];
+					eShitBits.Value = off_return_value[2];
 				}
             }
 
-            byte[] appId = defines.TemplateGet(registers, template, (byte)0x05, type);
+            byte[] appId = defines.TemplateGet(registers, template, 0x05, type);
 
             if (appId != null)
             {
@@ -142,7 +142,7 @@ namespace MultiConf.Controls
             }
 			
 
-            byte[] zoneId = defines.TemplateGet(registers, template, (byte)0x06, type);
+            byte[] zoneId = defines.TemplateGet(registers, template, 0x06, type);
 
             if (zoneId != null)
             {
@@ -150,7 +150,7 @@ namespace MultiConf.Controls
             }
 
 
-            byte[] masterKey = defines.TemplateGet(registers, template, (byte)0x07, type);
+            byte[] masterKey = defines.TemplateGet(registers, template, 0x07, type);
 
             if(masterKey != null) {
                 txtMasterKey.Text = BinConvert.ToHex(masterKey);
@@ -185,7 +185,7 @@ namespace MultiConf.Controls
 
             eByteOffset.Maximum = 255;
 
-            byte[] retail_value = defines.TemplateGet(registers, template, (byte)0x03, type);
+            byte[] retail_value = defines.TemplateGet(registers, template, 0x03, type);
             
             if (retail_value != null)
             {
@@ -255,12 +255,12 @@ namespace MultiConf.Controls
                 // branch clamps instead.
                 if (retail_value.Length >= 6)
                 {
-                    eByteOffset.Value = (decimal)retail_value[5];
+                    eByteOffset.Value = retail_value[5];
                 }
 
                 if (retail_value.Length >= 7)
                 {
-                    eShitBits.Value = (decimal)retail_value[6];
+                    eShitBits.Value = retail_value[6];
                 }
             }
         }

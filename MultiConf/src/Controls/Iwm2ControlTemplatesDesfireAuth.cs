@@ -66,10 +66,10 @@ namespace MultiConf.Controls
 
 			HasSecureElement = StrUtils.ReadBoolean(GetOption("has-secure-element"));
 
-			byte[] target = defines.TemplateGet(registers, template, (byte)0x05, type);
+			byte[] target = defines.TemplateGet(registers, template, 0x05, type);
 			Logger.Debug("AUT={0}", BinConvert.ToHex(target));
 
-			byte[] divInput = defines.TemplateGet(registers, template, (byte)0x06, type);
+			byte[] divInput = defines.TemplateGet(registers, template, 0x06, type);
 			Logger.Debug("DIV={0}", BinConvert.ToHex(divInput));
 
 			AuthMode = AuthModeE.None;
@@ -243,8 +243,8 @@ namespace MultiConf.Controls
 			if (cbAuthMode.SelectedIndex <= 0)
 			{
 				Logger.Debug("DesfireAuth:Clearing authentication");
-				defines.TemplateClear(registers, template, (byte)0x05);
-				defines.TemplateClear(registers, template, (byte)0x06);
+				defines.TemplateClear(registers, template, 0x05);
+				defines.TemplateClear(registers, template, 0x06);
 				defines.TemplateRemoveSecureElementKey(registers, template);
 				return;
 			}
@@ -338,7 +338,7 @@ namespace MultiConf.Controls
 					// marks diversification.
 					byte[] se = new byte[2 + keySize];
 					se[0] = 0x28;
-					se[1] = (byte)0x00;
+					se[1] = 0x00;
 					if (cbKeyDiversification.Checked)
 						se[1] |= 0x80;
 
@@ -352,10 +352,10 @@ namespace MultiConf.Controls
 					aut[0] |= keyNo;
 					if (cbKeyDiversification.Checked)
 						aut[0] |= 0x20;
-					aut[1] = (byte)0x03;
+					aut[1] = 0x03;
 
 					Logger.Debug("AUT={0}", BinConvert.ToHex(aut));
-					defines.TemplateSet(registers, template, (byte)0x05, aut);
+					defines.TemplateSet(registers, template, 0x05, aut);
 				}
 				else
 				{
@@ -405,7 +405,7 @@ namespace MultiConf.Controls
 							aut[0] = (byte)CommMode;
 							aut[0] <<= 6;
 							aut[0] |= keyNo;
-							aut[1] = (byte)0x01;
+							aut[1] = 0x01;
 
 							break;
 
@@ -426,7 +426,7 @@ namespace MultiConf.Controls
 							aut[0] = (byte)CommMode;
 							aut[0] <<= 6;
 							aut[0] |= keyNo;
-							aut[1] = (byte)0x02;
+							aut[1] = 0x02;
 
 							break;
 
@@ -440,7 +440,7 @@ namespace MultiConf.Controls
 							aut[0] = (byte)CommMode;
 							aut[0] <<= 6;
 							aut[0] |= keyNo;
-							aut[1] = (byte)0x02;
+							aut[1] = 0x02;
 
 							break;
 
@@ -454,13 +454,13 @@ namespace MultiConf.Controls
 							aut[0] |= keyNo;
 							if (cbKeyDiversification.Checked)
 								aut[0] |= 0x20;
-							aut[1] = (byte)0x03;
+							aut[1] = 0x03;
 
 							break;
 					}
 
 					Logger.Debug("AUT={0}", BinConvert.ToHex(aut));
-					defines.TemplateSet(registers, template, (byte)0x05, aut);
+					defines.TemplateSet(registers, template, 0x05, aut);
 				}
 			}
 
@@ -470,11 +470,11 @@ namespace MultiConf.Controls
 			{
 				byte[] div = BinConvert.HexToBytes(eSystemId.Text);
 				Logger.Debug("DIV={0}", BinConvert.ToHex(div));
-				defines.TemplateSet(registers, template, (byte)0x06, div);
+				defines.TemplateSet(registers, template, 0x06, div);
 			}
 			else
 			{
-				defines.TemplateClear(registers, template, (byte)0x06);
+				defines.TemplateClear(registers, template, 0x06);
 			}
 
 			// The parent is notified only after a successful save. The early returns above skip
