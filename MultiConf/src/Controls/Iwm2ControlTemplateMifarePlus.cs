@@ -116,12 +116,12 @@ namespace MultiConf.Controls
             // Bit 7 set means key B; it stays clear for key A.
             if (rbKeyB.Checked)
                 rb[0] |= 0x80;
-            int foo = getReadModeFromUI();
-            if (-1 != foo)
+            int readMode = getReadModeFromUI();
+            if (-1 != readMode)
             {
                 // The read mode goes into the low bits from bit 0. When the mode is forbidden
                 // those bits stay zero.
-                rb[0] = Classes.BitManipulations.setBitsInByte(rb[0], (byte)foo, 0);
+                rb[0] = Classes.BitManipulations.setBitsInByte(rb[0], (byte)readMode, 0);
             }
             
             // Only a 32-character entry is checked or stored. A shorter or longer key saves
