@@ -47,9 +47,8 @@ namespace MultiConf.Controls
 					eBlock.Enabled = true;
 					eAid.Enabled = false;
 
-					byte block = value[2];
 					// The eBlock maximum is 255, so any stored byte fits.
-					eBlock.Value = block;
+					eBlock.Value = value[2];
 				}
 				else
 				{
@@ -62,13 +61,13 @@ namespace MultiConf.Controls
 					eAid.Text = String.Format("{0:x02}", value[0]) + String.Format("{0:x02}", value[1]);
 				}
 
-				byte ob = value[3];
-				if ((ob >= eByteOffset.Minimum) && (ob <= eByteOffset.Maximum))
-					eByteOffset.Value = ob;
+				byte byteOffset = value[3];
+				if ((byteOffset >= eByteOffset.Minimum) && (byteOffset <= eByteOffset.Maximum))
+					eByteOffset.Value = byteOffset;
 
-				byte oa = value[4];
-				if ((oa >= eBitOffset.Minimum) && (oa <= eBitOffset.Maximum))
-					eBitOffset.Value = oa;
+				byte bitOffset = value[4];
+				if ((bitOffset >= eBitOffset.Minimum) && (bitOffset <= eBitOffset.Maximum))
+					eBitOffset.Value = bitOffset;
 			}
 		}
 
@@ -83,8 +82,7 @@ namespace MultiConf.Controls
 				value[0] = 0x00;
 				value[1] = 0x00;
 
-				decimal block = eBlock.Value;
-				value[2] = (byte)block;
+				value[2] = (byte)eBlock.Value;
 			}
 			else if (rbAid.Checked)
 			{
@@ -123,12 +121,10 @@ namespace MultiConf.Controls
 				value[2] = 0x00;
 			}
 
-			decimal oB = eByteOffset.Value;
 			// eByteOffset is limited to 0-239 and eBitOffset to 0-7, so both casts fit a byte.
-			value[3] = (byte)oB;
+			value[3] = (byte)eByteOffset.Value;
 
-			decimal oA = eBitOffset.Value;
-			value[4] = (byte)oA;
+			value[4] = (byte)eBitOffset.Value;
 
 			// A failure while writing is shown, so an edit is not lost without notice.
 			try
