@@ -25,24 +25,24 @@ namespace MultiConf.Controls
             manageFields();
 
             // Bits 7-6 hold byte order. With rbByteOrder00 checked they stay 00.
-            byte _step1 = 0;
+            byte format = 0;
             if (rbByteOrder10.Checked)
             {
-                _step1 |= 0x80;
+                format |= 0x80;
             }
             else if (rbByteOrder11.Checked)
             {
-                _step1 |= 0xC0;
+                format |= 0xC0;
             }
 
             if (rbPaddingRight.Checked)
             {
-                _step1 |= 0x20;
+                format |= 0x20;
             }
 
             if (rbIso14443BAtqB.Checked)
             {
-                _step1 |= 0x10;
+                format |= 0x10;
             }
 
             // The low nibble holds the format code. Decimal index 1 encodes as 0x00, so it is also
@@ -53,19 +53,19 @@ namespace MultiConf.Controls
                 switch (cbDecimalSize.SelectedIndex)
                 {
                     case 0:
-                        _step1 |= 0x0E;
+                        format |= 0x0E;
                         break;
 
                     case 1:
-                        _step1 |= 0x00;
+                        format |= 0x00;
                         break;
 
                     case 2:
-                        _step1 |= 0x0C;
+                        format |= 0x0C;
                         break;
 
                     case 3:
-                        _step1 |= 0x0D;
+                        format |= 0x0D;
                         break;
 
                     default:
@@ -79,47 +79,47 @@ namespace MultiConf.Controls
                 switch (cbHexadecimalSize.SelectedIndex)
                 {
                     case 0:
-                        _step1 |= 0x0F;
+                        format |= 0x0F;
                         break;
 
                     case 1:
-                        _step1 |= 0x01;
+                        format |= 0x01;
                         break;
 
                     case 2:
-                        _step1 |= 0x03;
+                        format |= 0x03;
                         break;
 
                     case 3:
-                        _step1 |= 0x05;
+                        format |= 0x05;
                         break;
 
                     case 4:
-                        _step1 |= 0x02;
+                        format |= 0x02;
                         break;
 
                     case 5:
-                        _step1 |= 0x06;
+                        format |= 0x06;
                         break;
 
                     case 6:
-                        _step1 |= 0x04;
+                        format |= 0x04;
                         break;
 
                     case 7:
-                        _step1 |= 0x08;
+                        format |= 0x08;
                         break;
 
                     case 8:
-                        _step1 |= 0x09;
+                        format |= 0x09;
                         break;
 
                     case 9:
-                        _step1 |= 0x0A;
+                        format |= 0x0A;
                         break;
 
                     case 10:
-                        _step1 |= 0x0B;
+                        format |= 0x0B;
                         break;
 
                     default:
@@ -131,36 +131,36 @@ namespace MultiConf.Controls
             // marker: 00 none, 01 number, 10 text. Example: between with text gives 0x04 | 0x02 =
             // 0x06. When the marker is none, manageFields has unchecked every position, so bits
             // 3-2 are 00.
-            byte _step4 = 0;
+            byte cardType = 0;
             if (rbCardTypeBetween.Checked)
             {
-                _step4 |= 0x04;
+                cardType |= 0x04;
             }
             else if (rbCardTypeAfter.Checked)
             {
-                _step4 |= 0x08;
+                cardType |= 0x08;
             }
 
             if (rbCardTypeNumber.Checked)
             {
-                _step4 |= 0x01;
+                cardType |= 0x01;
             }
             else if (rbCardTypeText.Checked)
             {
-                _step4 |= 0x02;
+                cardType |= 0x02;
             }
 
             // The writes are in parameter order. If one throws, the error is shown and the later
             // parameters keep their previous values, while the earlier ones are already written.
             try
             {
-                this.defines.TemplateSet(this.registers, this.template, 1, _step1);
+                this.defines.TemplateSet(this.registers, this.template, 1, format);
                 // The prefix text is parsed in base 16.
                 this.defines.TemplateSet(this.registers, this.template, 2, this.defines.FromFormatString(this.ePrefix.Text, 16));
                 // A SelectedIndex of -1 becomes 0xFF after the unchecked byte cast.
                 // ControlRenderValue then finds it beyond the item count and shows no selection.
                 this.defines.TemplateSet(this.registers, this.template, 3, (byte)this.cbOffset.SelectedIndex);
-                this.defines.TemplateSet(this.registers, this.template, 4, _step4);
+                this.defines.TemplateSet(this.registers, this.template, 4, cardType);
             }
             catch (Exception E)
             {
@@ -173,13 +173,13 @@ namespace MultiConf.Controls
         /// </summary>
         protected override void ControlRenderValue()
         {
-            byte _step1 = this.defines.TemplateGetByte(this.registers, this.template, 1, this.type);
-            byte _step3 = this.defines.TemplateGetByte(this.registers, this.template, 3, this.type);
-            byte _step4 = this.defines.TemplateGetByte(this.registers, this.template, 4, this.type);
+            byte format = this.defines.TemplateGetByte(this.registers, this.template, 1, this.type);
+            byte offsetIndex = this.defines.TemplateGetByte(this.registers, this.template, 3, this.type);
+            byte cardType = this.defines.TemplateGetByte(this.registers, this.template, 4, this.type);
 
             // The pattern 0x40 has no case, so no byte order button changes and the designer
             // default or previous choice stays checked.
-            switch (_step1 & 0xC0)
+            switch (format & 0xC0)
             {
                 case 0x00:
                     this.rbByteOrder00.Checked = true;
@@ -194,7 +194,7 @@ namespace MultiConf.Controls
                     break;
             }
 
-            switch (_step1 & 0x20)
+            switch (format & 0x20)
             {
                 case 0x00:
                 default:
@@ -206,7 +206,7 @@ namespace MultiConf.Controls
                     break;
             }
 
-            switch (_step1 & 0x10)
+            switch (format & 0x10)
             {
                 case 0x00:
                 default:
@@ -221,7 +221,7 @@ namespace MultiConf.Controls
             // Every nibble value maps to a list index, except 0x07. That sets hexadecimal with no
             // size, and the manageFields call at the end then selects index 3, which saves back as
             // 0x05.
-            switch (_step1 & 0x0F)
+            switch (format & 0x0F)
             {
                 case 0x00:
                 default:
@@ -306,9 +306,9 @@ namespace MultiConf.Controls
             }
 
             // An offset beyond the list (16 items) leaves the list unselected instead of throwing.
-            if (_step3 < this.cbOffset.Items.Count)
+            if (offsetIndex < this.cbOffset.Items.Count)
             {
-                this.cbOffset.SelectedIndex = _step3;
+                this.cbOffset.SelectedIndex = offsetIndex;
             }
             else
             {
@@ -318,7 +318,7 @@ namespace MultiConf.Controls
             this.ePrefix.Text = this.defines.ToFormatString(this.defines.TemplateGet(this.registers, this.template, 2, this.type), 16);
 
             // The pattern 0x0C has no case, so the position buttons keep their current state.
-            switch (_step4 & 0x0C)
+            switch (cardType & 0x0C)
             {
                 case 0x00:
                     this.rbCardTypeBefore.Checked = true;
@@ -334,7 +334,7 @@ namespace MultiConf.Controls
             }
 
             // The marker value 0x03 has no case either.
-            switch (_step4 & 0x03)
+            switch (cardType & 0x03)
             {
                 case 0x00:
                     this.rbCardTypeNone.Checked = true;
