@@ -29,13 +29,13 @@ namespace MultiConf.Controls
             Logger.Trace("RecognizeTemplate for template " + this.template.ToString());
 
             var templateDefines = defines.TemplateDefines();
-            for (int i1 = 0; i1 < templateDefines.Count; i1++)
+            for (int groupIndex = 0; groupIndex < templateDefines.Count; groupIndex++)
             {
-                var templateDef = templateDefines[i1];
+                var templateDef = templateDefines[groupIndex];
 
-                for (int i2 = 0; i2 < templateDef.lkl_values.Count; i2++)
+                for (int valueIndex = 0; valueIndex < templateDef.lkl_values.Count; valueIndex++)
                 {
-                    var lklDef = templateDef.lkl_values[i2];
+                    var lklDef = templateDef.lkl_values[valueIndex];
                     if (lklDef.value == LKL)
                     {
                         // An "id_only" group is chosen only when parameters 0x05, 0x06 and 0x07 of
@@ -52,9 +52,9 @@ namespace MultiConf.Controls
                             // Group must be selected and processed before the value index is set,
                             // because TemplateGroupChanged rebuilds cbTemplateValue's items and
                             // resets its selection to 0.
-                            cbTemplateGroup.SelectedIndex = i1;
+                            cbTemplateGroup.SelectedIndex = groupIndex;
                             TemplateGroupChanged();
-                            cbTemplateValue.SelectedIndex = i2;
+                            cbTemplateValue.SelectedIndex = valueIndex;
                             TemplateValueChanged();
                             return;
                         }
@@ -88,17 +88,17 @@ namespace MultiConf.Controls
                 Logger.Trace("Actual LKL=(null)");
             }
 
-            int i1 = this.cbTemplateGroup.SelectedIndex;
+            int groupIndex = this.cbTemplateGroup.SelectedIndex;
 
-            if (i1 >= 0)
+            if (groupIndex >= 0)
             {
-                if (i1 >= 0 && i1 < templateDefines.Count)
+                if (groupIndex >= 0 && groupIndex < templateDefines.Count)
                 {
-                    Iwm2Defines.TEMPLATE_DEFINE templateDef = templateDefines[i1];
-                    int i2 = this.cbTemplateValue.SelectedIndex;
-                    if (i2 >= 0 && i2 < templateDef.lkl_values.Count)
+                    Iwm2Defines.TEMPLATE_DEFINE templateDef = templateDefines[groupIndex];
+                    int valueIndex = this.cbTemplateValue.SelectedIndex;
+                    if (valueIndex >= 0 && valueIndex < templateDef.lkl_values.Count)
                     {
-                        var lklDef = templateDef.lkl_values[i2];
+                        var lklDef = templateDef.lkl_values[valueIndex];
                         LKL = lklDef.value;
                         Logger.Trace("Found LKL=" + BinConvert.ToHex(LKL));
                         return;
@@ -147,9 +147,9 @@ namespace MultiConf.Controls
             }
 
             cbTemplateGroup.Items.Clear();
-            for (int i1 = 0; i1 < this.defines.TemplateDefines().Count(); i1++)
+            for (int groupIndex = 0; groupIndex < this.defines.TemplateDefines().Count(); groupIndex++)
             {
-                cbTemplateGroup.Items.Add(T._(this.defines.TemplateDefines()[i1].display));
+                cbTemplateGroup.Items.Add(T._(this.defines.TemplateDefines()[groupIndex].display));
             }
 
             LKL = defines.TemplateGetByte(registers, template, 0, type);
@@ -305,9 +305,9 @@ namespace MultiConf.Controls
             {
                 Iwm2Defines.TEMPLATE_DEFINE template_def = defines.Template(cbTemplateGroup.SelectedIndex);
 
-                for (int i2 = 0; i2 < template_def.lkl_values.Count(); i2++)
+                for (int valueIndex = 0; valueIndex < template_def.lkl_values.Count(); valueIndex++)
                 {
-                    cbTemplateValue.Items.Add(T._(template_def.lkl_values[i2].display));
+                    cbTemplateValue.Items.Add(T._(template_def.lkl_values[valueIndex].display));
                 }
 
                 if (cbTemplateValue.Items.Count > 0)
@@ -408,8 +408,8 @@ namespace MultiConf.Controls
                 // ControlSaveValue.
                 this.LKL = 0x00;
 				
-				for (byte i1 = 1; i1 < 0x10; i1++){
-                    defines.TemplateClear(registers, template, i1);
+				for (byte param = 1; param < 0x10; param++){
+                    defines.TemplateClear(registers, template, param);
 				}
 
                 // With LKL 0 usually no group matches, which clears the selection and removes the
