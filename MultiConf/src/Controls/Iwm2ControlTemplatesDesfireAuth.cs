@@ -66,8 +66,8 @@ namespace MultiConf.Controls
 
 			HasSecureElement = StrUtils.ReadBoolean(GetOption("has-secure-element"));
 
-			byte[] target = defines.TemplateGet(registers, template, 0x05, type);
-			Logger.Debug("AUT={0}", BinConvert.ToHex(target));
+			byte[] aut = defines.TemplateGet(registers, template, 0x05, type);
+			Logger.Debug("AUT={0}", BinConvert.ToHex(aut));
 
 			byte[] divInput = defines.TemplateGet(registers, template, 0x06, type);
 			Logger.Debug("DIV={0}", BinConvert.ToHex(divInput));
@@ -79,24 +79,24 @@ namespace MultiConf.Controls
 			bool keyInSE = false;
 			bool diversify = false;
 
-			if ((target != null) && (target.Length >= 2))
+			if ((aut != null) && (aut.Length >= 2))
 			{
 				// Byte 0 layout: bits 7-6 communication mode, bit 5 diversification, bits 3-0 key
 				// number. For example 0xE5 gives Encrypted (3), diversification on, key 5.
-				CommMode = (CommModeE)((target[0] >> 6) & 0x03);
+				CommMode = (CommModeE)((aut[0] >> 6) & 0x03);
 				Logger.Debug("DesfireAuth:CommMode={0}", CommMode);
 
-				diversify = ((target[0] & 0x20) != 0);
+				diversify = ((aut[0] & 0x20) != 0);
 				Logger.Debug("DesfireAuth:Diversification={0}", diversify);
 
-				byte keyNo = (byte)(target[0] & 0x0F);
+				byte keyNo = (byte)(aut[0] & 0x0F);
 				Logger.Debug("DesfireAuth:KeyNumber={0:X02}", keyNo);
 				eKeyNumber.Text = BinConvert.ToHex(keyNo);
 
 				// The low nibble of byte 1 gives the mode. For lengths 9, 17 and 26 the length
 				// switch below overrides it, because those layouts carry no mode byte or a
 				// different one.
-				switch (target[1] & 0x0F)
+				switch (aut[1] & 0x0F)
 				{
 					case 0:
 						keySize = 0;
@@ -121,7 +121,7 @@ namespace MultiConf.Controls
 				// The length selects the layout. 9 or 17 bytes: one header byte, then an 8- or
 				// 16-byte key from offset 1. 10, 18 or 26 bytes: two header bytes, then an 8-, 16-
 				// or 24-byte key from offset 2. 2 to 4 bytes: no key in the template at all.
-				switch(target.Length)
+				switch(aut.Length)
 				{
 					case 2:
 					case 3:
@@ -219,8 +219,8 @@ namespace MultiConf.Controls
 					byte[] key = new byte[keySize];
 					// A single DES key is stored on its 8 bytes: as a 16-byte key both halves are
 					// these 8 bytes.
-					int stored = Math.Min(keySize, target.Length - keyStart);
-					Array.ConstrainedCopy(target, keyStart, key, 0, stored);
+					int stored = Math.Min(keySize, aut.Length - keyStart);
+					Array.ConstrainedCopy(aut, keyStart, key, 0, stored);
 					if (stored == 8)
 						Array.Copy(key, 0, key, 8, 8);
 					Logger.Debug("Desfire:KeyValue={0}", BinConvert.ToHex(key));
@@ -281,7 +281,7 @@ namespace MultiConf.Controls
 			this.AuthMode = (AuthModeE)cbAuthMode.SelectedIndex;
 			Logger.Debug("DesfireAuth:AuthMode={0}", AuthMode.ToString());
 
-			bool kif = false;
+			bool desKey = false;
 			int keySize = 0;
 
 			switch (AuthMode)
@@ -289,11 +289,11 @@ namespace MultiConf.Controls
 				case AuthModeE.EV0_DES_3DES2K_All_Firmwares:
 				case AuthModeE.EV0_DES_3DES2K_Firmware_1_69:
 				case AuthModeE.EV1_DES_3DES2K_Firmware_1_69:
-					kif = true;
+					desKey = true;
 					keySize = 16;
 					break;
 				case AuthModeE.EV1_3DES3K_Firmware_1_69:
-					kif = true;
+					desKey = true;
 					keySize = 24;
 					break;
 				case AuthModeE.EV1_AES:
@@ -312,21 +312,21 @@ namespace MultiConf.Controls
 				byte[] key = BinConvert.HexToBytes(eKeyValue.Text);
 				key = BinUtils.EnsureSize(key, keySize, keySize);
 				Logger.Debug("DesfireAuth:KeyValue={0}", BinConvert.ToHex(key));
-				bool sdk = false;
+				bool singleDesKey = false;
 
 				// When the two 8-byte halves are equal, the 3DES key acts as single DES, and the
 				// DES layouts store only the first 8 bytes.
 				if (BinUtils.Equals(key, 0, key, 8, 8))
 				{
-					if (kif)
+					if (desKey)
 						Logger.Debug("DesfireAuth:Simple Des key");
-					sdk = true;
+					singleDesKey = true;
 				}
 				else
 				{
-					if (kif)
+					if (desKey)
 						Logger.Debug("DesfireAuth:Triple Des key");
-					sdk = false;
+					singleDesKey = false;
 				}
 
 				// Only AES mode can keep the key in the secure element. The template then holds
@@ -366,7 +366,7 @@ namespace MultiConf.Controls
 						// This layout has no mode byte, so the key follows the header directly at
 						// offset 1, and its length alone identifies it when rendering.
 						case AuthModeE.EV0_DES_3DES2K_All_Firmwares:
-							if (sdk)
+							if (singleDesKey)
 							{
 								Logger.Debug("DesfireAuth:AUT on 9 bytes");
 								aut = new byte[9];
@@ -389,7 +389,7 @@ namespace MultiConf.Controls
 						// Two header bytes: the second holds mode code 1, and the key starts at
 						// offset 2.
 						case AuthModeE.EV0_DES_3DES2K_Firmware_1_69:
-							if (sdk)
+							if (singleDesKey)
 							{
 								Logger.Debug("DesfireAuth:AUT on 10 bytes (DES EV0)");
 								aut = new byte[10];
@@ -410,7 +410,7 @@ namespace MultiConf.Controls
 							break;
 
 						case AuthModeE.EV1_DES_3DES2K_Firmware_1_69:
-							if (sdk)
+							if (singleDesKey)
 							{
 								Logger.Debug("DesfireAuth:AUT on 10 bytes (DES EV1)");
 								aut = new byte[10];
