@@ -231,9 +231,7 @@ namespace MultiConf.Controls
                     // The high nibble maps 0x0 to entry 0, 0x1 to entry 1 and 0xF to entry 2. For
                     // example 0x1A gives field 0x02 (entry 1), trailing zeroes on and return entry
                     // 1. Any other nibble leaves the selection as it was.
-                    int f1 = retail_value[4] >> 4;
-
-                    switch (f1)
+                    switch (retail_value[4] >> 4)
                     {
                         case 0x0:
                             cbReturnValue.SelectedIndex = 0;
