@@ -58,51 +58,51 @@ namespace MultiConf.Controls
 			// A template of any other length, or null, leaves every control unchanged.
 			if ((value != null) && (value.Length == (sizeof(byte) + 2 * sizeof(uint))))
 			{
-				UInt32 TempAID;
-				UInt16 TempFID;
-				UInt32 TempOFFSET;
-				byte TempSIZE;
-				byte TempBitOFF;
-				byte TempByteALIGN;
-				byte TempReadingType;
+				UInt32 aid;
+				UInt16 fid;
+				UInt32 offset;
+				byte size;
+				byte bitOffset;
+				byte byteAlignment;
+				byte readingType;
 
 				// The 9-byte template splits into AID in bytes 0-2 (big-endian), FID and file-kind
 				// flag in byte 3, offset or record number in bytes 4-6 (big-endian), length in
 				// byte 7, and alignment plus bit offset in byte 8.
-				TempAID = ((uint)value[0] << 16) | ((uint)value[1] << 8) | (uint)value[2];
+				aid = ((uint)value[0] << 16) | ((uint)value[1] << 8) | (uint)value[2];
 				// Bit 7 of byte 3 marks a record file, so only the low 7 bits are the FID; this
 				// matches eFid's maximum of 127.
-				TempFID = (byte)(value[3] & 0x7F);
-				TempReadingType = (byte)(value[3] & 0x80);
+				fid = (byte)(value[3] & 0x7F);
+				readingType = (byte)(value[3] & 0x80);
 
 
-				TempOFFSET = ((uint)value[4] << 16) | ((uint)value[5] << 8) | (uint)value[6];
+				offset = ((uint)value[4] << 16) | ((uint)value[5] << 8) | (uint)value[6];
 
-				TempSIZE = value[7];
-				TempBitOFF = (byte)(value[8] & 0x7);
+				size = value[7];
+				bitOffset = (byte)(value[8] & 0x7);
 				// Byte 8 holds the bit offset in bits 0-2 and the alignment in bits 3-7; for
 				// example 0x1D gives bit offset 5 and alignment 3.
-				TempByteALIGN = (byte)((value[8] & 0xF8) >> 3);
+				byteAlignment = (byte)((value[8] & 0xF8) >> 3);
 
 
 				// Values outside a control's range are skipped, so that field keeps what it showed
 				// before rather than raising an exception.
-				if ((TempAID >= eAid.Minimum) && (TempAID <= eAid.Maximum))
-					eAid.Value = TempAID;
-				if ((TempFID >= eFid.Minimum) && (TempFID <= eFid.Maximum))
-					eFid.Value = TempFID;
+				if ((aid >= eAid.Minimum) && (aid <= eAid.Maximum))
+					eAid.Value = aid;
+				if ((fid >= eFid.Minimum) && (fid <= eFid.Maximum))
+					eFid.Value = fid;
 
-				if ((TempOFFSET >= eByteOffset.Minimum) && (TempOFFSET <= eByteOffset.Maximum))
-					eByteOffset.Value = TempOFFSET;
-				if ((TempSIZE >= eSize.Minimum) && (TempSIZE <= eSize.Maximum))
-					eSize.Value = TempSIZE;
-				if ((TempBitOFF >= eBitOffset.Minimum) && (TempBitOFF <= eBitOffset.Maximum))
-					eBitOffset.Value = TempBitOFF;
-				if ((TempByteALIGN >= eByteAlignment.Minimum) && (TempByteALIGN <= eByteAlignment.Maximum))
-					eByteAlignment.Value = TempByteALIGN;
+				if ((offset >= eByteOffset.Minimum) && (offset <= eByteOffset.Maximum))
+					eByteOffset.Value = offset;
+				if ((size >= eSize.Minimum) && (size <= eSize.Maximum))
+					eSize.Value = size;
+				if ((bitOffset >= eBitOffset.Minimum) && (bitOffset <= eBitOffset.Maximum))
+					eBitOffset.Value = bitOffset;
+				if ((byteAlignment >= eByteAlignment.Minimum) && (byteAlignment <= eByteAlignment.Maximum))
+					eByteAlignment.Value = byteAlignment;
 
 
-				changeDataLocFromReadingType(TempReadingType);
+				changeDataLocFromReadingType(readingType);
 			}
 		}
 
@@ -111,16 +111,16 @@ namespace MultiConf.Controls
 			Logger.Debug("DesfireData:SaveValue");
 
 			byte[] value = new byte[9] ;
-			byte[] aidLE;
-			byte[] offsetLE;
-			byte[] sizeLE;
+			byte[] aidBytes;
+			byte[] offsetBytes;
+			byte[] sizeBytes;
 
 			// An odd-length hex text is padded with a leading zero so it converts to whole bytes,
 			// e.g. "1A2" becomes "01A2".
 			if (eAid.Text.Length % 2 == 0)
-				aidLE = BinConvert.HexToBytes(eAid.Text);
+				aidBytes = BinConvert.HexToBytes(eAid.Text);
 			else
-				aidLE = BinConvert.HexToBytes("0" + eAid.Text);
+				aidBytes = BinConvert.HexToBytes("0" + eAid.Text);
 				
 			byte fid;
 			if (eFid.Text.Length % 2 == 0)
@@ -130,23 +130,23 @@ namespace MultiConf.Controls
 				
 			// Shorter AIDs are right-aligned into bytes 0-2, so two bytes 0x12 0x34 are stored as
 			// 00 12 34.
-			if (aidLE.Length < 2)
+			if (aidBytes.Length < 2)
 			{
 				value[0] = 0x00;
 				value[1] = 0x00;
-				value[2] = aidLE[0];
+				value[2] = aidBytes[0];
 			}
-			else if (aidLE.Length < 3)
+			else if (aidBytes.Length < 3)
 			{
 				value[0] = 0x00;
-				value[1] = aidLE[0];
-				value[2] = aidLE[1];
+				value[1] = aidBytes[0];
+				value[2] = aidBytes[1];
 			}
-			else if (aidLE.Length == 3)
+			else if (aidBytes.Length == 3)
 			{
-				value[0] = aidLE[0];
-				value[1] = aidLE[1];
-				value[2] = aidLE[2];
+				value[0] = aidBytes[0];
+				value[1] = aidBytes[1];
+				value[2] = aidBytes[2];
 			}
 			else
 			{
@@ -164,25 +164,25 @@ namespace MultiConf.Controls
 
 			// The offset text is decimal, not hex, and is placed right-aligned into bytes 4-6 like
 			// the AID.
-			offsetLE = BinConvert.DecimalASCII_to_BYTEArray(eByteOffset.Text);
+			offsetBytes = BinConvert.DecimalASCII_to_BYTEArray(eByteOffset.Text);
 				
-			if (offsetLE.Length < 2)
+			if (offsetBytes.Length < 2)
 			{
 				value[4] = 0x00;
 				value[5] = 0x00;
-				value[6] = offsetLE[0];
+				value[6] = offsetBytes[0];
 			}
-			else if (offsetLE.Length < 3)
+			else if (offsetBytes.Length < 3)
 			{
 				value[4] = 0x00;
-				value[5] = offsetLE[0];
-				value[6] = offsetLE[1];
+				value[5] = offsetBytes[0];
+				value[6] = offsetBytes[1];
 			}
-			else if (offsetLE.Length == 3)
+			else if (offsetBytes.Length == 3)
 			{
-				value[4] = offsetLE[0];
-				value[5] = offsetLE[1];
-				value[6] = offsetLE[2];
+				value[4] = offsetBytes[0];
+				value[5] = offsetBytes[1];
+				value[6] = offsetBytes[2];
 			}
 			else
 			{
@@ -192,15 +192,15 @@ namespace MultiConf.Controls
 				value[6] = 0x00;
 			}
 
-			sizeLE = BinConvert.DecimalASCII_to_BYTEArray(eSize.Text);
+			sizeBytes = BinConvert.DecimalASCII_to_BYTEArray(eSize.Text);
 			// When the length does not fit in one byte, byte 7 stays 0 while the other fields are
 			// still saved.
-			if (sizeLE.Length != 1)
+			if (sizeBytes.Length != 1)
 			{
 				MessageBox.Show(this, T._("The length is invalid") + ".", T._("Please correct your inputs"), MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
 			else
-				value[7] = sizeLE[0];
+				value[7] = sizeBytes[0];
 
 			// The alignment goes to bit 3 upward and the bit offset to bit 0, the inverse of the
 			// split done when rendering.
