@@ -314,7 +314,7 @@ namespace MultiConf.Controls
 			this.Controls.Add(this.pApdus);
 			this.Controls.Add(this.pTitle);
 			this.Name = "Iwm2ControlTemplateDesfireData";
-			this.Validating += new System.ComponentModel.CancelEventHandler(this.Iwm2ControlTemplateDesfireEV0Validating);
+			this.Validating += new System.ComponentModel.CancelEventHandler(this.Iwm2ControlTemplateDesfireDataValidating);
 			((System.ComponentModel.ISupportInitialize)(this.eSize)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.eFid)).EndInit();
 			((System.ComponentModel.ISupportInitialize)(this.eAid)).EndInit();

@@ -211,7 +211,7 @@ namespace MultiConf.Controls
 			defines.TemplateSet(registers, template, 0x03, value);
 		}
 
-		private void Iwm2ControlTemplateDesfireEV0Validating(object sender, CancelEventArgs e)
+		private void Iwm2ControlTemplateDesfireDataValidating(object sender, CancelEventArgs e)
 		{
 			SaveValue();
 		}
