@@ -196,7 +196,7 @@ namespace MultiConf.Controls
         {
             byte[] val = defines.TemplateGet(registers, template, TPL_PICC_NDEF_FORMAT, type);
 
-            string extra = defines.TemplateGetString(registers, template, TPL_PICC_NDEF_TYPE, type);
+            string ndefType = defines.TemplateGetString(registers, template, TPL_PICC_NDEF_TYPE, type);
 
             if ((val != null) && (val.Length >= 1))
             {
@@ -216,7 +216,7 @@ namespace MultiConf.Controls
             }
 
             eNdefType.Enabled = ((rbNdefMime.Checked) || (rbNdefExternal.Checked));
-            eNdefType.Text = extra;
+            eNdefType.Text = ndefType;
 
             // Set output format
             outputFormatCommonControl1.Prepare(defines, type, template, registers, options);
