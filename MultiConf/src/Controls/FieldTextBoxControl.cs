@@ -41,8 +41,7 @@ namespace MultiConf.Controls
 
         protected override void RenderValue()
 		{
-			string s_value = register.GetString(bitmap);
-			textBox1.Text = s_value;
+			textBox1.Text = register.GetString(bitmap);
         }
 
         private void TextBox1Leave(object sender, EventArgs e)
@@ -51,14 +50,14 @@ namespace MultiConf.Controls
             // value.
             if (textBox1.Text.Trim() == "") return;
 
-			string s_value = textBox1.Text.Trim();
+			string text = textBox1.Text.Trim();
 
             // Match is not anchored, so the pattern only has to match somewhere in the text unless
             // it carries its own ^ and $.
             if (!regExp.Trim().Equals(""))
             {
                 Regex regex = new Regex(regExp);
-                Match match = regex.Match(s_value);
+                Match match = regex.Match(text);
                 if (!match.Success)
                 {
                     // Text that fails the pattern is dropped without a message and stays in the
@@ -71,7 +70,7 @@ namespace MultiConf.Controls
             {
                 // Characters outside ASCII become '?' in the bytes written.
                 register.DoWriteValue(
-                    Encoding.ASCII.GetBytes(s_value),
+                    Encoding.ASCII.GetBytes(text),
                     true);
             }
 		}
