@@ -4,7 +4,6 @@ using System.Drawing;
 using System.Windows.Forms;
 
 using VeldaNix.LibCs;
-using VeldaNix.LibCs.NamedRegisters;
 
 namespace MultiConf.Controls
 {
